@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace Zennorio.ArborSonic3D.Utils.Notification
+{
+    /// <summary>
+    /// Notifies clients that a property value is changing.
+    /// </summary>
+    public interface INotifyPropertyChanging
+    {
+        /// <summary>
+        /// Occurs when a property value is changing.
+        /// </summary>
+        event PropertyChangingEventHandler PropertyChanging;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zennorio.Content
+{
+    internal class WeightAboveLayerContentType : ContentType
+    {
+        public override Content Create()
+        {
+            return new WeightAboveLayerContent(this);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Zennorio.Content
+{
+	public class CrownContentType : ContentType
+	{
+		/// <summary>
+		/// Each call returns a new content bound to this type.
+		/// </summary>
+		public override Content Create ()
+		{
+			return new CrownContent(this);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Zennorio.Model
+{
+	/// <summary>
+	/// Crown outline shapes from the older model.
+	/// </summary>
+	public enum LegacyCrownShape
+	{
+		Unknown,
+		Ellipse,
+		Triangle,
+		Rectangle,
+		DrawnAround
+	}
+}
