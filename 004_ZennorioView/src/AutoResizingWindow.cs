@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.OldCommon;
-using Zennorio.OldCommon.Core;
 using Tao.OpenGl;
 
 namespace Zennorio.View

@@ -69,7 +69,7 @@ namespace Zennorio
             {
                 root = (SettingObject)file.Root;
                 // Reading FileVersion also writes the current version into a file that has none.
-                Ensure.IsLessThanOrEqualTo<int>(FileVersion, "this.FileVersion", c_iFileVersion, nameof(c_iFileVersion));
+                Ensure.IsLessThanOrEqualTo(FileVersion, "this.FileVersion", c_iFileVersion, nameof(c_iFileVersion));
             }
             else
             {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
-using Zennorio.Model.TimeRows;
+using static Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.TimeRows;
 
 namespace Zennorio
 {

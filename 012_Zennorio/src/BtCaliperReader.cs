@@ -137,7 +137,7 @@ namespace Zennorio
         /// was passed to the last succeeded call of <see cref="WriteCaliperSerialDataSource"/>. Otherwise,
         /// <paramref name="serialDataSource"/> assumes a reasonable default value.
         /// </param>
-        public static bool TryReadLastCaliperSerialDataSource(Zennorio.ArborSonic3D.Utils.IO.Settings.IApplicationSettings appSettings, out Gui.SerialPortComboBox.Selection serialDataSource)
+        public static bool TryReadLastCaliperSerialDataSource(Zennorio.IApplicationSettings appSettings, out Gui.SerialPortComboBox.Selection serialDataSource)
         {
             if (appSettings == null)
                 throw new ArgumentNullException(nameof(appSettings));
@@ -178,7 +178,7 @@ namespace Zennorio
         /// </summary>
         /// <param name="appSettings">Session state</param>
         /// <param name="serialDataSource">Value to storing Caliper serial port.</param>
-        public static void WriteCaliperSerialDataSource(Zennorio.ArborSonic3D.Utils.IO.Settings.IApplicationSettings appSettings, in Gui.SerialPortComboBox.Selection? serialDataSource)
+        public static void WriteCaliperSerialDataSource(Zennorio.IApplicationSettings appSettings, in Gui.SerialPortComboBox.Selection? serialDataSource)
         {
             // Without a settings root the call does nothing and nothing is stored.
             if (appSettings?.Root == null)

@@ -16,7 +16,7 @@ namespace Zennorio
         public static bool GetIsDebugTabEnabled(IApplicationSettings appSettings)
         {
             // A missing key reads as disabled, so ReadBoolean is only reached when the key exists.
-            if (appSettings.FindValue(IsDebugTabEnabled_SettingsPath) == null)
+            if (appSettings.FindValue(IsDebugTabEnabled_SettingsPath, create: false) == null)
                 return false;
 
             return appSettings.ReadBoolean(IsDebugTabEnabled_SettingsPath);

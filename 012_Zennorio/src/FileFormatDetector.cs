@@ -149,7 +149,7 @@ namespace Zennorio
 
             try
             {
-                using (Stream stream = lockedFile.SimulateOpen(fileAccessMode: true, SeekOrigin.Begin))
+                using (Stream stream = lockedFile.SimulateOpen(readOnly: true, SeekOrigin.Begin))
                     return TryDetectForeignFormat(stream, out fileExtension, out mimeType);
             }
             catch (Exception ex) { FLog.Error("Failed to detect file format!", ex); }

@@ -221,7 +221,7 @@ namespace Zennorio
                         // whether software rendering is in use.
                         clientInfoDict.Add("mesa", settings.SoftwareRenderOnly.ToString().ToLowerInvariant());
                         string metadataFileUrl = LatestAppInstaller.MetadataFileUrl.GetArborSonic3D(clientInfoDict);
-                        var latest = LatestAppInstaller.DownloadLatestInfo(metadataFileUrl, clientInfoDict, UpdaterIntegration.Default, writableDir_, updaterMetadataUrl);
+                        var latest = LatestAppInstaller.DownloadLatestInfo(metadataFileUrl, clientInfoDict, UpdaterIntegration.Default, writableDir_, updaterMetadataUrl ?? settings.ReadString("/Services/UpdaterMetadataUrl", string.Empty));
 
                         // A null result from the download, such as when offline, skips the whole
                         // update block, and no downgrade is offered.
@@ -241,7 +241,7 @@ namespace Zennorio
                                 if (latest.Version > AppVersion || offerDowngrade)
                                 {
                                     Changelog changelog;
-                                    Changelog.TryDownloadFrom(metadataFileUrl: "https://updates.example/arborsonic3d/changelog.csv",
+                                    Changelog.TryDownloadFrom(metadataFileUrl: settings.ReadString("/Services/ChangelogUrl", "https://updates.example/arborsonic3d/changelog.csv"),
                                         updaterIntegration: UpdaterIntegration.Default,
                                         result: out changelog);
 

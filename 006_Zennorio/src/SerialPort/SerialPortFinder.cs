@@ -104,8 +104,8 @@ namespace Zennorio.SerialPort
                 string nameProperty,
                 string addressProperty)
             {
-                Ensure.That("className", className).NotNullOrWhiteSpace();
-                Ensure.That("portProperty", portProperty).NotNullOrWhiteSpace();
+                Ensure.That(name: "className", obj: className).NotNullOrWhiteSpace();
+                Ensure.That(name: "portProperty", obj: portProperty).NotNullOrWhiteSpace();
 
                 this.className = className;
                 this.nameProperty = nameProperty;

@@ -13,7 +13,7 @@ namespace Zennorio.F3DModel
     /// perpendicular to the stem. A planar ring is reconstructed only up to a reflection,
     /// which is removed by requiring a counter-clockwise sensor order in the plane.
     /// </summary>
-    public static class OptocaliperGeometry
+    internal static class OptocaliperGeometry
     {
         /// <summary>
         /// Tolerance for treating a vector length as zero, both in the plane fit and in the

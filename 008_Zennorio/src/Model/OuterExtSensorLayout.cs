@@ -23,6 +23,16 @@ namespace Zennorio.Model
 			/// Copies kind, index, text and irregular indices, and replaces only the value.
 			/// </summary>
 			public Value<T> WithValue(T newValue) { return new Value<T>(this, newValue); }
+		public Value(RawDataKind kind, int index, string text, T val, int irregularIndex1, int irregularIndex2)
+		{
+			Kind = kind;
+			Index = index;
+			Text = text;
+			Val = val;
+			IrregularIndex1 = irregularIndex1;
+			IrregularIndex2 = irregularIndex2;
+		}
+
 		public Value(Value<T> oldLayoutValue, T newValue)
 			: this(
 				oldLayoutValue.Kind,

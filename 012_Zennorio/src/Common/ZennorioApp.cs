@@ -120,7 +120,7 @@ namespace Zennorio.Common {
 			}
 		}
 
-		public static bool InitializeWindow(Application app, Window window, string logDirectory = null, string logFilePrefix = "log") {
+		public static bool InitializeWindow(System.Windows.Application app, Window window, string logDirectory = null, string logFilePrefix = "log") {
 			if (fullyInitialized) {
 				return false;
 			}

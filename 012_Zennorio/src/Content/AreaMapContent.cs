@@ -1,4 +1,3 @@
-using CustomVisualizations.GeometryVisualizer2D;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +6,7 @@ using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.DataFlow;
 using Zennorio.Model.Math;
 using Zennorio.Model;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 
 namespace Zennorio.Content
 {
@@ -40,27 +39,27 @@ namespace Zennorio.Content
 		#endregion
 
 		public AreaMapContent(AreaMapContentType type) : base(type) {
-			RegisterDataFlowProperty(VelocityStandardizer = new DataLink<VelocityStandardizer>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(RelativeVelocityLimit = new DataLink<double>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			// ReloadWhenEstablished is true for most derived values; velocity links,
+			RegisterDataFlowProperty(VelocityStandardizer = new DataLink<VelocityStandardizer>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(RelativeVelocityLimit = new DataLink<double>(), isPersistant: false, autoUpdate: false);
+			// autoUpdate is true for most derived values; velocity links,
 			// decayed_area_ratio and inertia_center are registered with false.
-			RegisterDataFlowProperty(velo_limit = new DataInput<double>() { Validator = Validators.Double.Positive }, EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(PlaneCoordinates = new DataLink<IList<LayoutValue<Vector2D>>>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(PenetrationDepth = new DataLink<double>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(BarkThickness = new DataLink<double>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(pd_correction_factor = new DataInput<double>() { Validator = Validators.Double.Positive }, EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(VelocityMap = new DataLink<IMatrix>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(Map2PlaneHomography = new DataLink<IMatrix>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(area_map = new DataInput<IMatrix>(), EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(total_area = new DataInput<double>() { Validator = Validators.Double.Positive }, EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(decayed_area = new DataInput<double>() { Validator = Validators.Double.NonNegative }, EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(decayed_area_ratio = new DataInput<double>() { Validator = Validators.Double.NonNegative }, EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(frontiers = new DataInput<IList<Vector2D>>(), EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(map2plane_corrected = new DataInput<IMatrix>(), EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(inertia_center = new DataInput<Vector2D>(), EmptyOnDispose: false, ReloadWhenEstablished: false);
-			RegisterDataFlowProperty(inertia_xx = new DataInput<double>() { Validator = Validators.Double.Regular }, EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(inertia_yy = new DataInput<double>() { Validator = Validators.Double.Regular }, EmptyOnDispose: false, ReloadWhenEstablished: true);
-			RegisterDataFlowProperty(inertia_xy = new DataInput<double>() { Validator = Validators.Double.Regular }, EmptyOnDispose: false, ReloadWhenEstablished: true);
+			RegisterDataFlowProperty(velo_limit = new DataInput<double>() { Validator = Validators.Double.Positive }, isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(PlaneCoordinates = new DataLink<IList<LayoutValue<Vector2D>>>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(PenetrationDepth = new DataLink<double>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(BarkThickness = new DataLink<double>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(pd_correction_factor = new DataInput<double>() { Validator = Validators.Double.Positive }, isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(VelocityMap = new DataLink<IMatrix>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(Map2PlaneHomography = new DataLink<IMatrix>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(area_map = new DataInput<IMatrix>(), isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(total_area = new DataInput<double>() { Validator = Validators.Double.Positive }, isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(decayed_area = new DataInput<double>() { Validator = Validators.Double.NonNegative }, isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(decayed_area_ratio = new DataInput<double>() { Validator = Validators.Double.NonNegative }, isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(frontiers = new DataInput<IList<Vector2D>>(), isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(map2plane_corrected = new DataInput<IMatrix>(), isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(inertia_center = new DataInput<Vector2D>(), isPersistant: false, autoUpdate: false);
+			RegisterDataFlowProperty(inertia_xx = new DataInput<double>() { Validator = Validators.Double.Regular }, isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(inertia_yy = new DataInput<double>() { Validator = Validators.Double.Regular }, isPersistant: false, autoUpdate: true);
+			RegisterDataFlowProperty(inertia_xy = new DataInput<double>() { Validator = Validators.Double.Regular }, isPersistant: false, autoUpdate: true);
 		}
 
 		#region DataFlow

@@ -1,4 +1,3 @@
-using CustomVisualizations.GeometryVisualizer2D;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.DataFlow;

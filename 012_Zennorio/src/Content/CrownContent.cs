@@ -14,12 +14,13 @@ using EventHandler = System.EventHandler;
 using ArgumentException = System.ArgumentException;
 using EventArgs = System.EventArgs;
 using TreeTiltDirection = Zennorio.Model.TreeTiltDirection;
-using Evaluation = Zennorio.F3DModel.Evaluation;
 using Uniform = Zennorio.F3DModel.Evaluation.Uniform;
 using EN1991 = Zennorio.F3DModel.Evaluation.EN1991;
 
 namespace Zennorio.Content
 {
+    using Evaluation = Zennorio.F3DModel.Evaluation;
+
     class CrownContent : Content, Model.IMomentumProvider
     {
         private const double DefaultUniformWindVelocity = 33.0;

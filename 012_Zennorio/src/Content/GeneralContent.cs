@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zennorio.DataFlow;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.ArborSonic3D.Utils.Validation;
-using Zennorio.OldCommon.Diagnostics;
 
 namespace Zennorio.Content
 {

@@ -2,12 +2,9 @@ using System;
 using System.Windows.Forms;
 using Zennorio.OldCommon.Module;
 using System.ComponentModel;
-using Zennorio.OldCommon.Diagnostics;
-using Zennorio.ArborSonic3D.Utils.IO.Db;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.Gui;
-using Zennorio.OldCommon.LUAScripting;
 using Zennorio.OldCommon.Translation;
 using Zennorio.ArborSonic3D.Utils.Validation;
 

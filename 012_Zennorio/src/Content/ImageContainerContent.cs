@@ -11,7 +11,6 @@ using System.Linq;
 using System.Runtime;
 using System.Runtime.InteropServices;
 using Zennorio.ArborSonic3D.Utils.Collections;
-using Zennorio.ArborSonic3D.Utils.IO.FileSystem;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Log;
@@ -300,7 +299,7 @@ namespace Zennorio.Content
 		private const string ImageImportSizeLimitPath= "/LastUsedData/ImageContainerContent/ImageImportSizeLimitPx";
 
 		public static int GetImageImportSizeLimitPx(IApplicationSettings appSettings) {
-			SettingValue value= appSettings.FindValue(ImageImportSizeLimitPath);
+			SettingValue value= appSettings.FindValue(ImageImportSizeLimitPath, create: false);
 			if (value==null || value.ValueType!=SettingValueType.Int) {
 				return DefaultImageImportSizeLimitPx;
 			}

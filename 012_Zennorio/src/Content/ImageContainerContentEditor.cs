@@ -11,7 +11,6 @@ using Zennorio.Log;
 using Zennorio.Model;
 using Zennorio.OldCommon.Module;
 using Zennorio.OldCommon.Translation;
-using Zennorio.Utils;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.ArborSonic3D.Utils.IO;

@@ -1,11 +1,9 @@
-using Zennorio.ArborSonic3D.Utils.Geo;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.DataFlow;
 using Zennorio.Model;
 using Zennorio.Model.Math;
 using System;
 using System.Linq;
-using Zennorio.ArborSonic3D.Utils.Conversions;
 using Zennorio.ArborSonic3D.Utils.Validation;
 
 namespace Zennorio.Content

@@ -22,7 +22,7 @@ namespace Zennorio.Content
         {
             this.registry = registry ?? throw new ArgumentNullException(nameof(registry));
 
-            settings = this.registry.GetOne<ArborSonic3D.Utils.IO.Settings.IApplicationSettings>();
+            settings = this.registry.GetOne<IApplicationSettings>();
             translator = this.registry.GetPrefered<ITranslator>();
             unitsService = this.registry.GetPrefered<IUnitsService>();
 
@@ -881,7 +881,7 @@ namespace Zennorio.Content
 
 
         private readonly IRegistry registry;
-        private ArborSonic3D.Utils.IO.Settings.IApplicationSettings settings;
+        private IApplicationSettings settings;
         private ITranslator translator;
         private IUnitsService unitsService;
         private bool m_bIsDisposed;

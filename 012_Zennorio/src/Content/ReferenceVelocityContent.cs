@@ -2,7 +2,6 @@ using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.DataFlow;
-using Zennorio.Utils.Properties;
 using Zennorio.Model;
 using Zennorio.F3DModel;
 using System;

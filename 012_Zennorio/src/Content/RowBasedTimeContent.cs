@@ -1,10 +1,7 @@
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.ArborSonic3D.Utils.Validation;
-using Zennorio.CommonTypes.Content.TimeContent;
 using Zennorio.DataFlow;
 using Zennorio.Model;
-using Zennorio.Model.Filter;
-using Zennorio.Model.ManualSettings;
 using Zennorio.Model.Math;
 using Zennorio.OldCommon.Module;
 using System;
@@ -30,11 +27,11 @@ internal class RowBasedTimeContent : TimeContent {
     private readonly ChangedPropagatorDataInput<TimeRowInfos> row_infos;
     protected internal RowBasedTimeContent(RowBasedTimeContentType type)
         : base(type) {
-        RegisterDataFlowProperty(time_rows = new(), required: true, canDisconnect: true);
+        RegisterDataFlowProperty(time_rows = new(), isPersistant: true, autoUpdate: true);
 
         time_rows.Value = new TimeRows();
         time_rows.Value.RowsChanged += time_rows.ProxyChanged;
-        RegisterDataFlowProperty(row_infos = new(), required: false, canDisconnect: false);
+        RegisterDataFlowProperty(row_infos = new(), isPersistant: false, autoUpdate: false);
 
     }
 

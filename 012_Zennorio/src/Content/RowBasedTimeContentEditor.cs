@@ -11,9 +11,6 @@ using Zennorio.OldCommon.Module;
 using Zennorio.OldCommon.Translation;
 using Zennorio.F3DModel;
 using Zennorio.Model;
-using Zennorio.Model.Limnigram;
-using Zennorio.F3DCore;
-using Zennorio.F3DCore.Data;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 
 namespace Zennorio.Content
@@ -23,7 +20,7 @@ namespace Zennorio.Content
         const string LastUsedReaderSettingPath = "/LastUsedData/RowBasedTimeContent/TimeReader";
 
         Zennorio.OldCommon.Module.IRegistry registry;
-        Zennorio.ArborSonic3D.Utils.IO.Settings.IApplicationSettings settings;
+        Zennorio.IApplicationSettings settings;
 
         bool m_bIsDisposed = false;
 
@@ -105,10 +102,10 @@ namespace Zennorio.Content
         )
         {
             this.registry = registry;
-            this.settings = registry.GetOne<Zennorio.ArborSonic3D.Utils.IO.Settings.IApplicationSettings>();
+            this.settings = registry.GetOne<Zennorio.IApplicationSettings>();
 
             var lastUsedReaderSetting = settings[(SettingPath)LastUsedReaderSettingPath];
-            if (lastUsedReaderSetting.ValueType == SettingValueType.Null)
+            if (lastUsedReaderSetting.ValueType == SettingValueType.None)
                 lastUsedReaderSetting.Write(string.Empty);
             lastUsedReaderSetting.ValueChanged += UsedReaderChanged;
 
@@ -1014,7 +1011,7 @@ namespace Zennorio.Content
                 }
             }
         }
-        Zennorio.Model.Limnigram.RowBasedTimeContent content;
+        RowBasedTimeContent content;
 
         void GrabContent()
         {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Zennorio.Model;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 
 namespace Zennorio.Content
 {

@@ -1,5 +1,3 @@
-using Zennorio.ArborSonic3D.Bindings;
-using Zennorio.ArborSonic3D.Model.Interfaces;
 
 namespace Zennorio.Content
 {

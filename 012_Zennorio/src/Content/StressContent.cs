@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zennorio.Utils;
 using Zennorio.Model;
 using Zennorio.DataFlow;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;

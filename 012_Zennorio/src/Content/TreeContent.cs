@@ -5,7 +5,6 @@ using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.DataFlow;
 using Zennorio.F3DModel;
-using Zennorio.F3DModel.Evaluation.EN1991.Validation;
 using Zennorio.F3DModel.Evaluation.EN1991;
 using Zennorio.Log;
 using Zennorio.Model;
@@ -44,7 +43,7 @@ namespace Zennorio.Content
 		/// Last known center Z per layer, with 0 when the plane is missing or invalid.
 		/// LayerPlaneChanged compares against it to skip reordering when the height has not moved.
 		/// </summary>
-		private Dictionary<LayerContent, double> heights;
+		private System.Collections.Generic.Dictionary<LayerContent, double> heights;
 
 		public const double DefaultMinLineVelocityInMps = 500;
 
@@ -81,7 +80,7 @@ namespace Zennorio.Content
 			layers = new ObservableListWrapper<LayerContent>(new List<LayerContent> { });
 			Layers.CollectionChanged += OnLayersCollectionChanged;
 
-			heights = new Dictionary<LayerContent, double>();
+			heights = new System.Collections.Generic.Dictionary<LayerContent, double>();
 
 			DataLink<OuterExtSensorPositions> sensorPositions = new DataLink<OuterExtSensorPositions>();
 			RegisterDataFlowProperty(SensorPositions = sensorPositions, false, false);

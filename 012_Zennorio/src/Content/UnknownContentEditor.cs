@@ -94,7 +94,7 @@ namespace Zennorio.Content
 
 		/// <inheritdoc/>
 		public void Dispose() {
-			Validation.Ensure.IsNotDisposed(this);
+			ArborSonic3D.Utils.Validation.Ensure.IsNotDisposed(this, "this");
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.DataFlow;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 
 namespace Zennorio.Content
 {

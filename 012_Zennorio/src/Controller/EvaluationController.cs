@@ -6,12 +6,10 @@ using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.ArborSonic3D.Utils.Notification;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Content;
-using Zennorio.Controller.Exceptions;
 using Zennorio.DataFlow;
 using Zennorio.Evaluation;
 using Zennorio.F3DModel.Evaluation;
 using Zennorio.Gui;
-using Zennorio.Gui.UI.Valueinput;
 using Zennorio.Model;
 using Zennorio.Model.Math;
 using Zennorio.Model.Units;
@@ -1107,7 +1105,7 @@ namespace Zennorio.Controller
 
 			image_container_content = (ImageContainerContent)tree_cnt.Parent.Find("ImageContainer");
 			((IDataEditor<ImageContainerContent>)image_container_editor).Data = image_container_content;
-			pictureBoxAlgorithms = new Dictionary<ImageContainerContent.ImageInfo, PictureBoxAlgorithmCollection>();
+			pictureBoxAlgorithms = new System.Collections.Generic.Dictionary<ImageContainerContent.ImageInfo, PictureBoxAlgorithmCollection>();
 			LoadSettings();
 			image_container_content.Images.CollectionChanged += ImageContainer_CollectionChanged;
 			if (image_container_content.Images.Count != 0)
@@ -1387,7 +1385,7 @@ namespace Zennorio.Controller
 
 		private IImageContainerContentEditor image_container_editor;
 
-		private Dictionary<ImageContainerContent.ImageInfo, PictureBoxAlgorithmCollection> pictureBoxAlgorithms;
+		private System.Collections.Generic.Dictionary<ImageContainerContent.ImageInfo, PictureBoxAlgorithmCollection> pictureBoxAlgorithms;
 
 		private ImageContainerContent.ImageInfo SelectedImageContainerImageInfo
 		{

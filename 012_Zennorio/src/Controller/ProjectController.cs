@@ -23,7 +23,6 @@ using Zennorio.Gui;
 using System.Linq.Expressions;
 using Zennorio.ProjectUpload;
 using Zennorio.ArborSonic3D.Utils;
-using Zennorio.ArborSonic3D.Utils.Exceptions;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.ArborSonic3D.Utils.Notification;
 using ICSharpCode.SharpZipLib;
@@ -1787,7 +1786,7 @@ namespace Zennorio.Controller {
 				exception: ex);
 
 			FileLocker.FileStreamCtorException streamCtorException =
-					current_exception.FindFirst<FileLocker.FileStreamCtorException>();
+					ExceptionHelper.FindFirst<FileLocker.FileStreamCtorException>(current_exception);
 			// The message comes from the underlying I/O error where available, rather than from
 			// the locker's wrapper.
 			current_exception = streamCtorException?.InnerException ?? current_exception;
@@ -1838,7 +1837,7 @@ namespace Zennorio.Controller {
 		private static void LoadExtractedXmlFile(ProjectContent projectContent,
 				IRegistry registry, FileLocker f3dXmlFile) {
 			using (var settingFile = new XmlSettingFile(
-					f3dXmlFile.SimulateOpen(read: true, seekOrigin: SeekOrigin.Begin),
+					f3dXmlFile.SimulateOpen(readOnly: true, startPos: SeekOrigin.Begin),
 					Encoding.UTF8)) {
 				var root = (SettingObject)settingFile.Root;
 				var adap = new ContentNode(projectContent);
@@ -1859,7 +1858,7 @@ namespace Zennorio.Controller {
 				return;
 
 			var savedImageFileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-			using (Stream zipOpenStream = lockedFile.SimulateOpen(read: true, seekOrigin: SeekOrigin.Begin))
+			using (Stream zipOpenStream = lockedFile.SimulateOpen(readOnly: true, startPos: SeekOrigin.Begin))
 			using (var zipArchive = new ZipArchive(zipOpenStream, ZipArchiveMode.Read)) {
 				foreach (ZipArchiveEntry entry in zipArchive.Entries) {
 					// An entry whose full name differs from its bare name lies in a sub-folder of
@@ -1903,7 +1902,7 @@ namespace Zennorio.Controller {
 
 			try {
 				using (Stream fileProjectStream = projectFile.SimulateOpen(
-						read: true, seekOrigin: SeekOrigin.Begin))
+						readOnly: true, startPos: SeekOrigin.Begin))
 				using (var streamReader = new StreamReader(fileProjectStream)) {
 
 					bool NextCharEquals(char ch) {
@@ -1932,7 +1931,7 @@ namespace Zennorio.Controller {
 				// Locked file is passed as stream, not filepath, so sharing
 				// violations can't happen.
 				using (Stream fileProjectStream = projectFile.SimulateOpen(
-						read: true, seekOrigin: SeekOrigin.Begin)) {
+						readOnly: true, startPos: SeekOrigin.Begin)) {
 					using (var archive = new ZipArchive(
 							fileProjectStream, ZipArchiveMode.Read)) {
 						ZipArchiveEntry entry = archive.GetEntry(entryFileName);
@@ -1967,7 +1966,7 @@ namespace Zennorio.Controller {
 				inputFile.CopyTo(output);
 
 				using (Stream outputStream = output.SimulateOpen(
-						read: false, seekOrigin: SeekOrigin.Begin)) {
+						readOnly: false, startPos: SeekOrigin.Begin)) {
 					using (var zipArchive = new ZipArchive(outputStream, ZipArchiveMode.Update)) {
 						// Removes every entry under "images/" in the copy; the source .f3dx is not
 						// touched.
@@ -2055,7 +2054,7 @@ namespace Zennorio.Controller {
 		}
 
 		private static DateTime GetZipEntryDate(FileLocker zipFile, string zipEntryPath) {
-			using (Stream zipFileStream = zipFile.SimulateOpen(read: true, seekOrigin: SeekOrigin.Begin))
+			using (Stream zipFileStream = zipFile.SimulateOpen(readOnly: true, startPos: SeekOrigin.Begin))
 			using (var zipArchive = new ZipArchive(zipFileStream, ZipArchiveMode.Read)) {
 				ZipArchiveEntry entry = zipArchive.GetEntry(zipEntryPath);
 				if (entry == null) {

@@ -5,11 +5,7 @@ using System.Drawing;
 using System.IO.Compression;
 
 using Zennorio.Content;
-using Zennorio.Content.Export;
-using Zennorio.Content.Lenze50;
 using Zennorio.Gui;
-using Zennorio.DataProcessing.ImpulseProcessing;
-using Zennorio.Utils;
 using Zennorio.Model.Math;
 using Zennorio.View;
 using Zennorio.Model.Units;
@@ -18,11 +14,8 @@ using Zennorio.Model;
 using Zennorio.Log;
 using Zennorio.OldCommon.Module;
 using Zennorio.ArborSonic3D.Utils.Collections;
-using Zennorio.ArborSonic3D.Utils.Numerics;
-using Zennorio.Wave32;
 using Zennorio.ArborSonic3D.Utils.Info;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
-using Zennorio.ArborSonic3D.Utils.Numerics.Units;
 using Zennorio.ArborSonic3D.Utils.Notification;
 
 
@@ -399,7 +392,7 @@ namespace Zennorio.Controller
 		/// </summary>
 		void SetupElements()
 		{
-			indices = new Dictionary<LayerContent, int>();
+			indices = new System.Collections.Generic.Dictionary<LayerContent, int>();
 			elem_root = new System.Windows.Forms.TreeNode();
 			elem_root.Text = $"Multilayer model";
 			gui.ElementTree.Nodes.Add(elem_root);

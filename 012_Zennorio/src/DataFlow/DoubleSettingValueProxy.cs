@@ -17,7 +17,7 @@ namespace Zennorio.DataFlow {
             def_val = default_value;
             // Writing here stores the default at construction instead of leaving it to the first
             // read.
-            if (write_if_missing && setting_val.ValueType == SettingValueType.Missing) {
+            if (write_if_missing && setting_val.ValueType == SettingValueType.None) {
                 setting_val.Write(def_val);
             }
         }
@@ -30,7 +30,7 @@ namespace Zennorio.DataFlow {
             get {
                 // Reading a missing setting writes the default first, so ReadDouble always has a
                 // stored value.
-                if (setting_val.ValueType == SettingValueType.Missing) {
+                if (setting_val.ValueType == SettingValueType.None) {
                     setting_val.Write(def_val);
                 }
                 return setting_val.ReadDouble();
@@ -44,7 +44,7 @@ namespace Zennorio.DataFlow {
         /// </summary>
         public bool IsValid => !setting_val.IsDisposed &&
             (setting_val.ValueType == SettingValueType.Double && Validate(setting_val.ReadDouble()) ||
-             setting_val.ValueType == SettingValueType.Missing && Validate(def_val));
+             setting_val.ValueType == SettingValueType.None && Validate(def_val));
 
         public event EventHandler Changed;
 

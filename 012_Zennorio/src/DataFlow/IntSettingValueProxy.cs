@@ -22,7 +22,7 @@ namespace Zennorio.DataFlow
             this.def_val = default_value;
             // Only a setting that is not yet present is written; an existing value of a different
             // type is left as it is.
-            if (write_if_missing && setting_val.ValueType == SettingValueType.NotSpecified)
+            if (write_if_missing && setting_val.ValueType == SettingValueType.None)
                 setting_val.Write(def_val);
         }
 
@@ -44,7 +44,7 @@ namespace Zennorio.DataFlow
                 // A setting holding any type other than NotSpecified or Int is reported invalid
                 // rather than read.
                 return !setting_val.IsDisposed && 
-                    ((setting_val.ValueType == SettingValueType.NotSpecified && Validate(def_val)) 
+                    ((setting_val.ValueType == SettingValueType.None && Validate(def_val)) 
                 || (setting_val.ValueType == SettingValueType.Int && Validate(setting_val.ReadInt32()))); 
             }
         }
@@ -63,7 +63,7 @@ namespace Zennorio.DataFlow
             {
                 // Reading Value writes the default into a missing setting, so a getter can change
                 // stored settings.
-                if (setting_val.ValueType == SettingValueType.NotSpecified) // not found!
+                if (setting_val.ValueType == SettingValueType.None) // not found!
                     setting_val.Write(def_val); // set default value
 
                 return setting_val.ReadInt32(); 

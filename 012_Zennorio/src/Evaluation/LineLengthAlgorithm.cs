@@ -246,7 +246,7 @@ namespace Zennorio.Evaluation
                 }
                 return obj;
             }
-            set
+            protected set
             {
                 base.SerializedState = value;
                 state = CursorState.Normal;

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
 using Zennorio.Model.Math;
-using Zennorio.Model.Native;
-using Zennorio.Model.Project;
 using Zennorio.Model.Units.Length;
 using Zennorio.WinForms.Utils;
 using static System.Math;
@@ -229,7 +227,7 @@ namespace Zennorio.Evaluation
                 }
                 return obj;
             }
-            set
+            protected set
             {
                 base.SerializedState = value;
                 // The old label rectangle no longer fits the loaded line and is rebuilt on the

@@ -410,7 +410,7 @@ namespace Zennorio.Evaluation
             // Setting the state clears the hover and drag state and the cached area, then rebuilds
             // the curve. A loaded curve with at least the minimum number of points comes back
             // closed.
-            set {
+            protected set {
                 base.SerializedState = value;
                 state = CursorState.Normal;
                 iIndexHoveredOver = -1;

@@ -16,6 +16,12 @@ namespace Zennorio.F3DModel
             public static TimestampedGpsCoord? FromLegacyFormat(GpsCoordinate? gps)
                 => gps.HasValue ? new TimestampedGpsCoord(gps.Value, NoTimestamp) : (TimestampedGpsCoord?)null;
 
+            public TimestampedGpsCoord(in GpsCoordinate gps, in DateTime timestamp)
+            {
+                Gps = gps;
+                Timestamp = timestamp;
+            }
+
             public GpsCoordinate Gps { get; }
             public DateTime Timestamp { get; }
 

@@ -214,7 +214,7 @@ namespace Zennorio.F3DModel
         /// </summary>
         private static int? TryReadInt32( IApplicationSettings appSettings, string path )
         {
-            var value = appSettings.FindValue( path, useExactMatch: false );
+            var value = appSettings.FindValue( path, create: false );
             if ( value == null || value.ValueType != SettingValueType.Int )
                 return null;
 
@@ -226,7 +226,7 @@ namespace Zennorio.F3DModel
         /// </summary>
         private static double? TryReadDouble( IApplicationSettings appSettings, string path )
         {
-            var value = appSettings.FindValue( path, useExactMatch: false );
+            var value = appSettings.FindValue( path, create: false );
             if ( value == null || value.ValueType != SettingValueType.Double )
                 return null;
 

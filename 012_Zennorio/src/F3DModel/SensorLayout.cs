@@ -10,7 +10,6 @@ using Zennorio.F3DModel.Velocity;
 using JetBrains.Annotations;
 using Mechanical.Collections;
 using Mechanical.Conditions;
-using Mechanical.Conditions.Validations;
 using Mechanical.Core;
 using Mechanical.DataStores;
 
@@ -1199,15 +1198,15 @@ namespace Zennorio.F3DModel
 				// A fixed seed makes the fit repeatable, so the same inputs always give the same
 				// layout.
 				var (points, finalRms) = Stitching.Stitching.RepeatedNoiseSeededRefit(
-					numTrials: 100,
-					distancesM: dists,
-					expectedNumVertices: inputs.SensorCount,
-					rng: new Random(0),
-					cancellationToken: cancellationToken,
-					noise: 0.25,
-					learningRate: 1e-3,
-					momentum: 1e-3,
-					progress: progress);
+					100,
+					dists,
+					inputs.SensorCount,
+					new Random(0),
+					cancellationToken,
+					0.25,
+					1e-3,
+					1e-3,
+					progress);
 
 				// A cancelled fit returns null; the async caller then throws on its own token
 				// check, so null is never stored.

@@ -1,5 +1,3 @@
-using GeoAPI.CoordinateSystems;
-using GeoAPI.CoordinateSystems.Transformations;
 using GeoAPI.Geometries;
 using ProjNet.CoordinateSystems;
 using ProjNet.CoordinateSystems.Transformations;
@@ -15,7 +13,7 @@ namespace Zennorio.Gps
     /// </summary>
     internal static class MapHelper
     {
-        private static IMathTransform inverseWgs84ToGoogle;
+        private static MathTransform inverseWgs84ToGoogle;
         private static ICoordinateTransformation _wgs84ToGoogle;
 
         internal static void SetLocation(Map map, GpsCoordinate gps)
@@ -28,19 +26,20 @@ namespace Zennorio.Gps
             var transform = Wgs84toGoogleMercator.MathTransform;
             // Coordinate is (X, Y), so longitude goes first. For example, longitude 0, latitude 0
             // maps to (0, 0) metres.
-            return transform.Transform(new Coordinate(gps.Longitude, gps.Latitude));
+            var (x, y) = transform.Transform(gps.Longitude, gps.Latitude);
+            return new Coordinate(x, y);
         }
 
         internal static GpsCoordinate? ToGps(Coordinate point)
         {
             // Transform errors propagate, because only the GpsCoordinate construction below is
             // guarded.
-            var transformed = InverseWgs84toGoogleMercator.Transform(point);
+            var (longitude, latitude) = InverseWgs84toGoogleMercator.Transform(point.X, point.Y);
             try
             {
                 // The inverse gives X as longitude and Y as latitude, so they are passed swapped:
                 // latitude first. If the construction throws, the caller gets null instead.
-                return new GpsCoordinate(transformed.Y, transformed.X);
+                return new GpsCoordinate(latitude, longitude);
             }
             catch
             {
@@ -48,7 +47,7 @@ namespace Zennorio.Gps
             }
         }
 
-        private static IMathTransform InverseWgs84toGoogleMercator => inverseWgs84ToGoogle ?? (inverseWgs84ToGoogle = Wgs84toGoogleMercator.MathTransform.Inverse());
+        private static MathTransform InverseWgs84toGoogleMercator => inverseWgs84ToGoogle ?? (inverseWgs84ToGoogle = Wgs84toGoogleMercator.MathTransform.Inverse());
 
         private static ICoordinateTransformation Wgs84toGoogleMercator
         {

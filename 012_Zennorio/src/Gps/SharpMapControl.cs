@@ -6,7 +6,6 @@ using GeoAPI.Geometries;
 using SharpMap.Data.Providers;
 using SharpMap.Forms;
 using SharpMap.Layers;
-using SharpMap.Rendering.Symbolizer;
 
 namespace Zennorio.Gps
 {
@@ -33,7 +32,7 @@ namespace Zennorio.Gps
 
             // OSM levels 0 to 18. With an empty cache path there is no disk cache and tiles are
             // only downloaded.
-            var osmLayer = new TileAsyncLayer(new HttpTileSource(new GlobalSphericalMercator(0, 18), "https://tile.openstreetmap.org/{z}/{x}/{y}.png", name: KnownTileSource.OpenStreetMap.ToString(), persistentCache: string.IsNullOrEmpty(mapTileCacheDirPath) ? null : new FileCache(mapTileCacheDirPath, "png"),
+            var osmLayer = new TileAsyncLayer(new HttpTileSource(new GlobalSphericalMercator(0, 18), Program.AppSettings.ReadString("/Services/MapTileUrl", "https://tile.openstreetmap.org/{z}/{x}/{y}.png"), name: KnownTileSource.OpenStreetMap.ToString(), persistentCache: string.IsNullOrEmpty(mapTileCacheDirPath) ? null : new FileCache(mapTileCacheDirPath, "png"),
                     attribution: new BruTile.Attribution("© OpenStreetMap contributors", "https://www.openstreetmap.org/copyright"), userAgent: userAgent), "TileLayer");
             Map.BackgroundLayer.Add(osmLayer);
 

@@ -8,7 +8,6 @@ using Zennorio.F3DModel;
 using Zennorio.Log;
 using Zennorio.Model.Units;
 using Zennorio.OldCommon.Module;
-using Zennorio.OldCommon.Source;
 using Zennorio.OldCommon.Translation;
 using Zennorio.TimeRowReaders;
 using Zennorio.Utils;

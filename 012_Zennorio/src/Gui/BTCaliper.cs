@@ -5,24 +5,16 @@ using System.Threading;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Zennorio.WinForms.Controls;
-using Zennorio.WinForms.Dialogs;
 using Zennorio.WinForms.Utils;
 using Zennorio.Log;
 using Zennorio.OldCommon;
 using Zennorio.OldCommon.Module;
-using Zennorio.OldCommon.Utils;
 using Zennorio.OldCommon.Translation;
 using Zennorio.ArborSonic3D.Utils;
-using Zennorio.OldCommon.Mathematics;
-using Zennorio.OldCommon.Collections;
 using Zennorio.ArborSonic3D;
-using Zennorio.ArborSonic3D.Module;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
-using Zennorio.ArborSonic3D.IO.FileTypeHandler;
 
 using Zennorio.Bluetooth.Reflection;
-using Zennorio.Bluetooth.ReflectionCore;
 using Zennorio.TimeRowReaders;
 
 namespace Zennorio.Gui

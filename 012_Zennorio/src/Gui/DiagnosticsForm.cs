@@ -13,7 +13,7 @@ using Zennorio.Log;
 using Zennorio.OldCommon.Translation;
 using Zennorio.SerialPorts;
 using Zennorio.TimeRowReaders;
-using Zennorio.TimeRowReaders.BackgroundTask;
+using static Zennorio.TimeRowReaders.BackgroundTask;
 using Zennorio.WinForms.Utils;
 
 namespace Zennorio.Gui

@@ -1,10 +1,4 @@
 using Zennorio.WinForms.Utils;
-using Zennorio.Model.Environment;
-using Zennorio.Model.Evaluation.Analysis;
-using Zennorio.Gui.Controllers;
-using Zennorio.Gui.Controllers.UnitNumeric;
-using Zennorio.Gui.Services;
-using Zennorio.Model.Trees;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -17,19 +11,8 @@ using Zennorio.Model.Units.Area;
 using Zennorio.Model.Units;
 using Zennorio.Model.Units.Force;
 using Zennorio.Model.Units.Length;
-using Zennorio.Model.Units.MassPerLength;
-using Zennorio.Model.Units.MassPerVolume;
-using Zennorio.Model.Evaluation;
-using Zennorio.Model.Trees.Species;
-using Zennorio.Gui.Facade;
-using Zennorio.AxFamDataGridView;
 using Zennorio.OldCommon.Translation;
-using Zennorio.OldCommon.Debug;
-using Zennorio.OldDraw;
 using Zennorio.ArborSonic3D.Utils;
-using Zennorio.Exolutea.Model.Trees.Species;
-using Zennorio.F3DController.Evaluators.Trees.CrownArea;
-using Zennorio.F3DController.Models.Trees.Crowns;
 using Zennorio.F3DModel.Evaluation;
 
 namespace Zennorio.Gui

@@ -13,7 +13,6 @@ using Application = System.Windows.Forms.Application;
 using Button = System.Windows.Forms.Button;
 using Panel = System.Windows.Forms.Panel;
 using TextBox = System.Windows.Forms.TextBox;
-using Zennorio.Utils.Measurement;
 using Zennorio.Utils;
 using Zennorio.Model.Math;
 
@@ -22,12 +21,6 @@ namespace Zennorio.Gui
     public partial class EvaluationPanel : UserControl, IActivateable, ITranslatable
     {
         #region Drawing
-
-        /// <summary>
-        /// Zoom in and out add or subtract this value from the current factor. The step is a fixed
-        /// amount, not a multiplier.
-        /// </summary>
-        const float fSizeChangeOnZoom = 0.2f;
 
         public IAreaCalculator GetDrawnAreaCalculator()
         {

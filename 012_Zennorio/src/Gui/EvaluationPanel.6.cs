@@ -1,4 +1,3 @@
-using Zennorio.ArborSonic3D.Props;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.OldCommon.Translation;
@@ -63,10 +62,6 @@ namespace Zennorio.Gui
 		/// Represents the method that will handle the drawn crown area changed event of a <see cref="EvaluationPanel"/>.
 		/// </summary>
 		public delegate void DrawnCrownAreaChangedEventHandler(Object sender, DrawnCrownAreaChangedEventArgs e);
-		/// <summary>
-		/// The delegate type for RGB pixel processing.
-		/// </summary>
-		public delegate void RGBPixelProcessingDelegate(Int32 iX, Int32 iY, ref Byte r, ref Byte g, ref Byte b);
 
 		/// <summary>
 		/// Structure required for the character by character render of the warning text.

@@ -1,5 +1,4 @@
 using Zennorio.F3DModel.Evaluation;
-using Zennorio.Gui.Common;
 using Zennorio.Model.Units;
 using System;
 using System.Linq;

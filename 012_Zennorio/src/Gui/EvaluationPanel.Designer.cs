@@ -1,4 +1,3 @@
-using Zennorio.ArborSonic3D.Dynasound;
 
 namespace Zennorio.Gui {
   partial class EvaluationPanel {

@@ -1,36 +1,19 @@
-using comnia.synath;
-using comnia.synath.CommonExtensions;
 using Zennorio.ArborSonic3D.Utils;
-using Zennorio.ArborSonic3D.View.Map.Utils;
 using Zennorio.Bluetooth;
-using Zennorio.Communication.ArborSonic;
-using Zennorio.Config;
 using Zennorio.Content;
-using Zennorio.Drawing.UnitConversion.WindVelocity;
 using Zennorio.Evaluation;
 using Zennorio.F3DModel;
 using Zennorio.F3DModel.Evaluation;
 using Zennorio.F3DModel.Evaluation.EN1991;
-using Zennorio.F3DModel.Evaluation.Results;
-using Zennorio.F3DModel.Evaluation.Styles;
-using Zennorio.F3DModel.Evaluation.SafetyFactors;
-using Zennorio.Gui.CrownControl;
-using Zennorio.Gui.Measurements;
-using Zennorio.Gui.Measurements.MeasurementLayout;
 using Zennorio.Log;
 using Zennorio.Model;
 using Zennorio.Model.Units;
 using Zennorio.OldCommon.Translation;
-using Zennorio.Screenshot;
-using Zennorio.Snapshot;
-using Zennorio.Snapshot.Export;
 using Zennorio.View.Gui;
-using Zennorio.View.Utils;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using MeasurementLayoutUnitControlPadding = Zennorio.Gui.Measurements.MeasurementLayout.LabelNumericLayout.LabelNumericLayoutControlPadding;
 
 namespace Zennorio.Gui
 {

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.OldCommon.Translation;
-using Zennorio.OldExtensions.Forms;
-using Zennorio.OldExtensions.Windows.Forms;
 
 namespace Zennorio.Gui {
     internal partial class ProjectPanel : UserControl, IActivateable {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model;
-using Zennorio.Model.TimeRows;
+using static Zennorio.Model.TimeRows;
 using Zennorio.OldCommon.Translation;
 using Zennorio.Sound;
 using Zennorio.TimeRowReaders;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 using Zennorio.Model.Units;
 
 namespace Zennorio.Gui

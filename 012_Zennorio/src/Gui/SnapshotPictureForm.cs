@@ -8,7 +8,6 @@ using ExifLibrary;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Content;
 using Zennorio.F3DModel;
-using Zennorio.F3DModel.CustomTypes;
 using Zennorio.Log;
 using Zennorio.Model.Units;
 using Zennorio.OldCommon.Translation;
@@ -334,6 +333,14 @@ namespace Zennorio.Gui
 			{
 				this.Snapshot_Button.Enabled = value;
 				this.Save_Button.Enabled = value;
+			}
+		}
+
+		private bool AreNumericUpDownsValid
+		{
+			get
+			{
+				return this.Width_Numeric.Value.HasValue && this.Height_Numeric.Value.HasValue && this.Dpi_Numeric.Value.HasValue;
 			}
 		}
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Zennorio.OldCommon.Translation;
-using Zennorio.OldExtensions.Windows.Forms;
 using Zennorio.ArborSonic3D.Utils.Validation;
 
 namespace Zennorio.Gui {

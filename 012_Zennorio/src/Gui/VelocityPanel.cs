@@ -15,6 +15,7 @@ using Zennorio.Model.Units.Velocity;
 using Zennorio.OldCommon.Translation;
 using Zennorio.View;
 using Zennorio.View.Gui;
+using Label = System.Windows.Forms.Label;
 
 namespace Zennorio.Gui
 {

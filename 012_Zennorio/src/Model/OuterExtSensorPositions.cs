@@ -1,9 +1,6 @@
 using Zennorio.ArborSonic3D.Utils;
-using Zennorio.ArborSonic3D.Utils.EventHookup;
-using Zennorio.ArborSonic3D.Utils.Exceptions;
 using Zennorio.ArborSonic3D.Utils.Info;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
-using Zennorio.ArborSonic3D.Utils.Math.RYPWithChainRule;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model.Math;
 using Stitching;

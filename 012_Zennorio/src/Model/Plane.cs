@@ -5,6 +5,7 @@ using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model.Math;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace Zennorio.Model
 {

@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Linq;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.Model;
-using Zennorio.Model.ModelLinks;
 using Zennorio.Model.Units;
 using Zennorio.OldCommon.Translation;
 using Zennorio.Report.Docx;

@@ -204,7 +204,7 @@ namespace ScipyLeastSquares
         /// </summary>
         private static double[] NegMatVec(Matrix<double> V, double[] v)
         {
-            var result = V.Multiply(Vector<double>.Build.DenseOfArray(v)).ToArray();
+            var result = V.Multiply(MathNet.Numerics.LinearAlgebra.Vector<double>.Build.DenseOfArray(v)).ToArray();
             for (int i = 0; i < result.Length; i++)
                 result[i] = -result[i];
             return result;

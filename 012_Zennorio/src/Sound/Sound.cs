@@ -51,7 +51,7 @@ namespace Zennorio.Sound
         {
             get
             {
-                Ensure.IsNotDisposed(this);
+                Ensure.IsNotDisposed(this, "this");
 
                 return this.soundPlayer.IsLoadCompleted;
             }
@@ -62,7 +62,7 @@ namespace Zennorio.Sound
         /// </summary>
         public void LoadSync()
         {
-            Ensure.IsNotDisposed(this);
+            Ensure.IsNotDisposed(this, "this");
 
             if (!this.soundPlayer.IsLoadCompleted)
             {
@@ -76,7 +76,7 @@ namespace Zennorio.Sound
         /// </summary>
         public void PlaySync()
         {
-            Ensure.IsNotDisposed(this);
+            Ensure.IsNotDisposed(this, "this");
 
             // Loads first if the background preload has not finished, so playback does not depend
             // on that order.
@@ -93,7 +93,7 @@ namespace Zennorio.Sound
         /// </summary>
         public void Stop()
         {
-            Ensure.IsNotDisposed(this);
+            Ensure.IsNotDisposed(this, "this");
 
             this.soundPlayer.Stop();
         }

@@ -38,7 +38,7 @@ namespace Zennorio.TimeRowReaders
 
         internal SerialPortReader()
         {
-            SerialPort = new SerialPort()
+            SerialPort = new System.IO.Ports.SerialPort()
             {
                 PortName = UnsetPortName,
                 BaudRate = 9600,
@@ -50,7 +50,7 @@ namespace Zennorio.TimeRowReaders
             };
         }
 
-        private SerialPort SerialPort { get; }
+        private System.IO.Ports.SerialPort SerialPort { get; }
 
         internal string PortName => SerialPort.PortName;
         internal int BaudRate => SerialPort.BaudRate;

@@ -4,18 +4,14 @@ using System.IO;
 using System.Linq;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
-using Zennorio.ArborSonic3D.ViewModels.AsGui;
 using Zennorio.Content;
 using Zennorio.Controller;
 using Zennorio.Log;
-using Zennorio.Model.ModelLinks;
 using Zennorio.OldCommon.Module;
 using Zennorio.SerialPort;
 using Zennorio.SerialPort.BrabeLor;
 using Zennorio.TreeProperties;
-using Zennorio.TreeProperties.Gui;
 using Zennorio.Utils;
-using Zennorio.Utils.PropertyGrid;
 using Zennorio.WinForms.Utils;
 
 namespace Zennorio.TimeRowReaders
@@ -93,8 +89,8 @@ namespace Zennorio.TimeRowReaders
 
         public override IEditor GetConfigEditor(IRegistry registry)
         {
-            Validation.Ensure.IsNotDisposed(this);
-            Validation.Ensure.IsNotNull(registry);
+            Validation.Ensure.IsNotDisposed(this, "this");
+            Validation.Ensure.IsNotNull(registry, nameof(registry));
 
             var editor = new SerialPortTimeRowReaderConfig();
             editor.LastSerialSource = VM.SerialDevice.SerialDataSource;

@@ -1,10 +1,8 @@
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.Bluetooth.Reflection;
-using Zennorio.Comm.ArborSonic;
 using Zennorio.Gui;
 using Zennorio.Log;
 using Zennorio.OldCommon.Translation;
-using Zennorio.TimeRowReader;
 using Zennorio.Utils;
 using System;
 using System.ComponentModel;

@@ -4,13 +4,11 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Zennorio.ArborSonic3D.Utils.Validation;
-using Zennorio.Controls;
 using Zennorio.Gui;
 using Zennorio.Log;
 using Zennorio.OldCommon.Module;
 using Zennorio.OldCommon.Translation;
 using Zennorio.SerialPort;
-using Zennorio.UserSettings;
 
 
 namespace Zennorio.TimeRowReaders

@@ -167,7 +167,7 @@ namespace Zennorio.Translation {
             // checkEnglish is off so only entries really present in that language are copied,
             // never English fallbacks. Without updateOnly, unknown catalogs are created through
             // SetTranslation.
-            if (catalog.Find(key, out translation, language, checkEnglish: false) == TranslationResult.Found) {
+            if (catalog.Find(key, out translation, language, checkEnglish: false) == TranslationResult.Translated) {
               SetTranslation(catalog.Name, key, translation, language);
             }
           }

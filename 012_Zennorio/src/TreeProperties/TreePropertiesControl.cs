@@ -11,9 +11,6 @@ using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Gui;
 using Zennorio.Log;
 using Zennorio.OldCommon.Translation;
-using Zennorio.App_Configuration;
-using Zennorio.IO;
-using Zennorio.Resources.PhonePorts;
 
 namespace Zennorio.TreeProperties
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using Zennorio.Model;
 using Zennorio.Model.Math;
 using Dim = Zennorio.Model.Math.Dim;
-using OpenTK.Graphics.OpenGL;
 
 
 namespace Zennorio.View

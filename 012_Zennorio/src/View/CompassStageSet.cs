@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Zennorio.Model.Math;
-using OpenTK.Graphics.OpenGL;
 
 using Math = System.Math;
 using Point = System.Windows.Forms.Control;

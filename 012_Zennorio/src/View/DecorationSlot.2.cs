@@ -16,6 +16,7 @@ namespace Zennorio.View
         Back = 0x08,
         Left = 0x10,
         Right = 0x20,
+        AllParallelToZ = 0x3C,
         All = 0x3F,
     }
 

@@ -1,4 +1,3 @@
-using OpenTK.Graphics.OpenGL;
 
 
 namespace Zennorio.View

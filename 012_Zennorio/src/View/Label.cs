@@ -2,7 +2,6 @@ using System;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model.Math;
 using Tao.OpenGl;
-using static Zennorio.ArborSonic3D.Utils.CommonMath;
 
 namespace Zennorio.View
 {

@@ -4,8 +4,7 @@ using Tao.OpenGl;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
-using static Zennorio.ArborSonic3D.Utils.CommonMath;
+using static Zennorio.Model.OuterExtSensorPositions;
 
 namespace Zennorio.View
 {

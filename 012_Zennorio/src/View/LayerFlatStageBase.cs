@@ -4,7 +4,6 @@ using System.Drawing;
 using Zennorio.Model;
 using Zennorio.Model.Math;
 using Zennorio.Model.Units;
-using OpenTK.Graphics.OpenGL;
 using Zennorio.View;
 using Zennorio.ArborSonic3D.Utils.Validation;
 

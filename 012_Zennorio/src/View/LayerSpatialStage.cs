@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Zennorio.Model;
 using Zennorio.Model.Math;
-using OpenTK.Graphics.OpenGL;
 using Zennorio.View;
 
 using OuterExtSensorPositions = Zennorio.Model.OuterExtSensorPositions;

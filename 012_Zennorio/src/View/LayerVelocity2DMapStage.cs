@@ -5,10 +5,10 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using Zennorio.ArborSonic3D.Utils;
-using Zennorio.Content.StdVelocityMapContent;
+using static Zennorio.Content.StdVelocityMapContent;
 using Zennorio.Model;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 
 
 namespace Zennorio.View
@@ -779,33 +779,33 @@ namespace Zennorio.View
         {
             // The calibration box is drawn centred on the origin; the Translate after it undoes
             // the offset before the map is drawn.
-            this.Transformation.Scale( this.scale );
-            this.Transformation.Translate(
+            Transformation.Scale( this.scale );
+            Transformation.Translate(
                 this.cb_rnd.CalibrationBox.BoxSize.X / -2,
                 this.cb_rnd.CalibrationBox.BoxSize.Y / -2,
                 0 );
 
             this.cb_rnd.Render();
 
-            this.Transformation.Translate(
+            Transformation.Translate(
                 this.cb_rnd.CalibrationBox.BoxSize.X / 2,
                 this.cb_rnd.CalibrationBox.BoxSize.Y / 2,
                 0 );
 
-            this.Transformation.Store();
+            Transformation.Store();
 
             // Scale and Translate together put map cells at the same centred plane positions used
             // by ShowVelocityInfo; Store and Restore keep this transform away from the later
             // layers.
-            this.Transformation.Scale( this.Map2PlaneScale.X, this.Map2PlaneScale.Y, 1 );
-            this.Transformation.Translate(
+            Transformation.Scale( this.Map2PlaneScale.X, this.Map2PlaneScale.Y, 1 );
+            Transformation.Translate(
                 this.map_rnd.Map.ColumnCount / -2,
                 this.map_rnd.Map.RowCount / -2,
                 0 );
 
             this.map_rnd.Render();
 
-            this.Transformation.Restore();
+            Transformation.Restore();
 
             this.ext_rnd.Render();
 

@@ -1,6 +1,6 @@
 using System;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 using Zennorio.Model.Units;
 
 namespace Zennorio.View {
@@ -166,7 +166,7 @@ namespace Zennorio.View {
 
         /// <summary>Gets or sets the color scheme.</summary>
         /// <value>The color scheme.</value>
-        public Zennorio.Model.Colorimetry.ColorScheme ColorScheme {
+        public ColorScheme ColorScheme {
             get { return this.map_rnd.ColorScheme; }
             set { this.map_rnd.ColorScheme = value; }
         }
@@ -415,29 +415,29 @@ namespace Zennorio.View {
             // Scaling first and then shifting by half the box size puts the box centre at the
             // origin, so the perspective camera and mouse rotation turn the scene about its
             // middle.
-            this.Transformation.Scale( this.scale );
-            this.Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize / -2.0 );
+            Transformation.Scale( this.scale );
+            Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize / -2.0 );
             this.cb_rnd.CalibrationBox.ShowPlanesByRotation( this.HorizontalRotation );
             this.cb_rnd.Render();
 
             // Moves back to the centre of the box floor, which is the origin for the map and the
             // sensors.
-            this.Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize.X / 2.0, this.cb_rnd.CalibrationBox.BoxSize.Y / 2.0, 0 );
+            Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize.X / 2.0, this.cb_rnd.CalibrationBox.BoxSize.Y / 2.0, 0 );
             // The map-space scaling is stored and restored so that it does not leak into the
             // exterior and the compass drawn afterwards.
-            this.Transformation.Store();
+            Transformation.Store();
             // Uses the same Z factor as the box height, so surface heights line up with the
             // velocity axis labels.
-            this.Transformation.Scale( this.Map2PlaneScale.X, this.Map2PlaneScale.Y, Vertical3DMapVelocityScale );
+            Transformation.Scale( this.Map2PlaneScale.X, this.Map2PlaneScale.Y, Vertical3DMapVelocityScale );
             // Centres the matrix grid on the box centre (integer halves for odd counts) and shifts
             // min_velo down to z = 0, so the lowest velocity sits on the box floor.
-            this.Transformation.Translate( this.map_rnd.Map.ColumnCount / -2, this.map_rnd.Map.RowCount / -2, -this.min_velo );
+            Transformation.Translate( this.map_rnd.Map.ColumnCount / -2, this.map_rnd.Map.RowCount / -2, -this.min_velo );
             this.map_rnd.Render();
-            this.Transformation.Restore();
+            Transformation.Restore();
 
             // Sensor names and outline are drawn at the top of the box, above the highest
             // velocity.
-            this.Transformation.Translate( 0, 0, this.cb_rnd.CalibrationBox.BoxSize.Z );
+            Transformation.Translate( 0, 0, this.cb_rnd.CalibrationBox.BoxSize.Z );
             this.ext_rnd.Render();
 
             this.compass_set.Render();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 
 namespace Zennorio.View {
     /// <summary>This stage shows the velocities between the ext.sensors of a layer as a graph.</summary>
@@ -35,7 +35,7 @@ namespace Zennorio.View {
 
         /// <summary>Gets or sets the color scheme.</summary>
         /// <value>The color scheme.</value>
-        public Zennorio.Model.Colorimetry.ColorScheme ColorScheme {
+        public ColorScheme ColorScheme {
             get { return this.graph_rnd.ColorScheme; }
             set { this.graph_rnd.ColorScheme = value; }
         }
@@ -263,10 +263,10 @@ namespace Zennorio.View {
             if (this.VelocityGraph != null && this.PlaneCoordinates != null) {
                 // Same centring as the 3D view: the box is centred in X and Y, then the origin
                 // moves back to the box centre for the graph.
-                this.Transformation.Scale( this.scale );
-                this.Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize.X / -2.0, this.cb_rnd.CalibrationBox.BoxSize.Y / -2.0, 0 );
+                Transformation.Scale( this.scale );
+                Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize.X / -2.0, this.cb_rnd.CalibrationBox.BoxSize.Y / -2.0, 0 );
                 this.cb_rnd.Render();
-                this.Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize.X / 2.0, this.cb_rnd.CalibrationBox.BoxSize.Y / 2.0, 0 );
+                Transformation.Translate( this.cb_rnd.CalibrationBox.BoxSize.X / 2.0, this.cb_rnd.CalibrationBox.BoxSize.Y / 2.0, 0 );
                 this.graph_rnd.Render();
                 this.ext_rnd.Render();
 

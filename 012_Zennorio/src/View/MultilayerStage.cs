@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model;
-using Zennorio.Model.Events;
 using Zennorio.Model.Math;
 using Zennorio.Model.Units;
 using Math = System.Math;

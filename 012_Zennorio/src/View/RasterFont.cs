@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;

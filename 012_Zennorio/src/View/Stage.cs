@@ -22,8 +22,8 @@ namespace Zennorio.View
         public Stage()
         {
             // Horizontal angle wraps around within -180..180; vertical angle is clamped to -90..0.
-            rotHorizontal = new BoundedVariable(-180, 180, OutOfRangePolicy.ContinueCircular);
-            rotVertical = new BoundedVariable(-90, 0, OutOfRangePolicy.TakeBoundery);
+            rotHorizontal = new BoundedVariable(-180.0, 180.0, OutOfRangePolicy.ContinueCircular);
+            rotVertical = new BoundedVariable(-90.0, 0.0, OutOfRangePolicy.TakeBoundery);
 
             // Runs before derived constructors, so overrides of these defaults in subclasses
             // happen afterwards.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Model.Math;
-using Zennorio.Model.OuterExtSensorPositions;
+using static Zennorio.Model.OuterExtSensorPositions;
 using Zennorio.Model.Units;
 
 namespace Zennorio.View

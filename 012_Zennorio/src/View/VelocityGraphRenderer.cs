@@ -5,7 +5,7 @@ namespace Zennorio.View
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using Zennorio.Model.Math;
-    using Zennorio.Model.OuterExtSensorPositions;
+    using static Zennorio.Model.OuterExtSensorPositions;
 
     using Tao.OpenGl;
 

@@ -1,4 +1,4 @@
-namespace Zennorio.Gui
+namespace Zennorio.Taxonomy2.WinForms
 {
     partial class Taxonomy2RecentListView
     {

@@ -9,7 +9,7 @@ using System.Drawing;
 using Zennorio.Taxonomy2;
 using Zennorio.OldCommon.Translation;
 
-namespace Zennorio.Gui
+namespace Zennorio.Taxonomy2.WinForms
 {
     /// <summary>
     /// Provides a list with the most recent tree species.
@@ -54,7 +54,7 @@ namespace Zennorio.Gui
 
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public TaxonomyNode SelectedTreeSpecies
+        public TaxonomyNode SelectedNode
         {
             get { return _selectedTreeSpecies;}
             set
@@ -72,7 +72,7 @@ namespace Zennorio.Gui
                     // The previous choice is pushed before the new one so the new species ends up
                     // first in the list; SelectFirst then relies on that order to put it at index
                     // 0.
-                    var currentSpecies = SelectedTreeSpecies;
+                    var currentSpecies = SelectedNode;
 
                     if(currentSpecies != null)
                     {
@@ -88,14 +88,14 @@ namespace Zennorio.Gui
                 {
                     // Clearing the index with the handler detached keeps the resulting
                     // SelectedIndexChanged from re-entering this setter and raising
-                    // SelectedTreeSpeciesChanged a second time.
+                    // SelectedNodeChanged a second time.
                     SuppressIndexChanged(() => RecentSpecies_ComboBox.SelectedIndex = -1);
                     UpdateComboBoxContent(SelectedIndexOptions.None);
                     RecentSpecies_ComboBox.BackColor = Color.Salmon;
                 }
 
                 // The field is assigned last, so during UpdateComboBoxContent above
-                // SelectedTreeSpecies still returns the previous species; the SelectFirst option
+                // SelectedNode still returns the previous species; the SelectFirst option
                 // avoids depending on it.
                 _selectedTreeSpecies = value;
 
@@ -106,9 +106,9 @@ namespace Zennorio.Gui
         #endregion
         #region Events
 
-        #region SelectedTreeSpeciesChanged
+        #region SelectedNodeChanged
 
-        public event EventHandler SelectedTreeSpeciesChanged;
+        public event EventHandler SelectedNodeChanged;
 
         #endregion
         #region FindTreeSpeciesClicked
@@ -167,8 +167,8 @@ namespace Zennorio.Gui
             try
             {
                 // The handler is detached while items are replaced and the index is set, so
-                // rebuilding the list never writes back into SelectedTreeSpecies or raises
-                // SelectedTreeSpeciesChanged.
+                // rebuilding the list never writes back into SelectedNode or raises
+                // SelectedNodeChanged.
                 SuppressIndexChanged(true);
                 this.RecentSpecies_ComboBox.SuspendLayout();
                 var selectedSpecies = default(TaxonomyNode);
@@ -178,7 +178,7 @@ namespace Zennorio.Gui
                 }
                 else if (options == SelectedIndexOptions.PreserveLast)
                 {
-                    selectedSpecies = SelectedTreeSpecies;
+                    selectedSpecies = SelectedNode;
                 }
                 else if(options == SelectedIndexOptions.SelectFirst)
                 {
@@ -238,6 +238,27 @@ namespace Zennorio.Gui
         }
 
 
+        /// <summary>
+        /// Rebuilds the box from the recent list, keeping the selected species.
+        /// </summary>
+        public void ReloadItemsWhilePreservingSelection()
+        {
+            UpdateComboBoxContent(SelectedIndexOptions.PreserveLast);
+        }
+
+        /// <summary>
+        /// Clears the selection. With defaultNodeToPortion0 the box is marked as missing a species;
+        /// without it (e.g. concrete sensors, which need none) it keeps its normal colour.
+        /// </summary>
+        public void ClearSelectedNode(bool defaultNodeToPortion0)
+        {
+            SelectedNode = null;
+            if(!defaultNodeToPortion0)
+            {
+                RecentSpecies_ComboBox.BackColor = SystemColors.Window;
+            }
+        }
+
         #endregion
 
         #region Other members
@@ -256,10 +277,10 @@ namespace Zennorio.Gui
             // SelectedItem is null when the index is -1, which clears the selection and turns the
             // box salmon.
             var typedItem = (Tuple<string, TaxonomyNode>)RecentSpecies_ComboBox.SelectedItem;
-            SelectedTreeSpecies = typedItem?.Item2;
+            SelectedNode = typedItem?.Item2;
 
 
-            SelectedTreeSpeciesChanged?.Invoke(this, EventArgs.Empty);
+            SelectedNodeChanged?.Invoke(this, EventArgs.Empty);
         }
 
         #endregion

@@ -6,7 +6,7 @@ namespace Zennorio.Model
     /// <summary>
     /// For each regular sensor, keeps the rows whose timing agrees with the most typical row.
     /// </summary>
-    public static class AutoRowFilter
+    internal static class AutoRowFilter
     {
         /// <summary>
         /// Rows of different length are treated as infinitely far apart so they never match.

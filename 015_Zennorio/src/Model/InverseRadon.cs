@@ -39,7 +39,7 @@ namespace Zennorio.Model
         /// </summary>
         /// <param name="plane_coords">Az érzékelők képernyőkoordinátái mm-ben</param>
         public InverseRadon(IList<Vector2D> plane_coords, int map_resolution) :
-            this(plane_coords, map_resolution, (int)Math.Round(2 * Math.PI * map_resolution), map_resolution * 2)
+            this(plane_coords, map_resolution, (int)System.Math.Round(2 * System.Math.PI * map_resolution), map_resolution * 2)
         { }
 
         double alpha = 1;
@@ -102,10 +102,10 @@ namespace Zennorio.Model
             {
                 // The 0.3 offset keeps every angle off exact multiples of pi/direction_count, so 0
                 // and pi/2 never occur; with 36 directions the first angle is 0.3*pi/36.
-                var val = (((double)i)+0.3) * Math.PI / direction_count;
+                var val = (((double)i)+0.3) * System.Math.PI / direction_count;
                 phi[i] = val ;
-                cosphi[i] = Math.Cos(val);
-                sinphi[i] = Math.Sin(val); 
+                cosphi[i] = System.Math.Cos(val);
+                sinphi[i] = System.Math.Sin(val); 
             }
 
             f = new GeneralMatrix(direction_count, ray_count);
@@ -235,7 +235,7 @@ namespace Zennorio.Model
             {
                 h[k + radonfilter_s] = 0;
                 for (int i = -radonfilter_s / 2; i <= radonfilter_s / 2; i++)
-                    h[k + radonfilter_s] += (Math.Abs(i * 2 * gamma / radonfilter_s) * Math.Cos(2 * Math.PI * i * k / radonfilter_s));
+                    h[k + radonfilter_s] += (System.Math.Abs(i * 2 * gamma / radonfilter_s) * System.Math.Cos(2 * System.Math.PI * i * k / radonfilter_s));
                 h[k + radonfilter_s] *= 2.0 * gamma / radonfilter_s;
             }
 
@@ -293,7 +293,7 @@ namespace Zennorio.Model
                         }
                         // pi/m is the angular step of the backprojection integral; the factor 10
                         // is offset by the 1000*10 in InvertMap.
-                        bud *= Math.PI / m;
+                        bud *= System.Math.PI / m;
                         map[i, j] = bud*10;
                     }
                 }

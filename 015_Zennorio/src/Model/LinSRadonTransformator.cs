@@ -16,7 +16,7 @@ namespace Zennorio.Model
         private IMatrix reg_times;
         private GeneralMatrix slowness;
         private double alpha;
-        const double PI_Half = Math.PI / 2;
+        const double PI_Half = System.Math.PI / 2;
 
         /// <summary>
         /// One crossing of the ray with polygon edge (i, j); t is the signed position along the
@@ -83,12 +83,12 @@ namespace Zennorio.Model
         private double InterpolateInPolygon(PolygonIntersectionPoint sec_a, PolygonIntersectionPoint sec_b)
         {
             //A távolság az első és a vele szomszédos tanítópontra
-            double da = Math.Pow((sec_a.IntersectionPoint - plane_coords[sec_a.i]).Length, alpha);
-            double db = Math.Pow((sec_a.IntersectionPoint - plane_coords[sec_a.j]).Length, alpha);
+            double da = System.Math.Pow((sec_a.IntersectionPoint - plane_coords[sec_a.i]).Length, alpha);
+            double db = System.Math.Pow((sec_a.IntersectionPoint - plane_coords[sec_a.j]).Length, alpha);
 
             //A távolság a második és a vele szomszédos tanítópontra
-            double dc = Math.Pow((sec_b.IntersectionPoint - plane_coords[sec_b.i]).Length, alpha);
-            double dd = Math.Pow((sec_b.IntersectionPoint - plane_coords[sec_b.j]).Length, alpha);
+            double dc = System.Math.Pow((sec_b.IntersectionPoint - plane_coords[sec_b.i]).Length, alpha);
+            double dd = System.Math.Pow((sec_b.IntersectionPoint - plane_coords[sec_b.j]).Length, alpha);
 
             double time = 0.0;
             int c1 = 0, c2 = 0, c3 = 0, c4 = 0;

@@ -131,9 +131,9 @@ namespace Zennorio.Model
             double minT0 = TryReadInt32(appSettings, pathBaseOfSensorParams + "MinT0") ?? TryReadDouble(appSettings, sensorPathMintT0) ?? TryReadDouble(appSettings, "/LastUsedData/TimeContent/T0Min") ?? SensorParameters.Normal.MinT0;
             double maxT0 = TryReadInt32(appSettings, pathBaseOfSensorParams + "MaxT0") ?? TryReadDouble(appSettings, sensorPathMaxT0) ?? TryReadDouble(appSettings, "/LastUsedData/TimeContent/T0Max") ?? SensorParameters.Normal.MaxT0;
             double maxVelocity = TryReadInt32(appSettings, pathBaseOfSensorParams + "MaxVelocity") ?? sensorPathMaxVelocityMps;
-            minT0 = (int)Math.Round(minT0);
-            maxT0 = (int)Math.Round(maxT0);
-            maxVelocity = (int)Math.Round(maxVelocity);
+            minT0 = (int)System.Math.Round(minT0);
+            maxT0 = (int)System.Math.Round(maxT0);
+            maxVelocity = (int)System.Math.Round(maxVelocity);
             SensorParameters sensorParams = new SensorParameters((int)minT0, (int)maxT0, (int)maxVelocity);
             return new ProjectOptions(sensorParams, autoFilterLimit, minGoodRowCount, relTimeErrorThreshold);
         }

@@ -11,8 +11,24 @@ namespace Zennorio.F3DModel.Velocity
 	/// Keeps, for each regular sensor, only the timing rows that agree with the row most consistent
 	/// with the rest.
 	/// </summary>
-	public static class AutoRowFilter
+	internal static class AutoRowFilter
 	{
+		/// <summary>
+		/// The kept rows of one start sensor; a missing time is NaN.
+		/// </summary>
+		internal sealed class Result
+		{
+			public System.Collections.Generic.List<double[]> RowsNear;
+		}
+
+		/// <summary>
+		/// One result per regular sensor, from the rows of the regular (non-blind) sensors.
+		/// </summary>
+		public static System.Collections.Generic.List<Result> SelectRows(Layer layer, ProjectOptions projectOptions) =>
+			SelectRows(layer, projectOptions, true)
+				.Select(rows => new Result { RowsNear = rows.Select(r => r.Data.Select(t => t.HasValue ? (double)t.Value : double.NaN).ToArray()).ToList() })
+				.ToList();
+
 		public static TimeRow.Nullable[][] SelectRows(Layer layer, ProjectOptions projectOptions, bool useRegularSensors)
 		{
 			That(layer).NotNull();

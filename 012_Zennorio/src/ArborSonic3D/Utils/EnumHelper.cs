@@ -1,8 +1,8 @@
-using Zennorio.ArborSonic3D.Utils.Collections;
 using Zennorio.ArborSonic3D.Utils.Info;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Text;
 using System.Reflection;

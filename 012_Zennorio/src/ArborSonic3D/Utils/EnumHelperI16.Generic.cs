@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Reflection;
 
-using Zennorio.ArborSonic3D.Utils.Collections;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.ArborSonic3D.Utils.Reflection;
 using Zennorio.ArborSonic3D.Utils.Info;

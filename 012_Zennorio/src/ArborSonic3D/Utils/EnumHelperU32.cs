@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Reflection;
 using System.ComponentModel;
@@ -7,7 +8,6 @@ using System.ComponentModel;
 using Zennorio.ArborSonic3D.Utils.Info;
 using Zennorio.ArborSonic3D.Utils.Reflection;
 using Zennorio.ArborSonic3D.Utils.Validation;
-using Zennorio.ArborSonic3D.Utils.Collections;
 
 namespace Zennorio.ArborSonic3D.Utils
 {

@@ -1,11 +1,11 @@
 #region Using Statements
 
-using Zennorio.ArborSonic3D.Utils.Collections;
 using Zennorio.ArborSonic3D.Utils.Info;
 using Zennorio.ArborSonic3D.Utils.Reflection;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Reflection;
 using System.Text;

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 
-using Zennorio.ArborSonic3D.Utils.Collections;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.ArborSonic3D.Utils.Reflection;
 using Zennorio.ArborSonic3D.Utils.Info;

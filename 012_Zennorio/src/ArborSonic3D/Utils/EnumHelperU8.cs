@@ -6,10 +6,10 @@ namespace Zennorio.ArborSonic3D.Utils
     using System.Reflection;
     using System.ComponentModel;
     using System.Collections.Generic;
+    using System.Linq;
     using Zennorio.ArborSonic3D.Utils.Info;
     using Zennorio.ArborSonic3D.Utils.Validation;
     using Zennorio.ArborSonic3D.Utils.Reflection;
-    using Zennorio.ArborSonic3D.Utils.Collections;
     #endregion
 
     /// <summary>

@@ -4,7 +4,7 @@ using Mechanical.Conditions;
 
 namespace Zennorio.F3DModel.Evaluation
 {
-    internal class StaticalAnalysis
+    internal static class StaticalAnalysis
     {
         /// <summary>
         /// Guard helpers shared by the crown and wind models; each throws ArgumentException
@@ -43,5 +43,18 @@ namespace Zennorio.F3DModel.Evaluation
                 throw new ArgumentException().Store(parameterName, parameterValue, filePath, memberName, lineNumber);
             }
         }
+
+        // The same guards in extension form, value first: value.ThrowIfInfinityOrNaN(nameof(value)).
+        internal static void ThrowIfInfinityOrNaN(this double parameterValue, string parameterName,
+            [CallerFilePath] string filePath = "", [CallerMemberName] string memberName = "", [CallerLineNumber] int lineNumber = 0)
+            => ThrowIfInfinityOrNaN(parameterName, parameterValue, filePath, memberName, lineNumber);
+
+        internal static void ThrowIfInfinityNaNOrNegative(this double parameterValue, string parameterName,
+            [CallerFilePath] string filePath = "", [CallerMemberName] string memberName = "", [CallerLineNumber] int lineNumber = 0)
+            => ThrowIfInfinityNaNOrNegative(parameterName, parameterValue, filePath, memberName, lineNumber);
+
+        internal static void ThrowIfInfinityNaNOrNonPositive(this double parameterValue, string parameterName,
+            [CallerFilePath] string filePath = "", [CallerMemberName] string memberName = "", [CallerLineNumber] int lineNumber = 0)
+            => ThrowIfInfinityNaNOrNonPositive(parameterName, parameterValue, filePath, memberName, lineNumber);
     }
 }

@@ -324,14 +324,14 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI * c_dMetrePerSecondInKilometresPerHour;
 
                     case MeasurementSystem.American:
                         return dSI * c_dMetrePerSecondInMilesPerHour;
 
                     default:
-                        // Any system other than International or American is rejected, so adding a
+                        // Any system other than Metric or American is rejected, so adding a
                         // measurement system requires a new case in every group.
                         throw CallInfo.DecorateException( new NotImplementedException( String.Format( "Not implemented conversion: {0}/{1}.{2}", this.GetType().GetShortFriendlyName(), typeof( MeasurementSystem ).Name, Enum.GetName( typeof( MeasurementSystem ), system ) ) ) );
                 }
@@ -341,7 +341,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit * c_dKilometrePerHourInMetresPerSecond;
 
                     case MeasurementSystem.American:
@@ -357,7 +357,7 @@ namespace Zennorio.Model.Units
         }
 
         /// <summary>
-        /// In the International system the SI value is returned unchanged, since metres per second
+        /// In the Metric system the SI value is returned unchanged, since metres per second
         /// is already the displayed unit.
         /// </summary>
         [UnitTranslation( "Mps_or_Mph" )]
@@ -373,7 +373,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -388,7 +388,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:
@@ -415,7 +415,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         // The SI value is in kelvin. Example: 300 K gives 26.85 °C.
                         return dSI - 273.15;
 
@@ -433,7 +433,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         // Temperature is the only group with an offset, so converting a
                         // temperature difference this way would wrongly add 273.15.
                         return dUnit + 273.15;
@@ -477,7 +477,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI * c_dPascalInMegaPascals;
 
                     case MeasurementSystem.American:
@@ -492,7 +492,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit * c_dMegaPascalInPascals;
 
                     case MeasurementSystem.American:
@@ -512,7 +512,7 @@ namespace Zennorio.Model.Units
         {
             #region Constants
             /// <summary>
-            /// Example: 100 Pa / 47.88026 gives about 2.09 lb/ft²; the International system shows
+            /// Example: 100 Pa / 47.88026 gives about 2.09 lb/ft²; the Metric system shows
             /// pascals unchanged.
             /// </summary>
             private const double c_dPoundPerSquareFootInPascals = 47.88026;
@@ -524,7 +524,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -539,7 +539,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:
@@ -563,7 +563,7 @@ namespace Zennorio.Model.Units
         {
             #region Constants
             /// <summary>
-            /// The SI value is in kilograms, so the International system shows grams. Example: 0.5
+            /// The SI value is in kilograms, so the Metric system shows grams. Example: 0.5
             /// kg * 1000 = 500 g.
             /// </summary>
             private const double c_dGramInKilograms = 0.001;
@@ -581,7 +581,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI * c_dKilogramInGrams;
 
                     case MeasurementSystem.American:
@@ -596,7 +596,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit * c_dGramInKilograms;
 
                     case MeasurementSystem.American:
@@ -616,7 +616,7 @@ namespace Zennorio.Model.Units
         {
             #region Constants
             /// <summary>
-            /// Example: 2 kg / 0.45359237 gives about 4.41 lb; the International system shows
+            /// Example: 2 kg / 0.45359237 gives about 4.41 lb; the Metric system shows
             /// kilograms unchanged.
             /// </summary>
             private const double c_dInternationalPoundInKilograms = 0.45359237;
@@ -628,7 +628,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -643,7 +643,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:
@@ -667,7 +667,7 @@ namespace Zennorio.Model.Units
         {
             #region Constants
             /// <summary>
-            /// The SI value is in metres, so the International system shows centimetres. Example:
+            /// The SI value is in metres, so the Metric system shows centimetres. Example:
             /// 0.3 m * 100 = 30 cm.
             /// </summary>
             private const double c_dCentimetreInMetres = 0.01;
@@ -685,7 +685,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI * c_dMetreInCentimetres;
 
                     case MeasurementSystem.American:
@@ -700,7 +700,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit * c_dCentimetreInMetres;
 
                     case MeasurementSystem.American:
@@ -720,7 +720,7 @@ namespace Zennorio.Model.Units
         {
             #region Constants
             /// <summary>
-            /// Example: 3 m / 0.3048 gives about 9.84 ft; the International system shows metres
+            /// Example: 3 m / 0.3048 gives about 9.84 ft; the Metric system shows metres
             /// unchanged.
             /// </summary>
             private const double c_dInternationalFootInMetres = 0.3048;
@@ -732,7 +732,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -747,7 +747,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:
@@ -782,7 +782,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -797,7 +797,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:
@@ -831,7 +831,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -846,7 +846,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:
@@ -877,7 +877,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                     case MeasurementSystem.American:
                         return dSI;
 
@@ -890,7 +890,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                     case MeasurementSystem.American:
                         return dUnit;
 
@@ -919,7 +919,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dSI;
 
                     case MeasurementSystem.American:
@@ -934,7 +934,7 @@ namespace Zennorio.Model.Units
             {
                 switch( system )
                 {
-                    case MeasurementSystem.International:
+                    case MeasurementSystem.Metric:
                         return dUnit;
 
                     case MeasurementSystem.American:

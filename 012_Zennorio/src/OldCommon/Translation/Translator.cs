@@ -11,7 +11,7 @@ using Zennorio.ArborSonic3D.Utils.Info;
 using Zennorio.OldCommon.Module;
 using Zennorio.Translation3;
 using Zennorio.WinForms.Utils;
-using IApplicationPaths = Zennorio.Common.Paths.IApplicationPaths;
+using IApplicationPaths = Zennorio.OldCommon.IApplicationPaths;
 
 namespace Zennorio.OldCommon.Translation
 {

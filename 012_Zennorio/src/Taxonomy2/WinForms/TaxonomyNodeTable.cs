@@ -24,7 +24,7 @@ namespace Zennorio.Taxonomy2.WinForms
             this.DoubleBuffered = true;
             this.FullRowSelect = true;
             this.MultiSelect = false;
-            this.View = View.Details;
+            this.View = System.Windows.Forms.View.Details;
             this.Columns.Add("Latin");
             this.Columns.Add("Translation");
         }
@@ -208,12 +208,12 @@ namespace Zennorio.Taxonomy2.WinForms
                 if (value == null)
                     throw new ArgumentNullException(nameof(value));
 
-                var latinHeader = value["Taxonomy2NodeView", "Latin_Label", defaultIfMissing: true];
+                var latinHeader = value["Taxonomy2NodeView", "Latin_Label", returnCatKeyIfMissing: true];
                 this.Columns[0].Text = CleanUp(latinHeader);
 
                 if (this.ShowTranslationsColumn_CallFromUI)
                 {
-                    var translationsHeader = value["Taxonomy2NodeView", "Translated_Label", defaultIfMissing: true];
+                    var translationsHeader = value["Taxonomy2NodeView", "Translated_Label", returnCatKeyIfMissing: true];
                     this.Columns[1].Text = CleanUp(translationsHeader);
                 }
             }

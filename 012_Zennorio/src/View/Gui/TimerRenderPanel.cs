@@ -28,8 +28,8 @@ namespace Zennorio.View.Gui
 
 			// Horizontal rotation wraps around past ±180, while vertical rotation is clamped to
 			// the range -90 to 0.
-			rotHorizontal = new BoundedVariable(-180, 180, OutOfRangePolicy.ContinueCircular);
-			rotVertical = new BoundedVariable(-90, 0, OutOfRangePolicy.TakeBoundery);
+			rotHorizontal = new BoundedVariable(-180.0, 180.0, OutOfRangePolicy.ContinueCircular);
+			rotVertical = new BoundedVariable(-90.0, 0.0, OutOfRangePolicy.TakeBoundery);
 
 			Scene = new Scene();
 			Camera = new Camera();

@@ -50,7 +50,7 @@ namespace Zennorio.View.PlatformBinding
 
             if (load_system_fonts)
             {
-                RegisterFontDirectory(WinAPI.GetFolderPath(WinAPI.SpecialFolders.FONTS));
+                RegisterFontDirectory(WinAPI.GetFolderPath(WinAPI.Folder_Fonts));
             }
 
             rasterFontBuff = new Dictionary<FontSpecification, IRasterFont>();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.IO;
 using Zennorio.Model.Math;
 using Tao.FreeType;
@@ -108,7 +109,7 @@ namespace Zennorio.View.PlatformBinding
                                         {
                                             // FreeType rows run top-down and GL bitmaps bottom-up,
                                             // so row y is copied to row Height - y - 1.
-                                            System.Runtime.InteropServices.Marshal.Copy((IntPtr)((int)g.bitmap.buffer + (y * bitmap.ByteWidth)), bitmap.Buffer, (bitmap.Height - y - 1) * bitmap.ByteWidth, bitmap.ByteWidth);
+                                            System.Runtime.InteropServices.Marshal.Copy((IntPtr)((long)g.bitmap.buffer + (y * bitmap.ByteWidth)), bitmap.Buffer, (bitmap.Height - y - 1) * bitmap.ByteWidth, bitmap.ByteWidth);
                                         }
                                     }
                                     else

@@ -96,4 +96,15 @@ namespace Zennorio.ArborSonic3D.Utils.Info
 
         #endregion
     }
+
+    /// <summary>
+    /// Lets the exception decoration be called on the exception itself.
+    /// </summary>
+    internal static class CallInfoExtensions
+    {
+        public static T DecorateException<T>( this T e ) where T : Exception
+        {
+            return CallInfo.DecorateException( e );
+        }
+    }
 }

@@ -41,5 +41,5 @@ namespace Zennorio.ArborSonic3D.Utils.Notification
     /// process it has no effect.
     /// </summary>
     [HostProtection(SecurityAction.LinkDemand, SharedState = true)]
-    internal delegate void PropertyChangingEventHandler(object sender, PropertyChangingEventArgs e);
+    internal delegate void PropertyChangingEventHandler(object sender, System.ComponentModel.PropertyChangingEventArgs e);
 }

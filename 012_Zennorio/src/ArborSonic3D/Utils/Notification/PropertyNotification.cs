@@ -15,7 +15,7 @@ namespace Zennorio.ArborSonic3D.Utils.Notification
         //---------------
 
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        public event System.ComponentModel.PropertyChangingEventHandler PropertyChanging;
+        public event PropertyChangingEventHandler PropertyChanging;
 
         #endregion
 

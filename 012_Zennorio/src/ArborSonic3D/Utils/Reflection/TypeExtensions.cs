@@ -224,14 +224,14 @@ namespace Zennorio.ArborSonic3D.Utils.Reflection
             }
         }
 
-        public static string GetShortFriendlyName(Type type)
+        public static string GetShortFriendlyName(this Type type)
         {
             StringBuilder sb = new StringBuilder();
             GetShortFriendlyName(type, sb);
             return sb.ToString();
         }
 
-        public static string GetLongFriendlyName(Type type)
+        public static string GetLongFriendlyName(this Type type)
         {
             StringBuilder sb = new StringBuilder();
             GetLongFriendlyName(type, sb);

@@ -1,4 +1,3 @@
-using Zennorio.ArborSonic3D.Utils.Validation.Exceptions;
 using System;
 
 namespace Zennorio.ArborSonic3D.Utils.Validation

@@ -2,7 +2,6 @@ using System;
 using Mechanical.Core;
 using Mechanical.Conditions;
 using Mechanical.Collections;
-using Mechanical.Reflection;
 
 namespace Zennorio.F3DModel.Evaluation.EN1991
 {

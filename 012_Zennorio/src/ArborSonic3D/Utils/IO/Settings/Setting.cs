@@ -1,12 +1,8 @@
 #region USINGS
 
-using Zennorio.ArborSonic3D.Utils.Gsapi.Serialization;
-using Zennorio.ArborSonic3D.Utils.Gsapi.Textual;
 using Zennorio.ArborSonic3D.Utils.Info;
-using Zennorio.ArborSonic3D.Utils.Interop;
 using System;
 using System.Collections.Generic;
-using Utils.Gsapi.Textual;
 using static Zennorio.ArborSonic3D.Utils.Validation.Ensure;
 
 #endregion
