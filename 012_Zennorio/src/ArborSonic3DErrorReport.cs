@@ -22,6 +22,7 @@ using Zennorio.Utils;
 using Zennorio.WinForms.Utils;
 using Mechanical.Core;
 using Mechanical.MVVM;
+using ErrorReportForm = Zennorio.Gui.ErrorReportForm;
 
 namespace Zennorio
 {

@@ -14,7 +14,7 @@ namespace Zennorio
         /// </summary>
         public async void Handle(Exception exception)
         {
-            await ArborSonic3DErrorReport.HandleAsync(exception);
+            await ArborSonic3DErrorReport.HandleAsync(exception, false);
         }
     }
 }

@@ -190,11 +190,11 @@ namespace Zennorio.Content
             {
                 if (SensorPositions.Value.BarkThickness > MaxBT)
                 {
-                    SensorPositions.Value = SensorPositions.Value.Clone(barkThickness: 0);
+                    SensorPositions.Value = SensorPositions.Value.Clone(bt: 0);
                 }
                 if (SensorPositions.Value.PenetrationDepth > MaxPD)
                 {
-                    SensorPositions.Value = SensorPositions.Value.Clone(penetrationDepth: 2);
+                    SensorPositions.Value = SensorPositions.Value.Clone(pd: 2);
                 }
             }
 
@@ -202,7 +202,7 @@ namespace Zennorio.Content
             {
                 // A depth that is too small is set to bark thickness plus 1, for example a bark
                 // thickness of 3 gives a depth of 4.
-                SensorPositions.Value = SensorPositions.Value.Clone(penetrationDepth: BarkThickness.Value + 1);
+                SensorPositions.Value = SensorPositions.Value.Clone(pd: BarkThickness.Value + 1);
             }
 
             if (HasTooLargeParameter == true)

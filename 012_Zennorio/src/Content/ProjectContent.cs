@@ -43,7 +43,7 @@ namespace Zennorio.Content
             if (string.IsNullOrEmpty(extractionDir))
                 throw new ArgumentException("Invalid extraction directory!");
 
-            this.projectFiles = new ProjectFiles2(extractionDir, devDelete: true);
+            this.projectFiles = new ProjectFiles2(extractionDir, cleanDirNow: true);
             // The folder must exist before extraction writes into it. CreateDirectory does nothing
             // if it is already there.
             Directory.CreateDirectory(extractionDir);
@@ -51,7 +51,7 @@ namespace Zennorio.Content
             // Assigning through the property also sets ProjectName from the file name.
             F3dFile = projectFile;
             if (F3dFile != null)
-                projectFiles.ExtractFrom(F3dFile, detachFiles: false);
+                projectFiles.ExtractFrom(F3dFile, cleanExtractionDir: false);
 
             // Options are registered after extraction and then filled with the defaults. A loaded
             // state can replace them later.
@@ -150,7 +150,7 @@ namespace Zennorio.Content
         {
             // The extracted files are removed before the locks are released, while the source
             // files are still held.
-            projectFiles.CleanExtractionDir(deleteParentIfEmpty: true);
+            projectFiles.CleanExtractionDir(deleteBaseDirectory: true);
             F3dFile?.Dispose();
             F3dFile = null;
 

@@ -17,6 +17,7 @@ using Zennorio.OldCommon.Module;
 using Zennorio.OldCommon.Translation;
 using Zennorio.View;
 using Mechanical.Core;
+using IDisposableObject = Zennorio.ArborSonic3D.Utils.IDisposableObject;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

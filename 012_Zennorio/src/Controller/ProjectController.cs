@@ -1614,8 +1614,8 @@ namespace Zennorio.Controller {
 		}
 
 		private static void ExtractLockedFile(FileLocker zipFile, string outputDirPath) {
-			var projFiles = new ProjectFiles2(outputDirPath, useLocking: true);
-			projFiles.ExtractFrom(zipFile, deleteTmpOnlyFiles: false);
+			var projFiles = new ProjectFiles2(outputDirPath, cleanDirNow: true);
+			projFiles.ExtractFrom(zipFile, cleanExtractionDir: false);
 		}
 
 		private static ProjectContent LoadF3dZip(IRegistry registry, FileLocker projectFile) {

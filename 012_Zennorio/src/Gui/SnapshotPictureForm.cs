@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Windows.Forms;
 using ExifLibrary;
+using Zennorio.ArborSonic3D.Utils.IO;
 using Zennorio.ArborSonic3D.Utils.Validation;
 using Zennorio.Content;
 using Zennorio.F3DModel;

@@ -27,8 +27,8 @@ namespace Zennorio.Report
             Validation.Ensure.IsTrue(
                 Enum.IsDefined(typeof(TemplateType), templateType), 
                 "Enum.IsDefined(templateType)");
-            Validation.Ensure.IsNotNull(translator);
-            Validation.Ensure.IsNotNullOrEmptyOrLengthy(displayNameKey);
+            Validation.Ensure.IsNotNull(translator, nameof(translator));
+            Validation.Ensure.IsNotNullOrEmptyOrLengthy(displayNameKey, nameof(displayNameKey));
 
             this.templateType = templateType;
             this.translator = translator;

@@ -129,7 +129,7 @@ namespace Zennorio.Report
                 "Enum.IsDefined(templateType)");
             Validation.Ensure.IsNotNull(reportTranslator, nameof(reportTranslator));
             Validation.Ensure.IsTrue(
-                Enum.IsDefined(typeof(MeasurementSystem), reportMeasurementSystem));
+                Enum.IsDefined(typeof(MeasurementSystem), reportMeasurementSystem), "Enum.IsDefined(reportMeasurementSystem)");
             Validation.Ensure.IsNotNull(reportables, nameof(reportables));
             Validation.Ensure.IsNotNullOrEmptyOrHollow(reportFilePath, nameof(reportFilePath));
             

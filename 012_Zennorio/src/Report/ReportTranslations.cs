@@ -64,7 +64,7 @@ namespace Zennorio.Report
         /// </summary>
         public string ToSensorPosition_LongName(string shortName)
         {
-            if (outExtCatalog.GetText(shortName + "_Header_Tooltip", out var longName) == Mechanical.Products.Arbor.Sonic3D.TextTranslationResult.Succes) {
+            if (outExtCatalog.GetText(shortName + "_Header_Tooltip", out var longName) != Result.NotFound) {
                 return longName;
             }
             else return shortName;

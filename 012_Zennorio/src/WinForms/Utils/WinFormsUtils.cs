@@ -222,7 +222,7 @@ namespace Zennorio.WinForms.Utils
         /// <summary>
         /// Runs inline on the UI thread, otherwise queues like TryBeginInvoke.
         /// </summary>
-        public static void TryBeginInvokeIfRequired(Control control, Action guiAction, bool delayUntilHandleCreated = false)
+        public static void TryBeginInvokeIfRequired(this Control control, Action guiAction, bool delayUntilHandleCreated = false)
         {
             if (guiAction == null)
                 return;

@@ -138,13 +138,13 @@ namespace Zennorio.Report.Docx.Templates
                 RunProperties runProperties2 = new RunProperties();
                 RunFonts runFonts = new RunFonts() { Ascii = (StringValue)"Arial", HighAnsi = (StringValue)"Arial", ComplexScript = (StringValue)"Arial" };
                 Italic italic2 = new Italic();
-                FontSize fontSize2 = new FontSize() { Val = "18" };
-                FontSizeComplexScript fontSizeComplexScript2 = new FontSizeComplexScript() { Val = "18", };
+                FontSize fontSize3 = new FontSize() { Val = "18" };
+                FontSizeComplexScript fontSizeComplexScript3 = new FontSizeComplexScript() { Val = "18", };
 
                 runProperties2.Append(runFonts);
                 runProperties2.Append(italic2);
-                runProperties2.Append(fontSize2);
-                runProperties2.Append(fontSizeComplexScript2);
+                runProperties2.Append(fontSize3);
+                runProperties2.Append(fontSizeComplexScript3);
                 Text text = new Text();
                 text.Text = genDateReport.Text + " " + genTimeReport.Text;
 
