@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -57,7 +56,9 @@ namespace Zennorio.Tests
 
             var (sent, _) = await ErrorReportDirectory.TrySaveAndSendAsync(NewReport(), reportsDir, CancellationToken.None, (IProgress<int>)null);
             Assert.False(sent);
-            Assert.True(ErrorReportDirectory.TrySave(NewReport(), reportsDir, out var savedOnly, out var saveException), saveException?.ToString());
+            var notToSend = NewReport();
+            notToSend.Info.Email = "closed-the-form@example.org";
+            Assert.True(ErrorReportDirectory.TrySave(notToSend, reportsDir, out var savedOnly, out var saveException), saveException?.ToString());
             Assert.Equal(2, Directory.GetFiles(reportsDir, "*.zip").Length);
             Assert.Single(Directory.GetFiles(reportsDir, "*.unsent"));
 
@@ -87,8 +88,8 @@ namespace Zennorio.Tests
 
         static string ReadInfo(string reportPath)
         {
-            using (var zip = System.IO.Compression.ZipFile.OpenRead(reportPath))
-            using (var reader = new StreamReader(zip.GetEntry("info.txt").Open()))
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(reportPath))
+            using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry("info.txt"))))
                 return reader.ReadToEnd();
         }
 
@@ -166,8 +167,8 @@ namespace Zennorio.Tests
             File.WriteAllBytes(path, zip.Take(centralDirectory).ToArray());
 
             Assert.Equal(Recovery.Result.RecoverySuccess, Recovery.RecoverProject(path, out var log));
-            using (var repaired = System.IO.Compression.ZipFile.OpenRead(Recovery.GetRecoveredFilePath(path, out _)))
-            using (var reader = new StreamReader(repaired.GetEntry("project.f3d").Open()))
+            using (var repaired = new ICSharpCode.SharpZipLib.Zip.ZipFile(Recovery.GetRecoveredFilePath(path, out _)))
+            using (var reader = new StreamReader(repaired.GetInputStream(repaired.GetEntry("project.f3d"))))
                 Assert.Equal(ProjectXml, reader.ReadToEnd());
         }
 

@@ -40,6 +40,7 @@ using TheCodeKing.Net.Messaging;
 using Zennorio.Gui;
 using Zennorio.Common.Bootstrap;
 using Zennorio.Common;
+using Application = System.Windows.Forms.Application;
 
 namespace Zennorio
 {

@@ -505,7 +505,7 @@ namespace Zennorio.Content
 			}
 		}
 
-		public static void SaveJpegOnly(Image image, Stream fileStream, long quality) {
+		public static void SaveJpegOnly(Image image, Stream fileStream, long quality = DefaultJpegQuality) {
 			using (var encoderParameters= new EncoderParameters()) {
 				encoderParameters.Param= new[]
 				{new EncoderParameter(Encoder.Quality, quality)};

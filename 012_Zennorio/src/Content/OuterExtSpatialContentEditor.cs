@@ -251,7 +251,7 @@ namespace Zennorio.Content
         private IList<OuterExtSensorPositions.LayoutValue<Vector2D>> GetIrregularSensorPlaneCoords()
         {
             var sensorPositions = this.content?.SensorPositions?.IsValid == true ? this.content.SensorPositions.Value : null;
-            if (sensorPositions == null || sensorPositions.Scheme != OuterExtSensorPositions.LayoutScheme.Irregular)
+            if (sensorPositions == null || sensorPositions.Scheme != OuterExtPositionScheme.Irregular)
             {
                 return null;
             }
@@ -489,7 +489,7 @@ namespace Zennorio.Content
                     using (var framebuffer = new FrameBufferObject(imgWidth, imgHeight))
                     {
                         // set new RenderTarget
-                        var newRenderWindow = gui.Renderer.RenderTarget.GetWindow(new Rectangle(0, 0, imgWidth, imgHeight));
+                        var newRenderWindow = gui.Renderer.RenderTarget.GetWindow(new System.Drawing.Rectangle(0, 0, imgWidth, imgHeight));
                         newRenderWindow.Activate(true);
                         // The camera aspect ratio must match the off-screen size, or the picture
                         // comes out stretched. For example, 2500x2000 gives an aspect ratio of
@@ -635,7 +635,7 @@ namespace Zennorio.Content
                     if (content.ProjectOptions.Value.Sensors == SensorParameters.Concrete)
                     {
                         // sensor -z pos if it is concrete
-                        positions = positions.Clone(planeHeight_cm: 0.0);
+                        positions = positions.Clone(pd: 0.0);
                     }
 
                     gui.SetSensorPositions(positions, content.ProjectOptions.Value);

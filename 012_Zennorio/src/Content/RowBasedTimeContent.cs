@@ -331,8 +331,8 @@ internal class RowBasedTimeContent : TimeContent {
                     int bhi = BlindSensors.GetExpectedBlindHitIndex(t, targetCount, 30);
                     blindSensorTimeRowIndex = bhi != -1 ? bhi : 0;
                 }
-                // logChange is false so that restoring saved rows is not recorded as a user edit.
-                TimeRows.Value.Add(new TimeRows.Row(vals, blindSensorTimeRowIndex), logChange: false);
+                // Saved rows are appended, so they load back in the order they were saved.
+                TimeRows.Value.Add(new TimeRows.Row(vals, blindSensorTimeRowIndex), addToFront: false, expectedSensorCount: null);
             }
             if (obj.TryGetArray(SettingNames.SensorCorrections, out SettingArrayOfValues cor)) {
                 for (int index = 0; index < cor.Count; index++) {

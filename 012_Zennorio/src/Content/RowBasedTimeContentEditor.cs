@@ -351,8 +351,7 @@ namespace Zennorio.Content
                         {
                             FLog.Warn($"Failed to update gui based on user intent! (#2)", xeptn);
                         }
-                    },
-                    wait: false
+                    }
                 );
             }
             catch (Exception xeptn)
@@ -405,8 +404,7 @@ namespace Zennorio.Content
                         {
                             FLog.Warn($"Failed to update gui based on device status! (#2)", xeptn);
                         }
-                    },
-                    wait: false
+                    }
                 );
             }
             catch (Exception xeptn)
@@ -434,8 +432,7 @@ namespace Zennorio.Content
                         {
                             FLog.Warn($"Failed to show Restart Bluetooth button! (#2)", xeptn);
                         }
-                    },
-                    wait: false
+                    }
                 );
             }
             catch (Exception xeptn)
@@ -609,8 +606,8 @@ namespace Zennorio.Content
             // sound and counts; the current blind-hit index is stamped on the row at arrival.
             content.TimeRows.Value.Add(
                 new Zennorio.Model.TimeRows.Row(time_row, NextMeasurementBlindHitIndex),
-                checkForDuplicates: true,
-                regularSensorCount: GetRegularSensorCount()
+                addToFront: true,
+                expectedSensorCount: GetRegularSensorCount()
             );
         }
 
@@ -728,7 +725,7 @@ namespace Zennorio.Content
                         int idx = e.NewStartingIndex;
                         Zennorio.Model.RowState state = content.TimeRowInfos.Value.GetRowState(idx);
                         Zennorio.Model.TimeRows.Row row = content.TimeRows.Value[idx];
-                        gui.AddOrReplaceRow(idx, state, row, focus: true);
+                        gui.AddOrReplaceRow(idx, state, row, add: true, userAction: true);
 
                         // if we have a valid row, add the regular rows to the count
                         if (state.IsOK)
@@ -772,7 +769,7 @@ namespace Zennorio.Content
                 case ArborSonic3D.Utils.Notification.NotifyCollectionChangedAction.Replace:
                     {
                         Zennorio.Model.RowState state = content.TimeRowInfos.Value.GetRowState(e.NewStartingIndex);
-                        gui.AddOrReplaceRow(e.NewStartingIndex, state, content.TimeRows.Value[e.NewStartingIndex], focus: false);
+                        gui.AddOrReplaceRow(e.NewStartingIndex, state, content.TimeRows.Value[e.NewStartingIndex], add: false, userAction: false);
                     }
                     break;
 
@@ -827,11 +824,10 @@ namespace Zennorio.Content
         void UpdateRowList()
         {
             gui.BeginRowListUpdate();
-            gui.ClearRows();
+            gui.ClearRows(sourceIsUserAction: false);
             for (int i = 0; i != content.TimeRows.Value.Count; ++i)
             {
-                // Begin/End is done here around the whole loop, so per-row batching is turned off.
-                gui.AddRow(content.TimeRowInfos.Value.GetRowState(i), content.TimeRows.Value[i], doBeginEndRowListUpdate: false);
+                gui.AddRow(content.TimeRowInfos.Value.GetRowState(i), content.TimeRows.Value[i], userAction: false);
             }
             gui.EndRowListUpdate();
         }
@@ -844,8 +840,8 @@ namespace Zennorio.Content
                 var rowInfos = content.TimeRowInfos.Value;
                 for (int i = 0; i != rowInfos.RegularSensorCount; ++i)
                 {
-                    gui.SetGoodRowCount(i, rowInfos.GetGoodRegularRowCount(i), blindRows: false, sourceIsUser);
-                    gui.SetGoodRowCount(i, rowInfos.GetGoodBlindRowCount(i), blindRows: true, sourceIsUser);
+                    gui.SetGoodRowCount(i, rowInfos.GetGoodRegularRowCount(i), blind: false, sourceIsUser);
+                    gui.SetGoodRowCount(i, rowInfos.GetGoodBlindRowCount(i), blind: true, sourceIsUser);
                 }
             }
             else
@@ -855,8 +851,8 @@ namespace Zennorio.Content
                 var rowInfos = content.TimeRowInfos.Value;
                 for (int i = 0; i != rowInfos.RegularSensorCount; ++i)
                 {
-                    gui.SetGoodRowCount(i, 0, blindRows: false, sourceIsUser);
-                    gui.SetGoodRowCount(i, 0, blindRows: true, sourceIsUser);
+                    gui.SetGoodRowCount(i, 0, blind: false, sourceIsUser);
+                    gui.SetGoodRowCount(i, 0, blind: true, sourceIsUser);
                 }
             }
 
@@ -1054,7 +1050,7 @@ namespace Zennorio.Content
                 content.ProjectOptions.Changed -= OnMinGoodRowCountChanged;
 
                 gui.ReadOnly = true;
-                gui.ClearRows();
+                gui.ClearRows(sourceIsUserAction: false);
                 UpdateGoodRowCounts(false);
                 gui.UpdateRowListHeaders();
                 // Cleared last, because UpdateGoodRowCounts above still reads content.

@@ -97,7 +97,7 @@ namespace Zennorio.Content
                 radon.BackProject(1.025);
                 radon.Blur(1);
                 radon.Rescale();
-                radon.InvertMap(this.ProjectOptions.Value.Sensors.MaxVelocityMps, invert: !this.TreeSpecies.Value.HasRadialReferenceVelocity);
+                radon.InvertMap(this.ProjectOptions.Value.Sensors.MaxVelocityMps);
 
                 this.map.Value = radon.VelocityMap.AsReadOnly();
                 this.map2plane.Value = radon.Map2PlaneHomography.AsReadOnly();

@@ -536,7 +536,7 @@ namespace Zennorio.Controller {
 		internal static int AutoSaveDirectoryMaxSizeMB {
 			get {
 				return Program.AppSettings
-					?.ReadInt32((SettingPath)"/ProjectRecovery/MaxDirSizeMB", defaultValue: 512)
+					?.ReadInt32((SettingPath)"/ProjectRecovery/MaxDirSizeMB", default_value: 512)
 					?? 512;
 			}
 			set {
@@ -656,11 +656,11 @@ namespace Zennorio.Controller {
 					if (ProjectController.supressAutoSaveErrorReports)
 						return;
 
-					var report = ArborSonic3DErrorReport.FromException(ex, forceImmediateSend: false);
+					var report = ArborSonic3DErrorReport.FromException(ex, isFatalError: false);
 					try {
 						// The partly written recovery file is attached if possible; a failure to
 						// attach is ignored so the report is still saved.
-						report.AddFile(filePath, includeAsString: false);
+						report.AddFile(filePath);
 					} catch { }
 					report.IsSilentReport = true;
 					report.GuiState = "no gui (auto save error)";
@@ -826,7 +826,7 @@ namespace Zennorio.Controller {
 
 		private bool AreLayersTooClose(LayerContent layer1, LayerContent layer2) {
 			IUnitsService units = this.registry.GetPrefered<IUnitsService>();
-			var cSchemeI = Length.CentimetreInchGroup.Default;
+			var cSchemeI = Model.Units.Length.CentimetreInchGroup.Default;
 			double minStepSI = cSchemeI.ConvertToSI(units.MeasurementSystem, 1);
 
 			double mLayer1 = layer1.SpatialContent.Value.Plane.Value.Center.Z;
@@ -867,7 +867,7 @@ namespace Zennorio.Controller {
 							var cnt = (OuterExtSpatialContent)layer.SpatialContent.Value;
 
 							IUnitsService units = this.registry.GetPrefered<IUnitsService>();
-							var cSchemeI = Length.CentimetreInchGroup.Default;
+							var cSchemeI = Model.Units.Length.CentimetreInchGroup.Default;
 							double minStepSI = cSchemeI.ConvertToSI(units.MeasurementSystem, 1);
 							double minStepMetric = cSchemeI.ConvertToUnit(
 								MeasurementSystem.Metric, minStepSI);
@@ -1228,7 +1228,7 @@ namespace Zennorio.Controller {
 					// Only lockers made for this save are released. The project's own F3dFile
 					// stays locked.
 					if (disposeIfNotWritable) {
-						targetFile.Dispose(deleteIfIncomplete: false);
+						targetFile.Dispose();
 					}
 
 					this.ShowSaveErrorMessage__UIThread(writeAccessException, targetFile.FullPath);
@@ -1275,14 +1275,14 @@ namespace Zennorio.Controller {
 				} else {
 					FileLocker prevFileLocker = this.proj_content.OriginalF3dxFile;
 					this.proj_content.OriginalF3dxFile = null;
-					prevFileLocker?.Dispose(deleteIfIncomplete: false);
+					prevFileLocker?.Dispose();
 				}
 			} catch (Exception ex) {
 				FLog.Error("Failed to save project!", ex);
 				await ArborSonic3DErrorReport.HandleAsync(ex, false, this.gui.FindForm(),
-					exSpecificAction: report => {
+					onReportCreated: report => {
 						try {
-							report.AddFile(targetFile.FullPath, includeAsString: false);
+							report.AddFile(targetFile.FullPath);
 						} catch { }
 					}
 				);
@@ -1290,7 +1290,7 @@ namespace Zennorio.Controller {
 				// Revert if save failed and this was save-as
 
 				if (isNewFile) {
-					targetFile?.Dispose(deleteIfIncomplete: false);
+					targetFile?.Dispose();
 					if (this.proj_content.F3dFile == targetFile)
 						this.proj_content.F3dFile = null;
 				}
@@ -1716,7 +1716,7 @@ namespace Zennorio.Controller {
 				// The reference is cleared and the lock released before deleting, because a locked
 				// file cannot be deleted. Any failure is ignored.
 				this.proj_content.OriginalF3dxFile = null;
-				prevFileLocker?.Dispose(deleteIfIncomplete: false);
+				prevFileLocker?.Dispose();
 				if (File.Exists(path)) {
 					Microsoft.VisualBasic.FileIO.FileSystem.DeleteFile(path,
 						Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs,

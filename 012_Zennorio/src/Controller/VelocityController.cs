@@ -970,7 +970,7 @@ namespace Zennorio.Controller
 			layer_graph_stage.SensorLabelPadding = 0.08;   // v 5.25, it was 0.04f
 			layer_graph_stage.SensorLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Arial", 15, FontStyle.Bold), NullRasterFont.Instance);
 			layer_graph_stage.UnitsService = registry.GetOne<IUnitsService>();
-			layer_graph_stage.LengthUnitGroup = Length.CentimetreInchGroup.Default;
+			layer_graph_stage.LengthUnitGroup = Model.Units.Length.CentimetreInchGroup.Default;
 			layer_graph_stage.CalibrationLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Tahoma", 10), NullRasterFont.Instance);
 
 			layer_graph_stage.VelocityInfoFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Tahoma", 12), NullRasterFont.Instance);
@@ -1000,7 +1000,7 @@ namespace Zennorio.Controller
 			layer_map2d_stage.SensorLabelPadding = 0.08;   // v 5.25, it was 0.04
 			layer_map2d_stage.SensorLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Arial", 16, FontStyle.Bold), NullRasterFont.Instance);
 			layer_map2d_stage.UnitsService = registry.GetOne<IUnitsService>();
-			layer_map2d_stage.LengthUnitGroup = Length.CentimetreInchGroup.Default;
+			layer_map2d_stage.LengthUnitGroup = Model.Units.Length.CentimetreInchGroup.Default;
 			layer_map2d_stage.CalibrationLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Tahoma", 10), NullRasterFont.Instance);
 			layer_map2d_stage.VelocityInfoFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Tahoma", 12), NullRasterFont.Instance);
 			
@@ -1073,7 +1073,7 @@ namespace Zennorio.Controller
 			layer_map3d_stage.SensorLabelPadding = 0.12;   // v 5.25
 			layer_map3d_stage.SensorLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Arial", 16, FontStyle.Bold), NullRasterFont.Instance);
 			layer_map3d_stage.UnitsService = registry.GetOne<IUnitsService>();
-			layer_map3d_stage.LengthUnitGroup = Length.CentimetreInchGroup.Default;
+			layer_map3d_stage.LengthUnitGroup = Model.Units.Length.CentimetreInchGroup.Default;
 			layer_map3d_stage.CalibrationLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Tahoma", 10), NullRasterFont.Instance);
 			
 			// v 5.25
@@ -1091,7 +1091,7 @@ namespace Zennorio.Controller
 			multilayer_stage.SensorLabelPadding = 0.125;                 // v 5.25, 0.0625 -> 0.125
 			multilayer_stage.SensorLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Arial", 15, FontStyle.Bold), NullRasterFont.Instance);
 			multilayer_stage.UnitsService = registry.GetOne<IUnitsService>();
-			multilayer_stage.LengthUnitGroup = Length.CentimetreInchGroup.Default;
+			multilayer_stage.LengthUnitGroup = Model.Units.Length.CentimetreInchGroup.Default;
 			multilayer_stage.CalibrationLabelFont = view_font_reg.TryGetRasterFont(new FontSpecification(new CharacterSet().Add(' ', 'ÿ'), "Tahoma", 10), NullRasterFont.Instance);
 			multilayer_stage.ColorSchemeStageRenderer = color_scheme_rnd;
 			
@@ -1355,12 +1355,12 @@ namespace Zennorio.Controller
 				{
 					using (FrameBufferObject fbo = new FrameBufferObject(custom_size_x, custom_size_y))
 					{
-						RenderWindow window = gui.StageRenderer.RenderTarget.GetWindow(new Rectangle(0, 0, custom_size_x, custom_size_y));
+						RenderWindow window = gui.StageRenderer.RenderTarget.GetWindow(new System.Drawing.Rectangle(0, 0, custom_size_x, custom_size_y));
 						window.Activate(true);
 						gui.CurrentStage.Camera.AspectRatio = (double)custom_size_x / (double)custom_size_y;
 						gui.CurrentStage.RenderWindow = window;
 						gui.CurrentStage.Render();
-						Bitmap bmp = fbo.CopyBuffer();
+						Bitmap bmp = fbo.CopyBuffer(null);
 
 						if (!string.IsNullOrEmpty(saveImageFilePath))
 							SnapshotPictureForm.SaveAndDisposeImage_WithGeneratedExif(ref bmp, saveImageFilePath, custom_dpi, ProjectController.CurrentProjectContent);

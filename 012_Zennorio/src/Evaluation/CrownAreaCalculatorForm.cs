@@ -5,6 +5,8 @@ using Zennorio.OldCommon.Translation;
 using Zennorio.WinForms.Utils;
 using Zennorio.F3DModel.Evaluation;
 using Zennorio.ArborSonic3D.Utils.Info;
+using Length = Zennorio.Model.Units.Length;
+using Area = Zennorio.Model.Units.Area;
 
 namespace Zennorio.Evaluation
 {

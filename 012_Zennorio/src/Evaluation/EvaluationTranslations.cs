@@ -6,6 +6,13 @@ using Zennorio.OldCommon.Translation;
 using System;
 using System.Globalization;
 using Zennorio.WinForms.Utils;
+using Velocity = Zennorio.Model.Units.Velocity;
+using Temperature = Zennorio.Model.Units.Temperature;
+using Length = Zennorio.Model.Units.Length;
+using Force = Zennorio.Model.Units.Force;
+using Pressure = Zennorio.Model.Units.Pressure;
+using Mass = Zennorio.Model.Units.Mass;
+using Torque = Zennorio.Model.Units.Torque;
 
 namespace Zennorio.Evaluation
 {

@@ -13,6 +13,7 @@ using Mechanical.Conditions;
 using PolygonLib;
 using Cursor = System.Windows.Forms.Cursor;
 using Cursors = System.Windows.Forms.Cursors;
+using Area = Zennorio.Model.Units.Area;
 
 namespace Zennorio.Evaluation
 {

@@ -507,7 +507,7 @@ namespace Zennorio.Gui
 
 		private void tabControl1_DrawItem(object sender, DrawItemEventArgs e)
 		{
-			TabControl tabControl = (TabControl)sender;
+			System.Windows.Forms.TabControl tabControl = (System.Windows.Forms.TabControl)sender;
 
 			// The selected tab is drawn with a new bold font 1.15 times larger. Only that font is
 			// created here, so only that one is disposed at the end. The shared control font is
@@ -515,7 +515,7 @@ namespace Zennorio.Gui
 			Font tabHeaderFont = (tabControl.SelectedIndex == e.Index) ? new Font(tabControl.Font.FontFamily, tabControl.Font.SizeInPoints * 1.15F, FontStyle.Bold) : tabControl.Font;
 
 			Graphics graphics = e.Graphics;
-			TabPage tabPage = tabControl.TabPages[e.Index];
+			System.Windows.Forms.TabPage tabPage = tabControl.TabPages[e.Index];
 
 			string tabPageText = tabPage.Text;
 

@@ -60,7 +60,7 @@ namespace Zennorio.Gui
             }
 
             // Update warning label to ensure that it doesn't show a warning for a change that is no longer accepted.
-            this.TryBeginInvoke(() => UpdateCrownHeightWarningLabel(), false);
+            WinFormsUtils.TryBeginInvoke(this, () => UpdateCrownHeightWarningLabel(), false);
         }
 
         private bool ManualCrownTopHeight_IsValueValid(double topHeight)

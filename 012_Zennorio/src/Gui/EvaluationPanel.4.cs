@@ -14,6 +14,11 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
+using Force = Zennorio.Model.Units.Force;
+using Length = Zennorio.Model.Units.Length;
+using Pressure = Zennorio.Model.Units.Pressure;
+using Mass = Zennorio.Model.Units.Mass;
+using Torque = Zennorio.Model.Units.Torque;
 
 #nullable enable
 namespace Zennorio.Gui

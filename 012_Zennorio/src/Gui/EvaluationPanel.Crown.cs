@@ -152,9 +152,9 @@ namespace Zennorio.Gui
             }
             finally
             {
-                // forceUpdate is false here, unlike the visibility updates. The visibility refresh
+                // performLayout is false here, unlike the visibility updates. The visibility refresh
                 // comes from the crown model change itself.
-                ResumeAndShowTreeControls(forceUpdate: false);
+                ResumeAndShowTreeControls(performLayout: false);
             }
         }
 
@@ -347,7 +347,7 @@ namespace Zennorio.Gui
             }
             finally
             {
-                ResumeAndShowTreeControls(forceUpdate: true);
+                ResumeAndShowTreeControls(performLayout: true);
             }
         }
 

@@ -4,6 +4,8 @@ using Zennorio.Model.Units;
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Velocity = Zennorio.Model.Units.Velocity;
+using Temperature = Zennorio.Model.Units.Temperature;
 
 namespace Zennorio.Gui
 {
@@ -53,7 +55,7 @@ namespace Zennorio.Gui
             }
             finally
             {
-                ResumeAndShowTreeControls(forceUpdate: true);
+                ResumeAndShowTreeControls(performLayout: true);
             }
         }
 

@@ -177,9 +177,9 @@ namespace Zennorio.Gui
         private Label WeightAboveLayer_Label;
         private Label AvgWallThickness_Label;
         private Label DecayedAreaRatio_Label;
-        private TabControl tabControl;
-        private TabPage tabPageImgEditor;
-        private TabPage tabPageLayerMap;
+        private System.Windows.Forms.TabControl tabControl;
+        private System.Windows.Forms.TabPage tabPageImgEditor;
+        private System.Windows.Forms.TabPage tabPageLayerMap;
         internal SplitContainer Splitter;
         private Panel panelTreeControls;
         private TableLayoutPanel LeftSideControls_TableLayoutPanel;

@@ -77,6 +77,19 @@ public class FileLocker : IDisposable
 		private static bool IsOSErrorExceptionType(Exception? ex) => ex is FileNotFoundException or IOException or SecurityException or DirectoryNotFoundException or UnauthorizedAccessException or PathTooLongException;
 	}
 
+	/// <summary>
+	/// An OS error of a step the caller of <see cref="Lock(string, FileMode, bool, bool, bool, bool, FileShare)"/>
+	/// chose to show to the user; <see cref="OsErrorMessage"/> is the OS's own text.
+	/// </summary>
+	public class UserFacingIOException : FileStreamCtorException
+	{
+		public UserFacingIOException(Exception osError) : base(osError)
+		{
+		}
+
+		public string OsErrorMessage => InnerException?.Message;
+	}
+
 	#endregion Exceptions
 
 	#region Ctor
@@ -95,6 +108,21 @@ public class FileLocker : IDisposable
 	/// <exception cref="FileStreamCtorException">If the file could not be opened, the file mode is unknown, or the opened file could not be read.</exception>
 	public static FileLocker Lock(string filePath, FileMode mode)
 	{
+		return Lock(filePath, mode, false, false, false, false, DefaultFileShare);
+	}
+
+	/// <summary>
+	/// Locks like <see cref="Lock(string, FileMode)"/> with the given sharing. Each flag makes an OS error of one
+	/// step reach the caller as <see cref="UserFacingIOException"/>: <paramref name="fileIoE"/> while the file's
+	/// existence, attributes and folder are prepared, <paramref name="fileIoRW"/> while the read-write stream is
+	/// opened, <paramref name="fileIoR"/> in the read test and <paramref name="fileIoW"/> in a write test
+	/// (<see cref="IsFileWritable"/>), which runs only when that flag is set.
+	/// </summary>
+	public static FileLocker Lock(string filePath, FileMode mode, bool fileIoE, bool fileIoR, bool fileIoRW, bool fileIoW, FileShare fileShare = DefaultFileShare)
+	{
+		Exception Wrap(Exception ex, bool userFacing) =>
+			userFacing && FileStreamCtorException.IsOSError(ex, out Exception osError) ? new UserFacingIOException(osError) : new FileStreamCtorException(ex);
+
 		FileStream fs;
 		try
 		{
@@ -140,13 +168,20 @@ public class FileLocker : IDisposable
 					throw new ArgumentException($"Unknown file mode: {mode}!");
 				}
 			}
+		}
+		catch (Exception prepareException)
+		{
+			throw Wrap(prepareException, fileIoE);
+		}
 
+		try
+		{
 			// WriteThrough sends writes straight to disk instead of leaving them in the OS cache.
-			fs = new FileStream(filePath, mode, DefaultFileAccess, DefaultFileShare, 4096, FileOptions.WriteThrough);
+			fs = new FileStream(filePath, mode, DefaultFileAccess, fileShare, 4096, FileOptions.WriteThrough);
 		}
 		catch (Exception createStreamException)
 		{
-			throw new FileStreamCtorException(createStreamException);
+			throw Wrap(createStreamException, fileIoRW);
 		}
 		
 		try
@@ -178,10 +213,16 @@ public class FileLocker : IDisposable
 			{
 				Log.FLog.Error("Failed to close locked file after read test failure!", fsDisposeException);
 			}
-			throw new FileStreamCtorException(readTestException);
+			throw Wrap(readTestException, fileIoR);
 		}
 
-		return new FileLocker(fs, filePath);
+		var locker = new FileLocker(fs, filePath);
+		if (fileIoW && !locker.IsFileWritable(out Exception writeTestException))
+		{
+			locker.Dispose(false);
+			throw Wrap(writeTestException, true);
+		}
+		return locker;
 	}
 	
 	private static void EnsureDirectoryExists(string filePath)
