@@ -368,7 +368,7 @@ namespace Zennorio.Content
                     () => {
                         try
                         {
-                            if (newStatus == SerialDeviceStatus.Inactive)
+                            if (newStatus == SerialDeviceStatus.Closed)
                             {
                                 gui.ReaderState_Inactive();
                                 gui.IsDeviceBatteryStatusVisible = false;

@@ -1282,7 +1282,7 @@ namespace Zennorio.Controller
 					// afterwards.
 					using (var framebuffer = new FrameBufferObject(widthInPixels, heightInPixels))
 					{
-						var renderWindow = gui.StageRenderer.RenderTarget.GetWindow(new Rectangle(0, 0, widthInPixels, heightInPixels));
+						var renderWindow = gui.StageRenderer.RenderTarget.GetWindow(new System.Drawing.Rectangle(0, 0, widthInPixels, heightInPixels));
 						// A render window must be active for rendering to happen.
 						renderWindow.Activate(true);
 						stage.RenderWindow = renderWindow;

@@ -1538,7 +1538,7 @@ namespace Zennorio.Controller {
 				cnt.ProjectOptions.Value = new ProjectOptions(
 					sensors: oldProjOpt.Sensors,
 					autoFilterLimit: oldProjOpt.AutoFilterLimit,
-					numrawtimebits: 1,	// Handled in import process
+					minGoodRowCount: 1,	// Handled in import process
 					relTimeErrorThreshold: oldProjOpt.RelTimeErrorThreshold);
 
 

@@ -147,8 +147,7 @@ namespace Zennorio.Controller
                             () =>
                             {
                                 projectController.MarkProjectAsChanged__UIThread();
-                            },
-                            logExceptions: false
+                            }
                         );
                     }
                 }
@@ -173,7 +172,7 @@ namespace Zennorio.Controller
                 // Opening the file is only a probe; the lock is released at once. A non-OS
                 // exception is not caught by the filter and propagates to the caller.
                 var _ = FileLocker.Lock(filePath, FileMode.Open);
-                _.Dispose(isDisposing: false);
+                _.Dispose();
                 osErrorMessage = null;
                 originalException = null;
                 return false;
@@ -265,9 +264,9 @@ namespace Zennorio.Controller
                     // duplicate entry would resolve to its first occurrence.
                     GenerateLayerEvaluationData(layerReportable, tree_cnt.Layers[tree_cnt.Layers.IndexOf(layer)], reportTranslator, reportMeasurementSystem, eval_translator);
 
-                    layers.Add(layerReportable);
+                    layers.Add((IReportable)layerReportable);
                 }
-                tree.Add(layers);
+                tree.Add((IReportable)layers);
 
                 var evaluation = new ListReportable(Reportable.ID.Evaluation);
                 GenerateGlobalEvaluationData(evaluation, reportTranslator, reportMeasurementSystem, eval_translator);
@@ -278,7 +277,7 @@ namespace Zennorio.Controller
                 // Images are keyed by their index in the container ("image3" for index 3), so UIDs
                 // stay stable even when some checked images are skipped because their file no
                 // longer exists on disk.
-                foreach (var idx in gui.CheckedImageIndices)
+                foreach (int idx in gui.CheckedImageIndices)
                 {
                     var imgInfo = img_cnt.Images[idx];
                     if (File.Exists(imgInfo.FilePath))
@@ -369,7 +368,7 @@ namespace Zennorio.Controller
                     var value = eval_translator.ToSensorPositions_RawData(positions[i].Value, isMirrored);
                     sensorPositionsReportable.Add(new TextReportable(positionId, value));
                 }
-                layerReportable.Add(sensorPositionsReportable);
+                layerReportable.Add((IReportable)sensorPositionsReportable);
             }
         }
 
@@ -388,7 +387,7 @@ namespace Zennorio.Controller
                     data,
                     (int y, int x, double value) =>
                     {
-                        return GeneralTimeContentEditor.ToAbsoluteAvgTime(timeContent, y, x, clampToZero: false, showBlindData: showBlindData, renderOutlierStyle: true);
+                        return Zennorio.Gui.GeneralTimeContentEditor.ToAbsoluteAvgTime(timeContent, y, x, bAppendUnit: false, includeBlindRows: showBlindData, autoFilter: true);
                     }
                 ));
 
@@ -403,7 +402,7 @@ namespace Zennorio.Controller
                     data,
                     (int y, int x, double value) =>
                     {
-                        return GeneralTimeContentEditor.ToRelativeAvgTime(timeContent, y, x, clampToZero: false, showBlindData: showBlindData, renderOutlierStyle: true);
+                        return Zennorio.Gui.GeneralTimeContentEditor.ToRelativeAvgTime(timeContent, y, x, bAppendUnit: false, includeBlindRows: showBlindData, autoFilter: true);
                     }
                 ));
 
@@ -418,7 +417,7 @@ namespace Zennorio.Controller
                     data,
                     (int y, int x, double value) =>
                     {
-                        return GeneralTimeContentEditor.ToRegTime(timeContent, y, x, clampToZero: false, showBlindData: showBlindData);
+                        return Zennorio.Gui.GeneralTimeContentEditor.ToRegTime(timeContent, y, x, bAppendUnit: false, includeBlindRows: showBlindData);
                     }
                 ));
 
@@ -597,7 +596,7 @@ namespace Zennorio.Controller
                     }
                 }
 
-                treeReportable.Add(propsReportable);
+                treeReportable.Add((IReportable)propsReportable);
             }
         }
 
@@ -731,7 +730,7 @@ namespace Zennorio.Controller
                 staticalReportable.Add(reportable);
             }
 
-            layerReportable.Add(staticalReportable);
+            layerReportable.Add((IReportable)staticalReportable);
         }
 
         /// <summary>

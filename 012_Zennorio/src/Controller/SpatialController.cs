@@ -173,7 +173,7 @@ namespace Zennorio.Controller
                 // come from the layer's own parent chain.
                 if (this.spatial_editor == null)
                 {
-                    this.spatial_editor = new OuterExtSpatialContentEditor(spatialContent.Type.Registry, project.ProjectOptions.Value);
+                    this.spatial_editor = new Zennorio.Content.OuterExtSpatialContentEditor(spatialContent.Type.Registry, project.ProjectOptions.Value);
                     this.spatial_editor.AutoApplyChanges = true;
                     this.spatial_editor.Control.Dock = DockStyle.Fill;
                 }
@@ -422,7 +422,7 @@ namespace Zennorio.Controller
         {
             if (this.IsDisposed) return;
 
-            OuterExtSpatialContentEditor editor = this.spatial_editor as OuterExtSpatialContentEditor;
+            Zennorio.Content.OuterExtSpatialContentEditor editor = this.spatial_editor as Zennorio.Content.OuterExtSpatialContentEditor;
 
             if (editor != null)
             {

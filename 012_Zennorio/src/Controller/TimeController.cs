@@ -198,7 +198,7 @@ namespace Zennorio.Controller
                         TimeContent content = this.selected_layer.TimeContent.Value;
                         ProjectContent project = (ProjectContent)this.tree_content.Parent;
 
-                        this.editor = new RowBasedTimeContentEditor(content.Type.Registry, project.ProjectOptions.Value);
+                        this.editor = new Zennorio.Content.RowBasedTimeContentEditor(content.Type.Registry, project.ProjectOptions.Value);
                         this.editor.Data = content;
                         this.gui.DockControl(this.editor.Control);
                     }
@@ -304,7 +304,7 @@ namespace Zennorio.Controller
         {
             if (this.IsDisposed) return;
 
-            RowBasedTimeContentEditor editor = this.editor as RowBasedTimeContentEditor;
+            Zennorio.Content.RowBasedTimeContentEditor editor = this.editor as Zennorio.Content.RowBasedTimeContentEditor;
 
             if (editor != null)
             {

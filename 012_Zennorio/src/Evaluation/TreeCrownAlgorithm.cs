@@ -418,9 +418,9 @@ namespace Zennorio.Evaluation
                 ptList.Clear();
                 curveArea = -1;
                 if (value != null) {
-                    // The settings must contain a Points array of objects; otherwise Ensure_that
+                    // The settings must contain a Points array of objects; otherwise Ensure.That
                     // rejects them.
-                    value.Ensure_that(it => it.ContainsArray(c_sPoints, nameof(c_sPoints), SettingNodeType.Object, "SettingNodeType.Object"));
+                    Zennorio.ArborSonic3D.Utils.Validation.Ensure.That(value, nameof(value), SettingConditions.ContainsArray, c_sPoints, nameof(c_sPoints), SettingNodeType.Object, "SettingNodeType.Object");
                     var points = value.GetArrayOfObjects(c_sPoints);
                     bIsCurveOpen = points.Count < c_iMinClosedCurvePointCount;
                     foreach (var pt in points) {

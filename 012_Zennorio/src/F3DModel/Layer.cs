@@ -161,7 +161,7 @@ namespace Zennorio.F3DModel
         /// <returns>Info by sensors of this layer.</returns>
         public SensorInfo[] GetSensorInfo(out Zennorio.Common.LayerSensorInfo layerInfo)
         {
-            layerInfo = new Zennorio.Common.LayerSensorInfo(this, this.project.ProjectOptions);
+            layerInfo = new Zennorio.Common.LayerSensorInfo(this, this.readings, this.project.ProjectOptions);
             bool layerIsOK = layerInfo.AllSensorHaveEnoughGoodTimeRows;
 
             Col::List<TimeMeasurement> timings = new Col::List<TimeMeasurement>();

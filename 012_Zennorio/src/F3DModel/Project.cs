@@ -54,10 +54,10 @@ namespace Zennorio.F3DModel
         private Project(ProjectFiles projectFiles)
         {
             _projectOptions = new ProjectOptions(
-                rhFactor: SensorParameters.Normal,
-                numRows: 20,
-                defaultNumSensors: 3,
-                maxZennorioLogLevel: 5);
+                sensors: SensorParameters.Normal,
+                autoFilterLimit: 20,
+                minGoodRowCount: 3,
+                relTimeErrorThreshold: 5);
 
             layers = new List<Layer>();
             readOnlyLayers = new Wrapper<Layer>(layers);
@@ -379,9 +379,9 @@ namespace Zennorio.F3DModel
             var batteryBoxGpsLatLong = ReadLatLong(element, XmlKey.GpsLocation_BatteryBox_Latitude, XmlKey.GpsLocation_BatteryBox_Longitude, XmlKey.GpsLocation_BatteryBox_Timestamp);
 
             result.GpsLocations = ProjectLocations.From(
-                android: batteryBoxGpsLatLong,
-                batteryBox: androidGpsLatLong,
-                cloudGps: null
+                androidGps: androidGpsLatLong,
+                batteryBox: batteryBoxGpsLatLong,
+                map: null
                 );
 
             var notesElement = XElementHelper.FindFirst(element, XmlKey.Notes);

@@ -201,7 +201,7 @@ namespace Zennorio.F3DModel
         /// </summary>
         private static void ResetT0MinIfNecessary( IApplicationSettings appSettings )
         {
-            if ( appSettings.ReadBoolean( "/LastUsedData/TimeContent/T0Min_ResetRequired", defValue: true ) )
+            if ( appSettings.ReadBoolean( "/LastUsedData/TimeContent/T0Min_ResetRequired", default_value: true ) )
             {
                 appSettings[ "/LastUsedData/TimeContent/T0Min" ].Write( SensorParameters.Normal.MinT0 );
                 appSettings[ "/LastUsedData/TimeContent/T0Min_ResetRequired" ].Write( false );

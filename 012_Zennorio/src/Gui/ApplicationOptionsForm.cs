@@ -417,7 +417,7 @@ namespace Zennorio.Gui
 				// port.
 				SPTRreader.VM.UserIntent = SerialDeviceViewModel.UserIntentOption.Close;
 			}
-			using (var frm = TimeRowReaderConfigForm.DialogEdit(registry, SPTRreader))
+			using (var frm = TimeRowReaderConfigForm.DialogEdit(registry, SPTRreader, null))
 			{
 				if (frm.ShowDialog(this) == DialogResult.OK)
 				{

@@ -69,13 +69,13 @@ namespace Zennorio.Gui
             // below is marshalled without blocking, so the two can land at different times.
             SensorType_GroupBox.Text = translator.Get("ProjectOptionsWindow", "WindowTitle");
 
-            // block is false so the language change does not wait on the UI thread; the label may
-            // refresh a moment later.
+            // The language change does not wait on the UI thread; the label may refresh a moment
+            // later.
             WinFormsUtils.TryBeginInvokeIfRequired(this, () =>
             {
                 UpdateProjectOptionsChangesLabel();
 
-            }, block: false);
+            }, false);
         }
 
         private void UnloadTranslations()

@@ -1198,19 +1198,19 @@ namespace Zennorio.Gui
                 switch (newStatus)
                 {
                     case SerialDeviceStatus.Connecting:
-                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceActivating_Label", fallbackToEnglish: true);
+                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceActivating_Label", fallback: true);
                         break;
 
                     case SerialDeviceStatus.Opened:
-                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceActive_Label", fallbackToEnglish: true);
+                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceActive_Label", fallback: true);
                         break;
 
                     case SerialDeviceStatus.Closing:
-                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceDisconnecting_Label", fallbackToEnglish: true);
+                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceDisconnecting_Label", fallback: true);
                         break;
 
                     case SerialDeviceStatus.Closed:
-                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceInactive_Label", fallbackToEnglish: true) + ":";
+                        statusStr = Program.Translator.Get("RowBasedTimeContentEditor", "DeviceInactive_Label", fallback: true) + ":";
                         break;
 
                     default:

@@ -683,15 +683,15 @@ namespace Zennorio.Gui
 			this.UniformWindVelocity_UnitNumeric.DecimalPlaces = 1;
 			this.UniformWindVelocity_UnitNumeric.IncrementInSI = 0.1;
 			this.UniformWindVelocity_UnitNumeric.MinimumInSI = 1.0;
-			this.UniformWindVelocity_UnitNumeric.SetMargin(this.UnitNumericMargin, 6);
-			this.UniformWindVelocity_UnitNumeric.SetMinimumSize(this.UnitNumericMinimumWidth, 0, 0);
+			this.UniformWindVelocity_UnitNumeric.SetMargin(UnitNumericMargin, 6);
+			this.UniformWindVelocity_UnitNumeric.SetMinimumSize(UnitNumericMinimumWidth, 0, 0);
 
 			this.EN1991BaseWindVelocity_UnitNumeric.AddNextTo(this.EN1991BaseWindVelocity_Label, 1, 1);
 			this.EN1991BaseWindVelocity_UnitNumeric.DecimalPlaces = 1;
 			this.EN1991BaseWindVelocity_UnitNumeric.IncrementInSI = 0.1;
 			this.EN1991BaseWindVelocity_UnitNumeric.MinimumInSI = 1.0;
-			this.EN1991BaseWindVelocity_UnitNumeric.SetMargin(this.UnitNumericMargin, 6);
-			this.EN1991BaseWindVelocity_UnitNumeric.SetMinimumSize(this.UnitNumericMinimumWidth, 0, 0);
+			this.EN1991BaseWindVelocity_UnitNumeric.SetMargin(UnitNumericMargin, 6);
+			this.EN1991BaseWindVelocity_UnitNumeric.SetMinimumSize(UnitNumericMinimumWidth, 0, 0);
 			this.EN1991BaseWindVelocity_UnitNumeric.NullableValueChanged += EN1991BaseWindVelocity_UnitNumeric_NullableValueChanged;
 
 			this.DryAirTemperature_UnitNumeric.AddNextTo(this.DryAirTemperature_Label, 1, 1);
@@ -701,8 +701,8 @@ namespace Zennorio.Gui
 			// The starting value is set to the minimum so the field starts within its range of 173
 			// to 374 in SI units.
 			this.DryAirTemperature_UnitNumeric.ValueInSI = 173;
-			this.DryAirTemperature_UnitNumeric.SetMargin(this.UnitNumericMargin, 6);
-			this.DryAirTemperature_UnitNumeric.SetMinimumSize(this.UnitNumericMinimumWidth, 0, 0);
+			this.DryAirTemperature_UnitNumeric.SetMargin(UnitNumericMargin, 6);
+			this.DryAirTemperature_UnitNumeric.SetMinimumSize(UnitNumericMinimumWidth, 0, 0);
 		}
 
 		private void LoadWindModelItems()

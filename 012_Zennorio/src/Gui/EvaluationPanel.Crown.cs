@@ -1,5 +1,7 @@
 using Zennorio.F3DModel.Evaluation;
 using Zennorio.Model.Units;
+using Area = Zennorio.Model.Units.Area;
+using Length = Zennorio.Model.Units.Length;
 using System;
 using System.Linq;
 

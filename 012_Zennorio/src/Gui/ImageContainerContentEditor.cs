@@ -216,11 +216,11 @@ namespace Zennorio.Gui
             {
                 // Only View.List counts as compact. Any other view reads as false, and setting
                 // false always restores LargeIcon.
-                return (Image_ListView.View == View.List) ? true : false;
+                return (Image_ListView.View == System.Windows.Forms.View.List) ? true : false;
             }
             set
             {
-                Image_ListView.View = value ? View.List : View.LargeIcon;
+                Image_ListView.View = value ? System.Windows.Forms.View.List : System.Windows.Forms.View.LargeIcon;
             }
         }
         public ListViewAlignment ListAlignmnet

@@ -815,6 +815,11 @@ namespace Zennorio.Gui
 
             public void ReValidate() => this._numericUpDown.ValidateCurrentText();
 
+            /// <summary>
+            /// True when the box holds a number inside the limits that the validator accepts.
+            /// </summary>
+            public bool HasValidValue => this._numericUpDown.Value != null;
+
             #endregion
 
             #region Layout

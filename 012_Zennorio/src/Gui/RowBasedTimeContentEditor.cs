@@ -1588,7 +1588,7 @@ namespace Zennorio.Gui
 			RowList.SmallImageList = RowState_Icons;
 			RowList.TabIndex = 3;
 			RowList.UseCompatibleStateImageBehavior = false;
-			RowList.View = View.Details;
+			RowList.View = System.Windows.Forms.View.Details;
 			RowList.DrawColumnHeader += RowList_DrawColumnHeader;
 			RowList.DrawItem += RowList_DrawItem;
 			RowList.DrawSubItem += RowList_DrawSubItem;

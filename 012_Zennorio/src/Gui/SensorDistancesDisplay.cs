@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using static Zennorio.Model.OuterExtSensorPositions;
 using Zennorio.Model.Units;
+using Length = Zennorio.Model.Units.Length;
 
 namespace Zennorio.Gui
 {

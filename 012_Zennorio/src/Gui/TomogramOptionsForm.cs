@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Zennorio.OldCommon.Translation;
 using Zennorio.Model.Units;
+using Velocity = Zennorio.Model.Units.Velocity;
 
 
 namespace Zennorio.Gui

@@ -36,7 +36,7 @@ namespace Zennorio.WinForms.Utils
 			numeric.DecimalPlaces = decimalPlaces;
 			numeric.MinimumInSI = minimumInSI;
 			numeric.MaximumInSI = maximumInSI;
-			numeric.AddTo(table, 0, 0, 1);
+			numeric.AddTo(table, 0, 0);
 
 			ok_Button = new Button { Name = "OK_Button", Text = "OK", DialogResult = DialogResult.OK };
 			cancel_Button = new Button { Name = "Cancel_Button", Text = "Cancel", DialogResult = DialogResult.Cancel };

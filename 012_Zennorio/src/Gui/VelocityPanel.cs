@@ -16,6 +16,9 @@ using Zennorio.OldCommon.Translation;
 using Zennorio.View;
 using Zennorio.View.Gui;
 using Label = System.Windows.Forms.Label;
+using Color = System.Drawing.Color;
+using Length = Zennorio.Model.Units.Length;
+using Velocity = Zennorio.Model.Units.Velocity;
 
 namespace Zennorio.Gui
 {

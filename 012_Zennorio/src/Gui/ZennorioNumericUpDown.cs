@@ -14,18 +14,21 @@ namespace Zennorio.WinForms.Utils
 	public class ZennorioNumericUpDown : UserControl
 	{
 		/// <summary>
-		/// The state of the box after a change: its text and the number it stands for (null when
-		/// the text is not a valid number).
+		/// The state of the box after a change: its text, the number read from it (null when the
+		/// text is no number) and the number it stands for (null when the text is not a valid number).
 		/// </summary>
 		public readonly struct ValueSnapshot
 		{
-			public ValueSnapshot(string text, decimal? validNumber)
+			public ValueSnapshot(string text, decimal? parsedNumber, decimal? validNumber)
 			{
 				Text = text;
+				ParsedNumber = parsedNumber;
 				ValidNumber = validNumber;
 			}
 
 			public string Text { get; }
+
+			public decimal? ParsedNumber { get; }
 
 			public decimal? ValidNumber { get; }
 		}
@@ -150,17 +153,23 @@ namespace Zennorio.WinForms.Utils
 		{
 			var old = current;
 			string text = textBox.Text;
-			current = new ValueSnapshot(text, Parse(text));
+			decimal? parsed = ParseNumber(text);
+			current = new ValueSnapshot(text, parsed, parsed.HasValue ? Check(parsed.Value) : null);
 			textBox.BackColor = current.ValidNumber.HasValue || text.Length == 0 ? SystemColors.Window : Color.MistyRose;
 			if (old.Text != current.Text || old.ValidNumber != current.ValidNumber)
 				ValueChanged?.Invoke(this, old, current);
 		}
 
-		private decimal? Parse(string text)
+		private static decimal? ParseNumber(string text)
 		{
 			decimal d;
 			if (!decimal.TryParse(text.Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out d))
 				return null;
+			return d;
+		}
+
+		private decimal? Check(decimal d)
+		{
 			if (d < minimum || d > maximum)
 				return null;
 			if (DecimalPlacesOf(d) > maxDecimalPlaces)

@@ -1299,6 +1299,16 @@ namespace Zennorio.Model
 			{
 			}
 
+			public LayoutValue(OuterExtSensorPositions.RawDataKind kind, int index, string text, T value, int irregularIndex1, int irregularIndex2)
+			{
+				Kind = kind;
+				Index = index;
+				Text = text;
+				Value = value;
+				IrregularIndex1 = irregularIndex1;
+				IrregularIndex2 = irregularIndex2;
+			}
+
 			public OuterExtSensorPositions.RawDataKind Kind { get; }
 			public int Index { get; }
 			public string Text { get; }

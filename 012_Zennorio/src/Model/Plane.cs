@@ -127,7 +127,7 @@ namespace Zennorio.Model
         /// </summary>
         public double Spin
         {
-            get { return this.spin; }
+            get { return this.spin.AsDouble; }
             set
             {
                 if (this.IsFrozen)

@@ -81,7 +81,7 @@ namespace Stitching{
 			        return testfitDists.Keys.Select(k => Math.Abs(testfitDists[k] - distsNoise[k])).ToArray();
 				}, 
 				pars0,
-				"lm",
+				method: "lm",
 				ftol:ftol,
 				xtol:1e-08,
 				gtol:gtol);

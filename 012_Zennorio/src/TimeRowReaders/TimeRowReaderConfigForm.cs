@@ -31,8 +31,8 @@ namespace Zennorio.TimeRowReaders
       /// </summary>
       public static TimeRowReaderConfigForm DialogEdit(IRegistry registry, ITimeRowReader reader, string extractionDirPath)
       {
-         _ = Ensure.IsNotNull(registry, nameof(registry));
-         _ = Ensure.IsNotNull(reader, nameof(reader));
+         Ensure.IsNotNull(registry, nameof(registry));
+         Ensure.IsNotNull(reader, nameof(reader));
 
          var form = new TimeRowReaderConfigForm();
          {
@@ -178,12 +178,12 @@ namespace Zennorio.TimeRowReaders
          // A null translator throws. form_entries and common_entries both depend on it.
          translator = _translator ?? throw new ArgumentNullException(nameof(_translator));
          form_entries = new EntryGroup(translator.GetCatalog("TimeReaderConfigForm"));
-         _ = form_entries.Add(new ControlEntry(this, "FormTitle"));
-         _ = form_entries.Add(new ControlEntry(NoSettings_Label));
+         form_entries.Add(new ControlEntry(this, "FormTitle"));
+         form_entries.Add(new ControlEntry(NoSettings_Label));
 
          common_entries = new EntryGroup(translator.GetCatalog("Common"));
-         _ = common_entries.Add(new ControlEntry(Ok_Button, "OK"));
-         _ = common_entries.Add(new ControlEntry(Cancel_Button, "Cancel"));
+         common_entries.Add(new ControlEntry(Ok_Button, "OK"));
+         common_entries.Add(new ControlEntry(Cancel_Button, "Cancel"));
 
          // The button text comes from the diagnostics dialog's own title, with "..." appended.
          ShowRecordings_Button.Text = translator.GetCatalog("DeviceDiagnosticsForm").

@@ -1,6 +1,7 @@
 using System;
 using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.IO.Settings;
+using Zennorio.OldCommon.Module;
 
 namespace Zennorio.TimeRowReaders
 {
@@ -23,7 +24,7 @@ namespace Zennorio.TimeRowReaders
         void LoadFrom(SettingObject setting);
     }
 
-    public interface ITimeRowReader : IDisposableObject, IDisposable, IConfigurable, ISettingSerializable
+    public interface ITimeRowReader : IService, IDisposableObject, IDisposable, IConfigurable, ISettingSerializable
     {
         string DisplayName { get; }
         string DisplayConnection { get; }

@@ -34,9 +34,9 @@ namespace Zennorio.Utils
         }
 
         /// <summary>
-        /// Deletes files of the folder (and its subfolders) until it holds at most maxSizeMB.
-        /// Files are taken by age: the oldest first when removeOldest is set, else the newest
-        /// first. A file that cannot be deleted is skipped.
+        /// Deletes files of the folder (and its subfolders), the oldest first, until it holds at
+        /// most maxSizeMB. Without removeOldest the newest file is kept even when it alone is over
+        /// the quota. A file that cannot be deleted is skipped.
         /// </summary>
         public static void EnforceQuota(string dirPath, int maxSizeMB, bool removeOldest, FileAgeSource fileAgeSource)
         {
@@ -50,7 +50,7 @@ namespace Zennorio.Utils
                 return;
 
             Func<FileInfo, DateTime> age = f => f.LastWriteTimeUtc;
-            var ordered = removeOldest ? files.OrderBy(age) : files.OrderByDescending(age);
+            var ordered = files.OrderBy(age).Take(removeOldest ? files.Length : files.Length - 1);
             foreach (FileInfo file in ordered)
             {
                 if (size <= maxBytes)

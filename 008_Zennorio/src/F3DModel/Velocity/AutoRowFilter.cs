@@ -43,12 +43,12 @@ namespace Zennorio.F3DModel.Velocity
 			var timeRows = readings.Select(r => TimeRow.Nullable.From(TimeRow.Int32.From(r), 30)).ToArray();
 
 			var timeRowState = readings.Select(
-				(r) => (state: TimeRowState.From(r, layer.RegularSensorCount, projectOptions, out int hit_idx), hit_idx: hit_idx)).ToArray();
+				(r) => (state: TimeRowState.From(r, layer.SensorCount, projectOptions, out int hit_idx), hit_idx: hit_idx)).ToArray();
 
 			var timeRowOK = timeRowState.Select(t => t.state.IsOK).ToArray();
 			var sensorHitIndex = timeRowState.Select(t => t.hit_idx).ToArray();
 
-			return SelectRows(layer.RegularSensorCount, timeRows, timeRowOK, sensorHitIndex, projectOptions.AutoFilterLimit, useRegularSensors);
+			return SelectRows(layer.SensorCount, timeRows, timeRowOK, sensorHitIndex, projectOptions.AutoFilterLimit, useRegularSensors);
 		}
 
 		/// <summary>

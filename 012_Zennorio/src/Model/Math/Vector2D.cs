@@ -232,8 +232,8 @@ namespace Zennorio.Model.Math
         public static Vector2D FromSettingObject(SettingObject setting)
         {
             IsNotNull(setting, "setting");
-            That(setting, "setting", SettingConditions.ContainsValue, "X", "X", SettingValueType.Double);
-            That(setting, "setting", SettingConditions.ContainsValue, "Y", "Y", SettingValueType.Double);
+            That(setting, "setting", SettingConditions.ContainsValue, "X", "X", SettingValueType.Double, "SettingValueType.Double");
+            That(setting, "setting", SettingConditions.ContainsValue, "Y", "Y", SettingValueType.Double, "SettingValueType.Double");
             return new Vector2D(setting.GetValue("X").ReadDouble(), setting.GetValue("Y").ReadDouble());
         }
     }

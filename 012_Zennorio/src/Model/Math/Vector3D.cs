@@ -282,9 +282,9 @@ namespace Zennorio.Model.Math
         public static Vector3D FromSettingObject(SettingObject setting)
         {
             IsNotNull(setting, "setting");
-            That(setting, "setting", SettingConditions.ContainsValue, "X", "X", SettingValueType.Double);
-            That(setting, "setting", SettingConditions.ContainsValue, "Y", "Y", SettingValueType.Double);
-            That(setting, "setting", SettingConditions.ContainsValue, "Z", "Z", SettingValueType.Double);
+            That(setting, "setting", SettingConditions.ContainsValue, "X", "X", SettingValueType.Double, "SettingValueType.Double");
+            That(setting, "setting", SettingConditions.ContainsValue, "Y", "Y", SettingValueType.Double, "SettingValueType.Double");
+            That(setting, "setting", SettingConditions.ContainsValue, "Z", "Z", SettingValueType.Double, "SettingValueType.Double");
             return new Vector3D(setting.GetValue("X").ReadDouble(), setting.GetValue("Y").ReadDouble(), setting.GetValue("Z").ReadDouble());
         }
     }

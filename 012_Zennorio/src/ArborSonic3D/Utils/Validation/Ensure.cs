@@ -18,6 +18,11 @@ namespace Zennorio.ArborSonic3D.Utils.Validation
 		public static void IsTrue(bool value, string id) => That(value, id, BooleanConditions.IsTrue);
 		public static void IsFalse(bool value, string id) => That(value, id, BooleanConditions.IsFalse);
 		/// <summary>
+		/// The forms without an identifier report the checked value as "value".
+		/// </summary>
+		public static void IsTrue(bool value) => IsTrue(value, "value");
+		public static void IsFalse(bool value) => IsFalse(value, "value");
+		/// <summary>
 		/// Overloads exist per numeric type so that the condition compares in the caller's own
 		/// type. An integer literal argument binds to the int overload, not this byte one, unless
 		/// it is cast.
@@ -292,6 +297,7 @@ namespace Zennorio.ArborSonic3D.Utils.Validation
 		/// </summary>
 		public static void IsNull<T>(T value, string id) where T : class => That(value, id, ObjectConditions<T>.IsNull);
 		public static void IsNotNull<T>(T value, string id) where T : class => That(value, id, ObjectConditions<T>.IsNotNull);
+		public static void IsNotNull<T>(T value) where T : class => IsNotNull(value, "value");
 		/// <summary>
 		/// With no comparer supplied, equality is whatever ObjectConditions applies for T. The
 		/// comparer overloads below forward the caller's comparer and its identifier as a second
