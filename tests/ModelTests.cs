@@ -12,8 +12,6 @@ using Zennorio.Model.Units;
 
 namespace Zennorio.Tests
 {
-    // WinForms and libgdiplus are not safe for parallel use: every class that makes controls joins this collection.
-    [Collection("WinForms")]
     public class ModelTests
     {
         // A circle of 12 sensors (radius 20 cm) in a uniform 1000 m/s medium: times in µs.

@@ -15,8 +15,6 @@ using Rectangle = System.Drawing.Rectangle;
 
 namespace Zennorio.Tests
 {
-    // WinForms and libgdiplus are not safe for parallel use: every class that makes controls joins this collection.
-    [Collection("WinForms")]
     public class ViewTests
     {
         // A minimal .colorscheme file: a UTF-16 XML setting object with a name and an array of points.
@@ -149,6 +147,8 @@ namespace Zennorio.Tests
         [Fact]
         public void RasterFontIsBuiltWithFreeTypeFromRegisteredFontFile()
         {
+            // libgdiplus, which .ci/run installs, brings fontconfig and with it a TrueType font
+            // (fonts-dejavu-core by default); any of them will do.
             var font = Directory.GetFiles("/usr/share/fonts", "*.ttf", SearchOption.AllDirectories).First();
             var dir = NewTempDir();
             File.Copy(font, Path.Combine(dir, "font.ttf"));

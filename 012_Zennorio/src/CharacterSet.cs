@@ -60,12 +60,11 @@ namespace Zennorio
             {
                 CheckReadOnly();
 
-                // If high is char.MaxValue, ++ch wraps to 0 and the loop never ends. If low is
-                // greater than high, nothing is added.
-                for (char ch = low; ch <= high; ++ch)
+                // If low is greater than high, nothing is added.
+                for (int ch = low; ch <= high; ++ch)
                     try
                     {
-                        set.Add(ch, true);
+                        set.Add((char)ch, true);
                     }
                     catch (System.ArgumentException)
                     { } // can contain more of these

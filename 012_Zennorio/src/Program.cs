@@ -417,7 +417,9 @@ namespace Zennorio
                         // Application.Run blocks until the main form is closed.
                         splashScreen.Close();
                         FLog.Debug("Opening Main Form...");
-                        Application.Run(new MainForm(registry, settings));
+                        var mainForm = new MainForm(registry, settings);
+                        ZennorioApp.InitializeForm(mainForm);
+                        Application.Run(mainForm);
                     }
                     else
                     {

@@ -1,6 +1,7 @@
 namespace Zennorio.Common {
 	using System;
 	using System.ComponentModel;
+	using System.Runtime.CompilerServices;
 	using System.Threading.Tasks;
 	using System.Windows;
 	using System.Windows.Threading;
@@ -169,8 +170,12 @@ namespace Zennorio.Common {
 			}
 		}
 
+		/// <summary>
+		/// The window is held as an object and touched only in its own methods, so the form path
+		/// never loads WPF (Mono has none).
+		/// </summary>
 		private class WindowOrFormEventsSubscriber : IEventHandler<EventQueueShutDownEvent> {
-			private readonly Window window;
+			private readonly object window;
 			private readonly System.Windows.Forms.Form form;
 
 			private bool canWindowOrFormClose;
@@ -178,7 +183,7 @@ namespace Zennorio.Common {
 			/// <summary>
 			/// Exactly one of the window and the form must be given.
 			/// </summary>
-			internal WindowOrFormEventsSubscriber(Window wnd, System.Windows.Forms.Form frm) {
+			internal WindowOrFormEventsSubscriber(object wnd, System.Windows.Forms.Form frm) {
 				if (wnd.NullReference() == frm.NullReference()) {
 					throw new ArgumentException().Store(nameof(wnd), wnd).Store(nameof(frm), frm);
 				}
@@ -187,10 +192,20 @@ namespace Zennorio.Common {
 				this.form = frm;
 
 				if (window.NotNullReference()) {
-					window.Closing += this.OnWindowClosing;
+					this.SubscribeWindowClosing();
 				} else {
 					form.FormClosing += this.OnFormClosing;
 				}
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			private void SubscribeWindowClosing() {
+				((Window)window).Closing += this.OnWindowClosing;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			private void CloseWindow() {
+				((Window)window).Close();
 			}
 
 			/// <summary>
@@ -218,7 +233,7 @@ namespace Zennorio.Common {
 				// Close invokes OnWindowClosing() again, but this time the event is not canceled.
 				Mechanical.MVVM.UI.Invoke(() => {
 					if (window.NotNullReference()) {
-						window.Close();
+						this.CloseWindow();
 					} else {
 						form.Close();
 					}

@@ -203,8 +203,14 @@ namespace Zennorio.Content
                 child.InitializeContentTreeAfterDataLinksConnected();
         }
 
+        /// <summary>
+        /// The data is valid when every registered data flow property holds a valid value.
+        /// </summary>
         protected virtual bool ValidateData()
         {
+            foreach (IDataProvider property in dataFlowProperties)
+                if (!property.IsValid)
+                    return false;
             return true;
         }
 

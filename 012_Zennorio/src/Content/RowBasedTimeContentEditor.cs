@@ -846,10 +846,8 @@ namespace Zennorio.Content
             }
             else
             {
-                // With no valid layout all counts are shown as 0; this still reads TimeRowInfos,
-                // so content must not be null here.
-                var rowInfos = content.TimeRowInfos.Value;
-                for (int i = 0; i != rowInfos.RegularSensorCount; ++i)
+                // With no valid layout all counts of the sensors the editor shows are 0.
+                for (int i = 0; i != gui.RegularSensorCount; ++i)
                 {
                     gui.SetGoodRowCount(i, 0, blind: false, sourceIsUser);
                     gui.SetGoodRowCount(i, 0, blind: true, sourceIsUser);
@@ -1011,7 +1009,7 @@ namespace Zennorio.Content
 
         void GrabContent()
         {
-            if (content != null && content.SensorLayout.IsValid && content.SensorLayout.Value.IsValid)
+            if (content != null && content.SensorLayout.IsValid)
             {
                 gui.SetRegularSensorCount(content.SensorLayout.Value.RegularSensorCount, content.SensorLayout.Value.HasBlindSensors);
             }

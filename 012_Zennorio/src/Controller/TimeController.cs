@@ -126,6 +126,12 @@ namespace Zennorio.Controller
 
         private void GuiIsActiveChanged(object sender, EventArgs e)
         {
+            // Spatial edits made while the panel was hidden are picked up when it is shown.
+            if (this.gui.IsActive)
+            {
+                this.UpdateSelectedLayerEditors();
+            }
+
             if (
                 this.editor != null &&
                 this.editor.Control is IActivateable

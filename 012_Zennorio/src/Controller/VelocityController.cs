@@ -653,7 +653,7 @@ namespace Zennorio.Controller
 			{
 				layer_data.VelocityMap = layer.VelocityMapContent.Value.Map.Value;
 				layer_data.World2Map = layer.VelocityMapContent.Value.Plane2MapHomography.Value;
-				layer_data.Map2WorldScale = layer.VelocityMapContent.Value.Map2PlaneHomography.Value.ScaleFromTransformation();
+				layer_data.Map2WorldScale = layer.VelocityMapContent.Value.Map2PlaneHomography.Value != null ? layer.VelocityMapContent.Value.Map2PlaneHomography.Value.ScaleFromTransformation() : Vector2D.Null;
 			}
 			else
 			{

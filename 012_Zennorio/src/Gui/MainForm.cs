@@ -51,6 +51,8 @@ namespace Zennorio.Gui
 
 		public MainForm(IRegistry registry, AppSettings settings)
 		{
+			// The main form is the program's form entry point: closing it goes through the event queue.
+			Zennorio.Common.ZennorioApp.InitializeForm(this);
 			this.registry = registry ?? throw new ArgumentNullException(nameof(registry));
 			this.settings = settings ?? throw new ArgumentNullException(nameof(settings));
 			this.translator = registry.GetPrefered<ITranslator>();

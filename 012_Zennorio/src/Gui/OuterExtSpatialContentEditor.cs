@@ -52,16 +52,16 @@ namespace Zennorio.Gui
 			this.unitsService = unitsService;
 			this.projectOptions = projectOptions;
 
-			planeHeight_Label = new Label { Name = "PlaneHeight_Label", Text = "Plane height (cm):", AutoSize = true, Anchor = AnchorStyles.Left };
+			planeHeight_Label = new Label { Name = "planeHeight_Label", Text = "Plane height (cm):", AutoSize = true, Anchor = AnchorStyles.Left };
 			planeHeight_NumericUpDown = new ZennorioNumericUpDown { Minimum = -10000m, Maximum = 100000m, MaxDecimalPlaces = 1, Width = 80 };
-			scheme_Label = new Label { Name = "Scheme_Label", Text = "Position scheme:", AutoSize = true, Anchor = AnchorStyles.Left };
+			scheme_Label = new Label { Name = "scheme_Label", Text = "Position scheme:", AutoSize = true, Anchor = AnchorStyles.Left };
 			scheme_ComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 110 };
 			scheme_ComboBox.Items.AddRange(new object[] { OuterExtPositionScheme.Circle, OuterExtPositionScheme.Ellipse, OuterExtPositionScheme.Irregular, OuterExtPositionScheme.Irregular3 });
-			sensorCount_Label = new Label { Name = "SensorCount_Label", Text = "Sensors:", AutoSize = true, Anchor = AnchorStyles.Left };
+			sensorCount_Label = new Label { Name = "sensorCount_Label", Text = "Sensors:", AutoSize = true, Anchor = AnchorStyles.Left };
 			sensorCount_NumericUpDown = new ZennorioNumericUpDown { Minimum = OuterExtSensorPositions.MinSensorCount, Maximum = OuterExtSensorPositions.MaxSensorCount, MaxDecimalPlaces = 0, Width = 60 };
-			convertToIrregular_Button = new Button { Name = "ConvertToIrregular_Button", Text = "Convert to irregular", AutoSize = true };
-			exportImage_Button = new Button { Name = "ExportImage_Button", Text = "Export image", AutoSize = true, Enabled = false };
-			caliper = new BTCaliper { Dock = DockStyle.Fill };
+			convertToIrregular_Button = new Button { Name = "convertToIrregular_Button", Text = "Convert to irregular", AutoSize = true };
+			exportImage_Button = new Button { Name = "exportImage_Button", Text = "Export image", AutoSize = true, Enabled = false };
+			caliper = new BTCaliper { Dock = DockStyle.Fill, Reader = new BtCaliperReader() };
 
 			settingsTable = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2 };
 			settingsTable.Controls.Add(planeHeight_Label, 0, 0);

@@ -390,7 +390,7 @@ namespace Zennorio.Gui
 
 		#region Regular/blind sensors
 
-		private int RegularSensorCount { get; set; }
+		public int RegularSensorCount { get; private set; }
 		private bool HasBlindSensors { get; set; }
 
 		public void SetRegularSensorCount(int regularSensorCount, bool hasBlindSensors)
