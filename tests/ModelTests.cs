@@ -103,24 +103,25 @@ namespace Zennorio.Tests
         public void CrownAreaCalculatorGivesEllipseArea()
         {
             // The units service reads its symbols through the translator, as Program.Main sets it up.
-            var registry = new Zennorio.OldCommon.Module.Registry();
-            string dir = System.IO.Path.GetTempPath();
-            registry.RegisterAndPrefer<Zennorio.OldCommon.IApplicationPaths>(
-                new Zennorio.OldCommon.AppPaths(typeof(UnitsService).Assembly.Location, ref dir, (m, e) => { }, true));
-            Zennorio.OldCommon.Translation.Translator.EmbeddedFileAssembly = typeof(UnitsService).Assembly;
-            registry.RegisterAndPrefer<Zennorio.OldCommon.Translation.ITranslator>(new Zennorio.OldCommon.Translation.Translator());
             using (var units = new UnitsService())
             {
-                registry.RegisterAndPrefer<IUnitsService>(units);
-                using (var form = new CrownAreaCalculatorForm(units))
+                TestApp.Registry.RegisterAndPrefer<IUnitsService>(units);
+                try
                 {
-                    form.CrownShape = CalculatorCrownShape.Ellipse;
-                    form.WidthInMetres = 8;
-                    form.HeightInMetres = 10;
-                    Assert.Equal(62.8, form.CalculatedAreaInSquareMetre, 1);
+                    using (var form = new CrownAreaCalculatorForm(units))
+                    {
+                        form.CrownShape = CalculatorCrownShape.Ellipse;
+                        form.WidthInMetres = 8;
+                        form.HeightInMetres = 10;
+                        Assert.Equal(62.8, form.CalculatedAreaInSquareMetre, 1);
 
-                    form.CrownShape = CalculatorCrownShape.Triangle;
-                    Assert.Equal(40.0, form.CalculatedAreaInSquareMetre, 6);
+                        form.CrownShape = CalculatorCrownShape.Triangle;
+                        Assert.Equal(40.0, form.CalculatedAreaInSquareMetre, 6);
+                    }
+                }
+                finally
+                {
+                    TestApp.Registry.Unregister(units);
                 }
             }
         }

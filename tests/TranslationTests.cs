@@ -17,28 +17,12 @@ namespace Zennorio.Tests
         static readonly CultureInfo English = CultureInfo.GetCultureInfo("en-US");
         static readonly CultureInfo German = CultureInfo.GetCultureInfo("de-DE");
 
-        class TestPaths : ServiceBase, IApplicationPaths
-        {
-            public string AppRootDir => Path.GetTempPath();
-            public string AppExecutable => Path.Combine(Path.GetTempPath(), "BrabeLor.exe");
-            public string WritableDir => Path.GetTempPath();
-        }
-
-        // The translator loads the CSV once per process, as in Program.Main, so the tests share it.
-        static readonly Lazy<Translator> shared = new Lazy<Translator>(() =>
-        {
-            var registry = new Registry();
-            registry.RegisterAndPrefer<IApplicationPaths>(new TestPaths());
-            Translator.EmbeddedFileAssembly = typeof(Translator).Assembly;
-            var translator = new Translator();
-            registry.RegisterAndPrefer<ITranslator>(translator);
-            return translator;
-        });
+        static readonly object shared = new object();
 
         [Fact]
         public void CatalogEntryInEnglishAndGermanWithFallbacks()
         {
-            var translator = shared.Value;
+            var translator = TestApp.Translator;
             lock (shared)
             {
                 try
@@ -65,7 +49,7 @@ namespace Zennorio.Tests
         [Fact]
         public void LanguageChangeRelabelsEntryGroupControl()
         {
-            var translator = shared.Value;
+            var translator = TestApp.Translator;
             lock (shared)
             {
                 translator.Language = English;
