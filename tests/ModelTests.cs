@@ -103,26 +103,16 @@ namespace Zennorio.Tests
         public void CrownAreaCalculatorGivesEllipseArea()
         {
             // The units service reads its symbols through the translator, as Program.Main sets it up.
-            using (var units = new UnitsService())
+            var units = TestApp.Registry.GetOne<IUnitsService>();
+            using (var form = new CrownAreaCalculatorForm(units))
             {
-                TestApp.Registry.RegisterAndPrefer<IUnitsService>(units);
-                try
-                {
-                    using (var form = new CrownAreaCalculatorForm(units))
-                    {
-                        form.CrownShape = CalculatorCrownShape.Ellipse;
-                        form.WidthInMetres = 8;
-                        form.HeightInMetres = 10;
-                        Assert.Equal(62.8, form.CalculatedAreaInSquareMetre, 1);
+                form.CrownShape = CalculatorCrownShape.Ellipse;
+                form.WidthInMetres = 8;
+                form.HeightInMetres = 10;
+                Assert.Equal(62.8, form.CalculatedAreaInSquareMetre, 1);
 
-                        form.CrownShape = CalculatorCrownShape.Triangle;
-                        Assert.Equal(40.0, form.CalculatedAreaInSquareMetre, 6);
-                    }
-                }
-                finally
-                {
-                    TestApp.Registry.Unregister(units);
-                }
+                form.CrownShape = CalculatorCrownShape.Triangle;
+                Assert.Equal(40.0, form.CalculatedAreaInSquareMetre, 6);
             }
         }
 

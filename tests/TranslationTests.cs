@@ -33,7 +33,7 @@ namespace Zennorio.Tests
                     translator.Language = German;
                     Assert.Equal("Abbrechen", translator.Get("Common", "Cancel"));
                     // no German text: the English one
-                    Assert.Equal("Layer", translator.Get("ProjectController", "NewLayer_Name"));
+                    Assert.Equal("Invalid layer heights", translator.Get("ProjectController", "InvalidLayerHeights_Title"));
                     // unknown key: null from Get, a not-found text from the catalog
                     Assert.Null(translator.Get("Common", "NoSuchKey"));
                     Assert.Equal(Result.NotFound, translator.GetCatalog("Common").GetText("NoSuchKey", out string text));

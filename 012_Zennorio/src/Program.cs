@@ -417,9 +417,7 @@ namespace Zennorio
                         // Application.Run blocks until the main form is closed.
                         splashScreen.Close();
                         FLog.Debug("Opening Main Form...");
-                        var mainForm = new MainForm(registry, settings);
-                        ZennorioApp.InitializeForm(mainForm);
-                        Application.Run(mainForm);
+                        Application.Run(new MainForm(registry, settings));
                     }
                     else
                     {

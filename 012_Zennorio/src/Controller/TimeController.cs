@@ -212,6 +212,9 @@ namespace Zennorio.Controller
                     {
                         this.editor.Data = this.selected_layer.TimeContent.Value;
                     }
+                    this.gui.NoValidSpatialDataLabelVisible = false;
+                    // Shown before activation: the editor's reader state reaches only a shown control.
+                    this.gui.ShowEditors();
                     // The editor inherits the panel's active state, so an inactive panel never
                     // leaves a live editor.
                     if (this.editor != null &&
@@ -220,8 +223,6 @@ namespace Zennorio.Controller
                         ((IActivateable)this.editor.Control).IsActive = this.gui.IsActive;
                     }
                     this.general_editor.Data = this.selected_layer.TimeContent.Value;
-                    this.gui.NoValidSpatialDataLabelVisible = false;
-                    this.gui.ShowEditors();
                 }
                 else
                 {

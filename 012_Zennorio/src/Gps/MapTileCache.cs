@@ -66,8 +66,8 @@ namespace Zennorio.Gps
         /// <returns></returns>
         public bool HasEnoughFreeSpace()
         {
-            // The drive comes from the full path, e.g. "C:\App\mapTileCache" gives "C". A path
-            // without ":\" throws FormatException.
+            // The drive comes from the full path, e.g. "C:\App\mapTileCache" gives "C". On Windows a
+            // path without ":\" throws FormatException.
             var driveName = GetDriveName(DirectoryPath);
             
             var systemDriveInfo = new DriveInfo(driveName);
@@ -83,6 +83,9 @@ namespace Zennorio.Gps
             var separator = path.IndexOf(":\\", StringComparison.Ordinal);
             if (separator == -1)
             {
+                // Off Windows a path has no drive letter; its root ("/") names the drive.
+                if (Path.DirectorySeparatorChar == '/')
+                    return Path.GetPathRoot(path);
                 throw new FormatException("Drive name not found!");
             }
             return path.Substring(0, separator);

@@ -764,6 +764,9 @@ namespace Zennorio.Gui
 
     #region Pixel Functions
 
+    /// <summary>
+    /// The delegate type for RGB pixel processing.
+    /// </summary>
     public delegate void RGBPixelProcessingDelegate(int iX, int iY, ref byte r, ref byte g, ref byte b);
 
     public static void Process24BppRgbBitmaps(PinnedBitmap bmp, int iX, int iY, int iWidth, int iHeight, RGBPixelProcessingDelegate pixelFunction)

@@ -101,6 +101,9 @@ namespace Zennorio.Gui
 			this.BeginUpdate();
 			try
 			{
+				// The selection is dropped before the items: Mono's Clear repaints the selected
+				// item after removing it and throws.
+				this.SelectedIndex = -1;
 				base.Items.Clear();
 				if (this.items != null)
 				{

@@ -25,6 +25,14 @@ namespace Zennorio.Gui
 			RaiseIfSelectedTabChanged();
 		}
 
+		protected override void OnEnter(EventArgs e)
+		{
+			// Mono moves the focus here while the selected page is being removed, when the selected
+			// index still points past the remaining pages.
+			if (SelectedIndex < TabCount)
+				base.OnEnter(e);
+		}
+
 		protected override void OnControlRemoved(System.Windows.Forms.ControlEventArgs e)
 		{
 			base.OnControlRemoved(e);

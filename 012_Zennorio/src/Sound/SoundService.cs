@@ -58,7 +58,6 @@ namespace Zennorio.Sound
 
             this.translator.LanguageChanged += OnLanguageChanged;
             // Runs the handler once by hand so the sounds exist before the first language change.
-            this.OnLanguageChanged(this, EventArgs.Empty);
             this.OnLanguageChanged(this.translator, EventArgs.Empty);
         }
 

@@ -150,6 +150,10 @@ namespace Zennorio.Report.Docx
             // Declared outside the try so the finally block can still write results after a
             // failure. It stays null if parsing threw before the results option was read.
             string resultsPath = null;
+            // Main runs in the program's own process once per report, so a run starts with no
+            // messages or exceptions left from an earlier one.
+            Results.Messages.Clear();
+            Results.Exceptions.Clear();
 
             try
             {
