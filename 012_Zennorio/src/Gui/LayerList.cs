@@ -33,6 +33,9 @@ namespace Zennorio.Gui
 			{
 				this.nameFont = value ?? this.Font;
 				this.ItemHeight = this.nameFont.Height + 4;
+				// Mono's ListBox scrolls past its last item when a selected item does not fit (a list
+				// laid out with no height yet) and then throws while painting: it keeps room for one item.
+				this.MinimumSize = new Size(0, this.ItemHeight + (this.Height - this.ClientSize.Height));
 				this.Invalidate();
 			}
 		}
@@ -101,9 +104,6 @@ namespace Zennorio.Gui
 			this.BeginUpdate();
 			try
 			{
-				// The selection is dropped before the items: Mono's Clear repaints the selected
-				// item after removing it and throws.
-				this.SelectedIndex = -1;
 				base.Items.Clear();
 				if (this.items != null)
 				{

@@ -92,7 +92,7 @@ namespace Zennorio.Gui
 
 			Renderer = new StageTimerRenderPanel { Dock = DockStyle.Fill };
 
-			splitter = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1, SplitterDistance = 260 };
+			splitter = new SplitContainer { Size = new Size(800, 600), Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel1, SplitterDistance = 260 };
 			splitter.Panel1.Controls.Add(rawData_Grid);
 			splitter.Panel1.Controls.Add(sensorDistancesDisplay);
 			splitter.Panel1.Controls.Add(settingsTable);

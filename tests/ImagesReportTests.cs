@@ -1,0 +1,272 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DocumentFormat.OpenXml.Packaging;
+using Xunit;
+using Zennorio.Content;
+using Zennorio.Controller;
+using Zennorio.OldCommon.Translation;
+using Zennorio.Taxonomy2;
+
+namespace Zennorio.Tests
+{
+    /// <summary>
+    /// Project images and the DOCX report, as a new project's tab joins them: ProjectController
+    /// builds the ImageContainerController and the ReportController over the same project.
+    /// </summary>
+    public class ImagesReportTests
+    {
+        static ImagesReportTests()
+        {
+            // The report generator finds the program's folder through the entry assembly, which
+            // xunit's test domain lacks: the extractor of the same folder returns at once when
+            // started without arguments and becomes it.
+            if (Assembly.GetEntryAssembly() == null)
+                AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ArborSonic3DExtractor.exe"));
+        }
+
+        /// <summary>A new project in a window, as MainForm opens one.</summary>
+        private sealed class Project : IDisposable
+        {
+            public readonly Form Form = new Form { Size = new Size(1280, 900) };
+            public readonly ProjectController Controller;
+            public readonly string Dir = Path.Combine(Path.GetTempPath(), "ImagesReportTests_" + Guid.NewGuid().ToString("N"));
+            /// <summary>The captions of the message boxes shown meanwhile, each closed at once.</summary>
+            public readonly System.Collections.Generic.List<string> MessageBoxes = new System.Collections.Generic.List<string>();
+            private readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+
+            public Project()
+            {
+                Directory.CreateDirectory(Dir);
+                var tabs = new Zennorio.Gui.TabControl { Dock = DockStyle.Fill };
+                var page = new Zennorio.Gui.TabPage();
+                tabs.TabPages.Add(page);
+                Form.Controls.Add(tabs);
+                Form.Show();
+                closer.Tick += (s, e) =>
+                {
+                    var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form);
+                    if (box != null)
+                    {
+                        MessageBoxes.Add(box.Text);
+                        box.Close();
+                    }
+                };
+                closer.Start();
+                Controller = ProjectController.New__UIThread(TestApp.Registry, page);
+                Pump();
+            }
+
+            public ProjectContent Content => Controller.Content;
+            public ImageContainerController ImagesController => (ImageContainerController)Field(Controller, "images_cnt");
+            public ReportController ReportController => (ReportController)Field(Controller, "report_cnt");
+
+            /// <summary>The project tab's panel list shows the given panel, as its button does.</summary>
+            public void Show(Zennorio.Gui.PanelBase panel)
+            {
+                ((Zennorio.Gui.ProjectPanel)Field(Controller, "gui")).SelectPanel(panel);
+                Pump();
+            }
+
+            /// <summary>The report panel's Generate, once the save dialog gave this file.</summary>
+            public void GenerateReport(string file)
+            {
+                Call(ReportController, "GenerateReport", ReportController.Panel, new Zennorio.Gui.ReportPanel.GenerateReportEventArgs(file));
+            }
+
+            public TreeContent Tree => (TreeContent)Content.Find("Tree");
+            public ImageContainerContent Images => (ImageContainerContent)Content.Find("ImageContainer");
+
+            /// <summary>A JPEG of the given size, with an EXIF date and orientation tag.</summary>
+            public string Photo(string name, int width, int height, int orientation)
+            {
+                string path = Path.Combine(Dir, name + ".jpg");
+                using (var bitmap = new Bitmap(width, height))
+                using (var g = Graphics.FromImage(bitmap))
+                using (var stream = new MemoryStream())
+                {
+                    g.Clear(System.Drawing.Color.Green);
+                    g.FillRectangle(Brushes.Red, 0, 0, width / 4, height / 4);
+                    bitmap.Save(stream, ImageFormat.Jpeg);
+                    stream.Position = 0;
+                    var exif = ExifLibrary.ImageFile.FromStream(stream);
+                    exif.Properties.Set(ExifLibrary.ExifTag.DateTime, new DateTime(2020, 5, 17, 10, 30, 0));
+                    exif.Properties.Set(ExifLibrary.ExifTag.Orientation, orientation);
+                    using (var file = File.Create(path))
+                        exif.Save(file);
+                }
+                return path;
+            }
+
+            public void Pump()
+            {
+                var end = DateTime.UtcNow.AddMilliseconds(200);
+                while (DateTime.UtcNow < end)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+            }
+
+            public void Dispose()
+            {
+                Controller.CloseProject__UIThread();
+                Pump();
+                closer.Dispose();
+                Form.Dispose();
+            }
+        }
+
+        private static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        private static object Call(object target, string name, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        private static ListView ImageList(Control panel)
+        {
+            return Descendants(panel).OfType<ListView>().First();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (var grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        [Fact]
+        public void ImportedPhotoIsShrunkToTheLimitTurnedUprightAndKeepsItsExif()
+        {
+            using (var p = new Project())
+            {
+                string photo = p.Photo("Trunk north", 4000, 3000, 6);
+
+                p.Images.AddImageFromFilePath(photo);
+                p.Pump();
+
+                var info = p.Images.Images.Single();
+                Assert.Equal("Trunk north", info.Title);
+                Assert.Equal(p.Content.ExtractedImagesDirPath, Path.GetDirectoryName(info.FilePath));
+                using (var image = Image.FromFile(info.FilePath))
+                {
+                    Assert.Equal(ImageFormat.Jpeg.Guid, image.RawFormat.Guid);
+                    // 4000x3000 shrunk to 1200x900, then turned by the orientation tag 6
+                    Assert.Equal(new Size(900, 1200), image.Size);
+                }
+                ExifLibrary.ExifProperty[] tags;
+                using (var stream = File.OpenRead(info.FilePath))
+                    tags = ImageContainerContent.LoadExifTagsFrom(stream, true);
+                Assert.Equal("2020:05:17 10:30:00", tags.Single(t => t.Tag == ExifLibrary.ExifTag.DateTime).ToString());
+                Assert.DoesNotContain(tags, t => t.Tag == ExifLibrary.ExifTag.Orientation);
+
+                Assert.Equal(new[] { "Trunk north" }, ImageList(p.ImagesController.Panel).Items.Cast<ListViewItem>().Select(i => i.Text));
+            }
+        }
+
+        [Fact]
+        public void ImportSizeLimitComesFromTheSettings()
+        {
+            using (var p = new Project())
+            {
+                ImageContainerContent.SetImageImportSizeLimitPx(TestApp.Settings, 1000);
+                try
+                {
+                    p.Images.AddImageFromFilePath(p.Photo("Crown", 4000, 1600, 1));
+                }
+                finally
+                {
+                    ImageContainerContent.SetImageImportSizeLimitPx(TestApp.Settings, ImageContainerContent.DefaultImageImportSizeLimitPx);
+                }
+                using (var image = Image.FromFile(p.Images.Images.Single().FilePath))
+                    Assert.Equal(new Size(1000, 400), image.Size);
+            }
+        }
+
+        [Fact]
+        public void ReportHoldsTheProjectSpeciesLayersHighestFirstAndTheCheckedImage()
+        {
+            using (var p = new Project())
+            {
+                p.Content.ProjectName = "Old oak at the gate";
+                // chosen as the Basics panel's species search does it
+                p.Tree.TreeSpecies.Value = LatestTaxonomy.GetOrWaitForDB().FindNodesMatching("Quercus robur", System.Globalization.CultureInfo.GetCultureInfo("en-US"), System.Globalization.CompareOptions.IgnoreCase).First().Node;
+                Call(Field(p.Controller, "basics_cnt"), "OnSelectedTreeSpeciesChanged");
+                var upper = (LayerContent)typeof(ProjectController).GetMethod("LayerAdd", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { TestApp.Registry, p.Tree });
+                ((OuterExtSpatialContent)upper.Find("Spatial")).PlaneHeight.Value = 150;
+                p.Images.AddImageFromFilePath(p.Photo("Trunk north", 800, 600, 1));
+                p.Images.AddImageFromFilePath(p.Photo("Bark detail", 800, 600, 1));
+                p.Show(p.ReportController.Panel);
+                Assert.Empty(p.MessageBoxes);
+                ImageList(p.ReportController.Panel).Items[1].Checked = true;
+                p.Pump();
+                Assert.True(p.Images.Images[1].AddToReport);
+
+                string report = Path.Combine(p.Dir, "report.docx");
+                p.GenerateReport(report);
+
+                Assert.Empty(p.MessageBoxes);
+                using (var doc = WordprocessingDocument.Open(report, false))
+                {
+                    string text = doc.MainDocumentPart.Document.Body.InnerText;
+                    Assert.Contains("Old oak at the gate", text);
+                    Assert.Contains("Quercus robur", text);
+                    Assert.True(text.IndexOf(upper.LayerName.Value, StringComparison.Ordinal) < text.IndexOf(p.Tree.Layers.Single(l => l != upper).LayerName.Value, StringComparison.Ordinal));
+                    Assert.Contains("Bark detail", text);
+                    Assert.DoesNotContain("Trunk north", text);
+                    Assert.Single(doc.MainDocumentPart.ImageParts);
+                }
+            }
+        }
+
+        [Fact]
+        public void ReportTargetHeldOpenGivesTheWarningAndIsLeftAlone()
+        {
+            using (var p = new Project())
+            {
+                string report = Path.Combine(p.Dir, "report.docx");
+                File.WriteAllText(report, "open in Word");
+                // held as Word holds an open document: others may read, not write
+                using (new FileStream(report, FileMode.Open, FileAccess.ReadWrite, FileShare.Read))
+                    p.GenerateReport(report);
+
+                Assert.Equal(new[] { TestApp.Registry.GetPrefered<ITranslator>().Get("Common", "Warning", true) }, p.MessageBoxes);
+                Assert.Equal("open in Word", File.ReadAllText(report));
+            }
+        }
+
+        [Fact]
+        public void ReportAfterAFailedOneIsWrittenWithoutError()
+        {
+            using (var p = new Project())
+            {
+                // a folder that is gone: the generator fails
+                p.GenerateReport(Path.Combine(p.Dir, "gone", "report.docx"));
+                string report = Path.Combine(p.Dir, "report.docx");
+                p.GenerateReport(report);
+
+                Assert.Equal(new[] { TestApp.Registry.GetPrefered<ITranslator>().GetCatalog("ReportPanel").GetText("GeneratorError_Title") }, p.MessageBoxes);
+                Assert.True(File.Exists(report));
+            }
+        }
+    }
+}
