@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Xunit;
+using Zennorio.ArborSonic3D.Utils.IO;
+using Zennorio.Controller;
 
 namespace Zennorio.Tests
 {
@@ -15,10 +17,7 @@ namespace Zennorio.Tests
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "gui_" + Path.GetRandomFileName())).FullName;
             var projects = Path.Combine(dir, "projects");
-            var psi = new ProcessStartInfo("mono", "\"" + new System.Uri(typeof(Program).Assembly.CodeBase).LocalPath + "\" -writableDir \"" + dir + "\"") { UseShellExecute = false };
-            // the code's own variable that skips the disclaimer
-            psi.EnvironmentVariables[ProjectUpload.UploadId.CreatorIdEnvironmentVariable] = "gui-test";
-            using (var p = Process.Start(psi)) {
+            using (var p = StartProgram(dir, "")) {
                 try {
                     // MainForm.OnShown writes the crash flag, then the new project gets its extraction folder.
                     for (int i = 0; i < 900 && !p.HasExited
@@ -35,6 +34,46 @@ namespace Zennorio.Tests
                         p.Kill();
                 }
             }
+        }
+
+        // A file given to a second copy goes to the running first copy, which opens it in a new tab (its own
+        // extraction folder beside the new project's); the second copy exits at once.
+        [Fact]
+        public void SecondCopyForwardsItsFileToFirstCopy()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "gui_" + Path.GetRandomFileName())).FullName;
+            var projects = Path.Combine(dir, "projects");
+            var file = Path.Combine(dir, "forwarded.f3d");
+            using (var locked = FileLocker.Lock(file, FileMode.Create))
+                ProjectController.SaveProjectContent__Locked(locked, ProjectController.New__UIThread(TestApp.Registry, new Gui.TabPage()).Content, isAutoSave: false);
+            using (var first = StartProgram(dir, "")) {
+                try {
+                    for (int i = 0; i < 900 && !first.HasExited && !(Directory.Exists(projects) && Directory.GetDirectories(projects).Length == 1); i++)
+                        Thread.Sleep(100);
+                    using (var second = StartProgram(dir, "\"" + file + "\"")) {
+                        Assert.True(second.WaitForExit(60000));
+                        for (int i = 0; i < 300 && Directory.GetDirectories(projects).Length < 2; i++)
+                            Thread.Sleep(100);
+                        Assert.Equal(2, Directory.GetDirectories(projects).Length);
+                        Assert.False(first.HasExited);
+                    }
+                }
+                finally {
+                    if (!first.HasExited)
+                        first.Kill();
+                }
+            }
+        }
+
+        // The built program with the given arguments; its temporary folder (where the copies of the program find
+        // each other off Windows) is the test's own folder, apart from other runs on this machine.
+        private static Process StartProgram(string dir, string arguments)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + new System.Uri(typeof(Program).Assembly.CodeBase).LocalPath + "\" -writableDir \"" + dir + "\" " + arguments) { UseShellExecute = false };
+            psi.EnvironmentVariables["TMPDIR"] = dir;
+            // the code's own variable that skips the disclaimer
+            psi.EnvironmentVariables[ProjectUpload.UploadId.CreatorIdEnvironmentVariable] = "gui-test";
+            return Process.Start(psi);
         }
     }
 }

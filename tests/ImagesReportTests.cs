@@ -38,6 +38,8 @@ namespace Zennorio.Tests
             public readonly string Dir = Path.Combine(Path.GetTempPath(), "ImagesReportTests_" + Guid.NewGuid().ToString("N"));
             /// <summary>The captions of the message boxes shown meanwhile, each closed at once.</summary>
             public readonly System.Collections.Generic.List<string> MessageBoxes = new System.Collections.Generic.List<string>();
+            /// <summary>Whether a question box is answered Yes instead of being closed.</summary>
+            public bool AnswerYes;
             private readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
 
             public Project()
@@ -54,7 +56,10 @@ namespace Zennorio.Tests
                     if (box != null)
                     {
                         MessageBoxes.Add(box.Text);
-                        box.Close();
+                        if (AnswerYes)
+                            box.DialogResult = DialogResult.Yes;
+                        else
+                            box.Close();
                     }
                 };
                 closer.Start();
@@ -200,6 +205,107 @@ namespace Zennorio.Tests
                 using (var image = Image.FromFile(p.Images.Images.Single().FilePath))
                     Assert.Equal(new Size(1000, 400), image.Size);
             }
+        }
+
+        /// <summary>The Images panel's editor control, as the user sees it.</summary>
+        private static Zennorio.Gui.ImageContainerContentEditor ImagesEditor(Project p)
+        {
+            return Descendants(p.ImagesController.Panel).OfType<Zennorio.Gui.ImageContainerContentEditor>().Single();
+        }
+
+        [Fact]
+        public void ExportWritesTheImageWithTheProjectIdInItsExif()
+        {
+            using (var p = new Project())
+            {
+                var info = p.Images.AddImageFromFilePath(p.Photo("Trunk north", 800, 600, 1));
+                string target = Path.Combine(p.Dir, "export", "Old oak - Trunk north.jpg");
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+
+                // the panel's Export once its save dialog gave the target
+                typeof(Zennorio.Content.ImageContainerContentEditor).GetMethod("ExportSingleImage", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { info.FilePath, target });
+
+                using (var image = Image.FromFile(target))
+                    Assert.Equal(new Size(800, 600), image.Size);
+                ExifLibrary.ExifProperty[] tags;
+                using (var stream = File.OpenRead(target))
+                    tags = ImageContainerContent.LoadExifTagsFrom(stream, true);
+                Assert.Contains(p.Content.ProjectId, tags.Single(t => t.Tag == ExifLibrary.ExifTag.UserComment).ToString());
+            }
+        }
+
+        [Fact]
+        public void RemoveAfterYesDropsTheSelectedImageAndItsFile()
+        {
+            using (var p = new Project())
+            {
+                p.Images.AddImageFromFilePath(p.Photo("Trunk north", 800, 600, 1));
+                p.Images.AddImageFromFilePath(p.Photo("Bark detail", 800, 600, 1));
+                p.Tree.TreeSpecies.Value = LatestTaxonomy.GetOrWaitForDB().FindNodesMatching("Quercus robur", System.Globalization.CultureInfo.GetCultureInfo("en-US"), System.Globalization.CompareOptions.IgnoreCase).First().Node;
+                Call(Field(p.Controller, "basics_cnt"), "OnSelectedTreeSpeciesChanged");
+                p.Show(p.ImagesController.Panel);
+                string removedFile = p.Images.Images[0].FilePath;
+                var list = ImageList(p.ImagesController.Panel);
+                list.Items[0].Selected = true;
+                p.AnswerYes = true;
+
+                p.Pump();
+
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new KeyEventArgs(Keys.Delete) });
+                p.Pump();
+
+                Assert.Equal(new[] { TestApp.Translator.GetCatalog("ImageContainer").GetText("ImageRemove_Confirm_Title") }, p.MessageBoxes);
+                Assert.Equal(new[] { "Bark detail" }, p.Images.Images.Select(i => i.Title));
+                Assert.False(File.Exists(removedFile));
+                Assert.Equal(new[] { "Bark detail" }, list.Items.Cast<ListViewItem>().Select(i => i.Text));
+            }
+        }
+
+        [Fact]
+        public void RenamedTitleReachesTheProjectAndTheReportList()
+        {
+            using (var p = new Project())
+            {
+                p.Images.AddImageFromFilePath(p.Photo("Trunk north", 800, 600, 1));
+                p.Show(p.ImagesController.Panel);
+
+                // the label edit the Change Title button starts, ended by the user
+                var list = ImageList(p.ImagesController.Panel);
+                typeof(ListView).GetMethod("OnAfterLabelEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new LabelEditEventArgs(0, "Stem from the south") });
+                p.Show(p.ReportController.Panel);
+
+                Assert.Equal("Stem from the south", p.Images.Images.Single().Title);
+                Assert.Equal("Stem from the south", ImageList(p.ReportController.Panel).Items[0].Text);
+            }
+        }
+
+        [Fact]
+        public void LargerPreviewRebuildsTheThumbnailsAtTheNextSize()
+        {
+            using (var p = new Project())
+            {
+                p.Images.AddImageFromFilePath(p.Photo("Trunk north", 800, 600, 1));
+                p.Show(p.ImagesController.Panel);
+                var list = ImageList(p.ImagesController.Panel);
+                Assert.Equal(new Size(160, 160), list.LargeImageList.ImageSize);
+
+                Descendants(ImagesEditor(p)).OfType<Button>().Single(b => b.Name == "LargerPreview_Button").PerformClick();
+
+                Assert.Equal(new Size(192, 192), list.LargeImageList.ImageSize);
+                Assert.Single(list.LargeImageList.Images.Cast<Image>());
+                Assert.Equal(0, list.Items[0].ImageIndex);
+            }
+        }
+
+        [Fact]
+        public void KeysTheEvaluationAndReportTextsBuildAreInTheTranslations()
+        {
+            // keys built from enum and attribute names, read by the evaluation panel and the report
+            var names = ((Zennorio.Model.TreeTiltDirection.BasicOptions[])Enum.GetValues(typeof(Zennorio.Model.TreeTiltDirection.BasicOptions)))
+                .Select(o => Zennorio.Model.TreeTiltDirection.Translate(o, TestApp.Translator)).ToArray();
+            Assert.Equal("North", names[0]);
+            Assert.DoesNotContain(names, n => n.Contains("not found"));
+            Assert.Equal("N·m", TestApp.Registry.GetPrefered<Zennorio.Model.Units.IUnitsService>().GetSymbol(Zennorio.Model.Units.Torque.NewtonMetre_InchPoundForceGroup.Default));
         }
 
         [Fact]

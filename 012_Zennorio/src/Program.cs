@@ -44,7 +44,7 @@ using Application = System.Windows.Forms.Application;
 
 namespace Zennorio
 {
-    static class Program
+    static partial class Program
     {
 
         public static IApplicationPaths AppPaths { get; private set; }
