@@ -136,24 +136,11 @@ namespace Zennorio.Tests
 
         private static void OnUiThread(Action<Host> body)
         {
-            Exception failure = null;
-            var thread = new Thread(() =>
+            TestApp.OnStaThread(() =>
             {
-                try
-                {
-                    using (var host = new Host())
-                        body(host);
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
+                using (var host = new Host())
+                    body(host);
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-                ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         private static string NewPath(string fileName)

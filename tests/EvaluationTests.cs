@@ -92,11 +92,9 @@ namespace Zennorio.Tests
         /// </summary>
         private static void OnUiThread(Action<Evaluation> body, int layerCount = 1, Action<Form> dialog = null)
         {
-            Exception failure = null;
-            var thread = new Thread(() =>
+            TestApp.OnStaThread(() =>
             {
-                var answerer = new System.Windows.Forms.Timer { Interval = 100 };
-                try
+                using (var answerer = new System.Windows.Forms.Timer { Interval = 100 })
                 {
                     answerer.Tick += (s, e) =>
                     {
@@ -112,20 +110,7 @@ namespace Zennorio.Tests
                     using (var evaluation = new Evaluation(layerCount))
                         body(evaluation);
                 }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
-                finally
-                {
-                    answerer.Dispose();
-                }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(120)), "the evaluation hangs");
-            if (failure != null)
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using Xunit;
 using Zennorio.Content;
 using Zennorio.Gui;
@@ -99,6 +101,30 @@ namespace Zennorio.Tests
             r.RegisterAndPrefer<IReportService>(new ReportService());
             DebugAppSettings.Initialize(settings);
             return r;
+        }
+
+        /// <summary>
+        /// Runs the body on a thread of its own with the apartment of the program's UI thread; its failure (or a hang) fails here.
+        /// </summary>
+        public static void OnStaThread(Action body)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    body();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(3)), "the UI thread hangs");
+            if (failure != null)
+                ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         static void SetProgram(string property, object value)

@@ -141,24 +141,11 @@ namespace Zennorio.Tests
             app.Value.Settings.Write("/LastUsedData/SpatialContent/SensorCount", sensorCount);
             app.Value.Settings.Write("/LastUsedData/SpatialContent/PositionScheme", "Circle");
             app.Value.Reader.ChannelMixer.Reset();
-            Exception failure = null;
-            var thread = new Thread(() =>
+            TestApp.OnStaThread(() =>
             {
-                try
-                {
-                    using (var host = new Host(app.Value))
-                        body(host);
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
+                using (var host = new Host(app.Value))
+                    body(host);
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-                ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         private static T Field<T>(object owner, string name)
