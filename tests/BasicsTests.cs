@@ -31,6 +31,7 @@ using Zennorio.View.PlatformBinding;
 using Zennorio.WinForms.Utils;
 using TabControl = Zennorio.Gui.TabControl;
 using TabPage = Zennorio.Gui.TabPage;
+using static Zennorio.Tests.Ui;
 
 namespace Zennorio.Tests
 {
@@ -40,128 +41,23 @@ namespace Zennorio.Tests
     /// </summary>
     public class BasicsTests
     {
-        /// <summary>
-        /// A shown window holding one new project tab. Each modal dialog that opens is handed to
-        /// the next handler in <see cref="Dialogs"/>; with none left it is closed with Cancel. The
-        /// captions of all dialogs are recorded.
-        /// </summary>
-        private sealed class Host : IDisposable
+        /// <summary>A new project tab with the Basics and Spatial panels at hand.</summary>
+        private sealed class Host : ProjectTab
         {
-            public readonly Form Form = new Form { Size = new Size(1280, 900) };
-            public readonly TabControl Tabs = new TabControl { Dock = DockStyle.Fill };
-            public readonly List<string> Captions = new List<string>();
-            public readonly Queue<Action<Form>> Dialogs = new Queue<Action<Form>>();
-            private readonly HashSet<Form> seen = new HashSet<Form>();
-            private readonly System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
-            public readonly ProjectController Project;
-
-            public Host()
-            {
-                Form.Controls.Add(Tabs);
-                Form.Show();
-                answerer.Tick += (s, e) =>
-                {
-                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Modal && !seen.Contains(f)).ToArray())
-                    {
-                        seen.Add(dialog);
-                        Captions.Add(dialog.Text);
-                        // answered from the dialog's own loop, not inside this tick: Mono holds the
-                        // timer while its tick runs, so a dialog opened by the answer would wait forever
-                        if (Dialogs.Count > 0)
-                        {
-                            var answer = Dialogs.Dequeue();
-                            dialog.BeginInvoke(new Action(() => answer(dialog)));
-                        }
-                        else
-                            dialog.DialogResult = DialogResult.Cancel;
-                    }
-                };
-                answerer.Start();
-
-                var page = new TabPage();
-                Project = ProjectController.New__UIThread(TestApp.Registry, page);
-                Tabs.TabPages.Add(page);
-                Tabs.SelectedTab = page;
-                page.RaiseAddedToTabControl();
-                Pump(200);
-            }
-
-            public ProjectPanel Panels => Field<ProjectPanel>(Project, "gui");
             public BasicsController Basics => Field<BasicsController>(Project, "basics_cnt");
             public BasicsPanel BasicsPanel => (BasicsPanel)Basics.Panel;
             public SpatialController Spatial => Field<SpatialController>(Project, "spatial_cnt");
             public SpatialPanel SpatialPanel => (SpatialPanel)Spatial.Panel;
-            public TreeContent Tree => (TreeContent)Project.Content.Find("Tree");
-
-            public void Pump(int milliseconds)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-                while (DateTime.UtcNow < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
-            }
-
-            public void Dispose()
-            {
-                foreach (TabPage page in Tabs.TabPages.Cast<TabPage>().ToArray())
-                {
-                    Dialogs.Clear();
-                    Dialogs.Enqueue(dialog => dialog.DialogResult = DialogResult.No);
-                    page.Close(true, out _);
-                }
-                Pump(200);
-                answerer.Dispose();
-                Form.Dispose();
-            }
         }
 
         private static void OnUiThread(Action<Host> body, Action setup = null)
         {
-            Exception failure = null;
-            var thread = new Thread(() =>
+            TestApp.OnStaThread(() =>
             {
-                try
-                {
-                    if (TestApp.Registry != null) setup?.Invoke();
-                    using (var host = new Host())
-                        body(host);
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
+                if (TestApp.Registry != null) setup?.Invoke();
+                using (var host = new Host())
+                    body(host);
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (failure != null)
-                ExceptionDispatchInfo.Capture(failure).Throw();
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                    return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        private static void Click(object owner, string buttonField) => Field<Button>(owner, buttonField).PerformClick();
-
-        private static T Controls<T>(Control root) where T : Control
-        {
-            foreach (Control child in root.Controls)
-            {
-                var found = child as T ?? Controls<T>(child);
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
 
         private static TaxonomyNode QuercusRobur => LatestTaxonomy.GetOrWaitForDB()

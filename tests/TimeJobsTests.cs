@@ -30,6 +30,7 @@ using Zennorio.View.PlatformBinding;
 using Zennorio.WinForms.Utils;
 using TabControl = Zennorio.Gui.TabControl;
 using TabPage = Zennorio.Gui.TabPage;
+using static Zennorio.Tests.Ui;
 
 namespace Zennorio.Tests
 {
@@ -51,43 +52,15 @@ namespace Zennorio.Tests
         }
 
         /// <summary>
-        /// A shown window holding one new project tab with a species and a valid circle layout of 1 m diameter.
+        /// A new project tab with a species and a valid circle layout of 1 m diameter.
         /// </summary>
-        private sealed class Host : IDisposable
+        private sealed class Host : ProjectTab
         {
             public readonly App App;
-            public readonly Form Form = new Form { Size = new Size(1280, 900) };
-            public readonly TabControl Tabs = new TabControl { Dock = DockStyle.Fill };
-            public readonly Queue<Action<Form>> Dialogs = new Queue<Action<Form>>();
-            private readonly HashSet<Form> seen = new HashSet<Form>();
-            private readonly System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 100 };
-            public readonly ProjectController Project;
 
             public Host(App app)
             {
                 App = app;
-                Form.Controls.Add(Tabs);
-                Form.Show();
-                answerer.Tick += (s, e) =>
-                {
-                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Modal && !seen.Contains(f)).ToArray())
-                    {
-                        seen.Add(dialog);
-                        if (Dialogs.Count > 0)
-                            Dialogs.Dequeue()(dialog);
-                        else
-                            dialog.DialogResult = DialogResult.Cancel;
-                    }
-                };
-                answerer.Start();
-
-                var page = new TabPage();
-                Project = ProjectController.New__UIThread(app.Registry, page);
-                Tabs.TabPages.Add(page);
-                Tabs.SelectedTab = page;
-                page.RaiseAddedToTabControl();
-                Pump(200);
-
                 var basics = Field<BasicsController>(Project, "basics_cnt");
                 Dialogs.Enqueue(dialog =>
                 {
@@ -100,36 +73,16 @@ namespace Zennorio.Tests
                 Pump(100);
             }
 
-            public ProjectPanel Panels => Field<ProjectPanel>(Project, "gui");
             public TimeController Time => Field<TimeController>(Project, "time_cnt");
             public VelocityController Velocity => Field<VelocityController>(Project, "velocity_cnt");
-            public TreeContent Tree => (TreeContent)Project.Content.Find("Tree");
             public LayerContent Layer => Tree.Layers[0];
             public RowBasedTimeContent TimeContent => (RowBasedTimeContent)Layer.TimeContent.Value;
             public Zennorio.Gui.RowBasedTimeContentEditor TimeEditor => Controls<Zennorio.Gui.RowBasedTimeContentEditor>(Time.Panel);
 
-            public void Pump(int milliseconds)
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-                while (DateTime.UtcNow < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
-            }
-
-            public void Dispose()
+            public override void Dispose()
             {
                 App.Reader.VM.UserIntent = SerialDeviceViewModel.UserIntentOption.Close;
-                foreach (TabPage page in Tabs.TabPages.Cast<TabPage>().ToArray())
-                {
-                    Dialogs.Clear();
-                    Dialogs.Enqueue(dialog => dialog.DialogResult = DialogResult.No);
-                    page.Close(true, out _);
-                }
-                Pump(200);
-                answerer.Dispose();
-                Form.Dispose();
+                base.Dispose();
             }
         }
 
@@ -146,30 +99,6 @@ namespace Zennorio.Tests
                 using (var host = new Host(app.Value))
                     body(host);
             });
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                    return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        private static void Click(object owner, string buttonField) => Field<Button>(owner, buttonField).PerformClick();
-
-        private static T Controls<T>(Control root) where T : Control
-        {
-            foreach (Control child in root.Controls)
-            {
-                var found = child as T ?? Controls<T>(child);
-                if (found != null)
-                    return found;
-            }
-            return null;
         }
 
         /// <summary>Rows of a 1 m circle of sensors, each sensor hit <paramref name="repeats"/> times; sensor 4's paths are slow.</summary>
