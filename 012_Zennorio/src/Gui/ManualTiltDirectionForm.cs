@@ -22,16 +22,7 @@ namespace Zennorio.Gui
 
 		public ManualTiltDirectionForm()
 		{
-			Name = "ManualTiltDirectionForm";
-			Text = "Tilt direction";
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			StartPosition = FormStartPosition.CenterParent;
-			MinimizeBox = MaximizeBox = false;
-			ShowInTaskbar = false;
-			AutoSize = true;
-			AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
-			var table = new TableLayoutPanel { AutoSize = true, ColumnCount = 3, RowCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+			var table = DialogLayout.Begin(this, "ManualTiltDirectionForm", "Tilt direction", 3);
 			direction_Label = new Label { Name = "TiltDirection_Label", Text = "Tilt direction (azimuth):", AutoSize = true, Anchor = AnchorStyles.Left };
 			direction_NumericUpDown = new ZennorioNumericUpDown { Minimum = 0m, Maximum = 360m, MaxDecimalPlaces = 1, Increment = 1m, Width = 80 };
 			degree_Label = new Label { Text = "°", AutoSize = true, Anchor = AnchorStyles.Left };
@@ -39,17 +30,7 @@ namespace Zennorio.Gui
 			table.Controls.Add(direction_NumericUpDown, 1, 0);
 			table.Controls.Add(degree_Label, 2, 0);
 
-			ok_Button = new Button { Name = "OK_Button", Text = "OK", DialogResult = DialogResult.OK };
-			cancel_Button = new Button { Name = "Cancel_Button", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			var buttons = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill };
-			buttons.Controls.Add(cancel_Button);
-			buttons.Controls.Add(ok_Button);
-			table.Controls.Add(buttons, 0, 1);
-			table.SetColumnSpan(buttons, 3);
-			Controls.Add(table);
-
-			AcceptButton = ok_Button;
-			CancelButton = cancel_Button;
+			DialogLayout.End(this, table, out ok_Button, out cancel_Button);
 			direction_NumericUpDown.ValueChanged += (s, o, n) => ok_Button.Enabled = n.ValidNumber.HasValue;
 		}
 

@@ -21,16 +21,7 @@ namespace Zennorio.Gui
 
 		public PortSelectionForm()
 		{
-			Name = "PortSelectionForm";
-			Text = "Select port";
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			StartPosition = FormStartPosition.CenterParent;
-			MinimizeBox = MaximizeBox = false;
-			ShowInTaskbar = false;
-			AutoSize = true;
-			AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
-			var table = new TableLayoutPanel { AutoSize = true, ColumnCount = 3, RowCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+			var table = DialogLayout.Begin(this, "PortSelectionForm", "Select port", 3);
 			port_Label = new Label { Name = "Port_Label", Text = "Port:", AutoSize = true, Anchor = AnchorStyles.Left };
 			portCombo = new SerialPortComboBox { Width = 260, Height = 23 };
 			bluetooth_Button = new Button { Name = "Bluetooth_Button", Text = "...", Width = 30 };
@@ -38,17 +29,7 @@ namespace Zennorio.Gui
 			table.Controls.Add(portCombo, 1, 0);
 			table.Controls.Add(bluetooth_Button, 2, 0);
 
-			ok_Button = new Button { Name = "OK_Button", Text = "OK", DialogResult = DialogResult.OK };
-			cancel_Button = new Button { Name = "Cancel_Button", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			var buttons = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill };
-			buttons.Controls.Add(cancel_Button);
-			buttons.Controls.Add(ok_Button);
-			table.Controls.Add(buttons, 0, 1);
-			table.SetColumnSpan(buttons, 3);
-			Controls.Add(table);
-
-			AcceptButton = ok_Button;
-			CancelButton = cancel_Button;
+			DialogLayout.End(this, table, out ok_Button, out cancel_Button);
 
 			portHelper = new SerialPortComboBoxHelper(this, portCombo, bluetooth_Button);
 		}

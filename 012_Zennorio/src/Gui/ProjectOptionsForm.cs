@@ -19,29 +19,11 @@ namespace Zennorio.Gui
 
 		public ProjectOptionsForm()
 		{
-			Name = "ProjectOptionsForm";
-			Text = "Project options";
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			StartPosition = FormStartPosition.CenterParent;
-			MinimizeBox = MaximizeBox = false;
-			ShowInTaskbar = false;
-			AutoSize = true;
-			AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
-			var table = new TableLayoutPanel { AutoSize = true, ColumnCount = 1, RowCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+			var table = DialogLayout.Begin(this, "ProjectOptionsForm", "Project options", 1);
 			projectOptionsControl = new ProjectOptionsControl { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Dock = DockStyle.Fill };
 			table.Controls.Add(projectOptionsControl, 0, 0);
 
-			ok_Button = new Button { Name = "OK_Button", Text = "OK", DialogResult = DialogResult.OK };
-			cancel_Button = new Button { Name = "Cancel_Button", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			var buttons = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill };
-			buttons.Controls.Add(cancel_Button);
-			buttons.Controls.Add(ok_Button);
-			table.Controls.Add(buttons, 0, 1);
-			Controls.Add(table);
-
-			AcceptButton = ok_Button;
-			CancelButton = cancel_Button;
+			DialogLayout.End(this, table, out ok_Button, out cancel_Button);
 			projectOptionsControl.HasInvalidDataChanged += () => ok_Button.Enabled = !projectOptionsControl.HasInvalidData;
 		}
 

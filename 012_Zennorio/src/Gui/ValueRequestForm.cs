@@ -20,16 +20,7 @@ namespace Zennorio.WinForms.Utils
 
 		private ValueRequestForm(IUnitsService unitsService, IUnitMagnitudeGroup unitGroup, int decimalPlaces, double minimumInSI, double maximumInSI)
 		{
-			Name = "ValueRequestForm";
-			Text = "Enter value";
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			StartPosition = FormStartPosition.CenterParent;
-			MinimizeBox = MaximizeBox = false;
-			ShowInTaskbar = false;
-			AutoSize = true;
-			AutoSizeMode = AutoSizeMode.GrowAndShrink;
-
-			var table = new TableLayoutPanel { AutoSize = true, ColumnCount = 2, RowCount = 2, Dock = DockStyle.Fill, Padding = new Padding(8) };
+			var table = DialogLayout.Begin(this, "ValueRequestForm", "Enter value", 2);
 			numeric = new MeasurementUnitNumeric.NoPanel();
 			numeric.UnitGroup = unitGroup;
 			numeric.UnitsService = unitsService;
@@ -38,17 +29,7 @@ namespace Zennorio.WinForms.Utils
 			numeric.MaximumInSI = maximumInSI;
 			numeric.AddTo(table, 0, 0);
 
-			ok_Button = new Button { Name = "OK_Button", Text = "OK", DialogResult = DialogResult.OK };
-			cancel_Button = new Button { Name = "Cancel_Button", Text = "Cancel", DialogResult = DialogResult.Cancel };
-			var buttons = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill };
-			buttons.Controls.Add(cancel_Button);
-			buttons.Controls.Add(ok_Button);
-			table.Controls.Add(buttons, 0, 1);
-			table.SetColumnSpan(buttons, 2);
-			Controls.Add(table);
-
-			AcceptButton = ok_Button;
-			CancelButton = cancel_Button;
+			DialogLayout.End(this, table, out ok_Button, out cancel_Button);
 			numeric.NullableValueChanged += (s, e) => ok_Button.Enabled = numeric.ParsedValueInSI.HasValue;
 		}
 
