@@ -9,7 +9,9 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
+using Zennorio.ArborSonic3D.Utils;
 using Zennorio.ArborSonic3D.Utils.IO;
 using Zennorio.Content;
 using Zennorio.Controller;
@@ -196,9 +198,9 @@ namespace Zennorio.Tests
 
         /// <summary>
         /// An Android export: project.xml with one layer of 8 sensors at 1.5 m and one reading, a
-        /// photo in images/ and a JSON recording.
+        /// photo in images/ and a JSON recording; the species ID if one is given.
         /// </summary>
-        private static string WriteF3dx(string path)
+        private static string WriteF3dx(string path, int? speciesId = null)
         {
             string sourceDir = NewPath("android");
             Directory.CreateDirectory(sourceDir);
@@ -206,7 +208,10 @@ namespace Zennorio.Tests
             var layer = android.AddLayer("Top", 8, Zennorio.Common.Application.DefaultValues);
             layer.HeightInMeters = 1.5;
             layer.AddReading(new Zennorio.SerialPort.BrabeLor.F3DBlock(new[] { 0, 120, 130, 140, 150, 160, 170, 180 }, 8, -1));
-            android.SaveToXElement().Save(Path.Combine(sourceDir, "project.xml"));
+            var xml = android.SaveToXElement();
+            if (speciesId != null)
+                xml.Element("Project").Add(new XElement("TreeSpecies", new XElement("ID", speciesId)));
+            xml.Save(Path.Combine(sourceDir, "project.xml"));
             Directory.CreateDirectory(Path.Combine(sourceDir, "images"));
             WriteJpeg(Path.Combine(sourceDir, "images", "tree.jpg"));
             Directory.CreateDirectory(Path.Combine(sourceDir, "recordings"));
@@ -424,6 +429,16 @@ namespace Zennorio.Tests
                     Assert.True(FileFormatDetector.TryDetectForeignFormat(file, out string extension, out _));
                     Assert.Equal(".docx", extension);
                 }
+
+                // A failed load leaves the file locked for the caller, which asks it what it is
+                string xml = NewPath("list.f3d");
+                File.WriteAllText(xml, "<?xml version=\"1.0\"?><list/>");
+                foreach (string path in new[] { xml, WriteF3dx(NewPath("unknown.f3dx"), speciesId: 999999) })
+                    using (var file = FileLocker.Lock(path, FileMode.Open))
+                    {
+                        Assert.NotNull(Record.Exception(() => ProjectController.Open__UIThread(host.Registry, new TabPage(), file)));
+                        Assert.False(AutodeskFusion360.IsFusionFileFormat(file));
+                    }
                 Assert.Empty(host.Tabs.TabPages);
             });
         }

@@ -1683,6 +1683,9 @@ namespace Zennorio.Controller {
 			if (projectContent == null)
 				return;
 
+			// The project file stays locked for the caller, who still names it in its message
+			projectContent.F3dFile = null;
+			projectContent.OriginalF3dxFile = null;
 			try {
 				projectContent.CleanUpFilesAndUnlock();
 			} catch { }

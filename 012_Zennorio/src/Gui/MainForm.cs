@@ -322,7 +322,7 @@ namespace Zennorio.Gui
 				this.settings.CurrentDirectory = Path.GetDirectoryName(fullPath);
 				this.settings.FlushToFile();
 			}
-			catch (ProjectController.ZipException ex)
+			catch (ProjectController.ZipException ex) when (!FileFormatDetector.TryDetectForeignFormat(projectFile, out _, out _))
 			{
 				FLog.Warn("Damaged project file!", ex);
 				page.Dispose();

@@ -65,17 +65,24 @@ namespace Zennorio.ArborSonic3D.Utils
             if (!file.FullPath.EndsWith(".f3d", StringComparison.OrdinalIgnoreCase))
                 return false;
 
-            // Now look for required zip entries
-            using (var stream = file.SimulateOpen(true, SeekOrigin.Begin))
-            using (var zip = new ZipArchive(stream, ZipArchiveMode.Read))
+            // Now look for required zip entries; a file that is no zip is no Fusion 360 file
+            try
             {
-                // One matching entry is enough; the scan stops at the first hit.
-                foreach (var entry in zip.Entries)
+                using (var stream = file.SimulateOpen(true, SeekOrigin.Begin))
+                using (var zip = new ZipArchive(stream, ZipArchiveMode.Read))
                 {
-                    if (IsMatchingZipEntry(entry))
-                        return true;
-                }
+                    // One matching entry is enough; the scan stops at the first hit.
+                    foreach (var entry in zip.Entries)
+                    {
+                        if (IsMatchingZipEntry(entry))
+                            return true;
+                    }
 
+                    return false;
+                }
+            }
+            catch (InvalidDataException)
+            {
                 return false;
             }
         }
