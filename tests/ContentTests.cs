@@ -390,21 +390,29 @@ namespace Zennorio.Tests
         {
             OnUiThread(host =>
             {
-                // Cut off inside the last entry, so the central directory is lost.
+                // Cut off inside the last entry, so the central directory is lost; and cut off
+                // half-way through the central directory, with every entry whole.
                 string path = SaveEditedProject(host, "damaged.f3d");
+                string cutDirectory = NewPath("cutdirectory.f3d");
+                File.Copy(path, cutDirectory);
                 using (var file = File.Open(path, FileMode.Open))
+                using (var copy = File.Open(cutDirectory, FileMode.Open))
                 {
                     var eocd = new byte[22];
                     file.Seek(-22, SeekOrigin.End);
                     file.Read(eocd, 0, 22);
                     file.SetLength(BitConverter.ToUInt32(eocd, 16) - 10);
+                    copy.SetLength(BitConverter.ToUInt32(eocd, 16) + BitConverter.ToUInt32(eocd, 12) / 2);
                 }
 
-                Assert.Throws<ProjectController.ZipException>(() => host.Open(path));
-                Assert.Equal(ZipRecovery.ZipRecovery.Result.RecoverySuccess, ZipRecovery.ZipRecovery.RecoverProject(path, out _));
-                var repaired = host.Open(ZipRecovery.ZipRecovery.GetRecoveredFilePath(path, out _));
+                foreach (string damaged in new[] { path, cutDirectory })
+                {
+                    Assert.Throws<ProjectController.ZipException>(() => host.Open(damaged));
+                    Assert.Equal(ZipRecovery.ZipRecovery.Result.RecoverySuccess, ZipRecovery.ZipRecovery.RecoverProject(damaged, out _));
+                    var repaired = host.Open(ZipRecovery.ZipRecovery.GetRecoveredFilePath(damaged, out _));
 
-                Assert.Equal("Bottom", Assert.Single(Tree(repaired).Layers).LayerName.Value);
+                    Assert.Equal("Bottom", Assert.Single(Tree(repaired).Layers).LayerName.Value);
+                }
             });
         }
 

@@ -287,15 +287,27 @@ namespace Zennorio.ZipRecovery
                 }
 
                 file.Position = centralDirFileHeaderFileOffset;
-                CentralDirectoryFileHeader cdh = CentralDirectoryFileHeader.ReadFrom(file);
-                cdHeaders.Add(cdh);
+                try
+                {
+                    CentralDirectoryFileHeader cdh = CentralDirectoryFileHeader.ReadFrom(file);
+                    cdHeaders.Add(cdh);
+                }
+                catch (EndOfStreamException)
+                {
+                    // The file ends inside this header: the central directory was cut off here
+                    break;
+                }
             }
 
             headers = cdHeaders.ToArray();
 
-            // We use the last EOCD in the file. We know that they exist, because
-            // we already looked for their signature, in the calling function (Parse)
-            eocd = allEocd.Last();
+            // We use the last EOCD in the file. A central directory that was cut off has none left,
+            // which the calling function (Parse) allows
+            eocd = allEocd.LastOrDefault();
+            if (eocd == null)
+            {
+                return;
+            }
             log?.WriteLine($"  EOCD at file end: {file.Length == eocd.FileOffset + eocd.TotalSize}");
 
             // Validate central directory headers
