@@ -11,12 +11,18 @@ namespace Zennorio.Tests
     public class GuiTests
     {
         // Program.Main runs through the splash, registry and content types to the main window, which opens
-        // a new project; nothing on the way ends in error.txt or an error report.
+        // a new project; nothing on the way ends in error.txt or an error report. "Software render only" is ticked
+        // in the options and stays so.
         [Fact]
         public void ProgramStartsToMainWindowWithNewProject()
         {
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "gui_" + Path.GetRandomFileName())).FullName;
             var projects = Path.Combine(dir, "projects");
+            var settingsPath = Path.Combine(dir, "AppSettings.xml");
+            File.Copy(Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(Program).Assembly.CodeBase).LocalPath), "AppSettings.xml"), settingsPath);
+            var settings = Settings(settingsPath);
+            settings.SoftwareRenderOnly = true;
+            settings.FlushToFile();
             using (var p = StartProgram(dir, "")) {
                 try {
                     // MainForm.OnShown writes the crash flag, then the new project gets its extraction folder.
@@ -28,6 +34,7 @@ namespace Zennorio.Tests
                     Assert.True(Directory.GetDirectories(projects).Any());
                     Assert.False(File.Exists(Path.Combine(dir, "error.txt")));
                     Assert.False(Directory.Exists(Path.Combine(dir, "ErrorReport")) && Directory.EnumerateFileSystemEntries(Path.Combine(dir, "ErrorReport")).Any());
+                    Assert.True(Settings(settingsPath).SoftwareRenderOnly);
                 }
                 finally {
                     if (!p.HasExited)
@@ -63,6 +70,14 @@ namespace Zennorio.Tests
                         first.Kill();
                 }
             }
+        }
+
+        // The settings file as the program reads it.
+        private static AppSettings Settings(string path)
+        {
+            var settings = new AppSettings(path);
+            new OldCommon.Module.Registry().Register(settings);
+            return settings;
         }
 
         // The built program with the given arguments; its temporary folder (where the copies of the program find
