@@ -196,7 +196,11 @@ namespace Zennorio.Tests
                 ImageContainerContent.SetImageImportSizeLimitPx(TestApp.Settings, 1000);
                 try
                 {
-                    p.Images.AddImageFromFilePath(p.Photo("Crown", 4000, 1600, 1));
+                    // a JPEG without a resolution, which libgdiplus reads as 0 DPI
+                    string crown = Path.Combine(p.Dir, "Crown.jpg");
+                    using (var bitmap = new Bitmap(4000, 1600))
+                        bitmap.Save(crown, ImageFormat.Jpeg);
+                    p.Images.AddImageFromFilePath(crown);
                 }
                 finally
                 {
@@ -269,9 +273,18 @@ namespace Zennorio.Tests
                 p.Images.AddImageFromFilePath(p.Photo("Trunk north", 800, 600, 1));
                 p.Show(p.ImagesController.Panel);
 
-                // the label edit the Change Title button starts, ended by the user
+                // the label edit the Change Title button starts, ended by the user with Return (Mono's editor gets its
+                // newline); then the title emptied, which is refused
                 var list = ImageList(p.ImagesController.Panel);
-                typeof(ListView).GetMethod("OnAfterLabelEdit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new LabelEditEventArgs(0, "Stem from the south") });
+                foreach (string typed in new[] { "Stem from the south\n", "\n" })
+                {
+                    list.Items[0].BeginEdit();
+                    var editor = (Control)typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+                    var box = editor.Controls.OfType<TextBox>().Single();
+                    box.Text = typed;
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+                }
+                Assert.Equal("Stem from the south", list.Items[0].Text);
                 p.Show(p.ReportController.Panel);
 
                 Assert.Equal("Stem from the south", p.Images.Images.Single().Title);

@@ -205,7 +205,9 @@ namespace Zennorio.Content
 			Rectangle sourceRect= new Rectangle(0, 0, width, height);
 			Bitmap outputImage= new Bitmap(width, height);
 
-			outputImage.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+			// libgdiplus reads a JPEG without a resolution as 0 DPI (Windows as 96), which SetResolution refuses
+			if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+				outputImage.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 			using (var gs= Graphics.FromImage(outputImage)) {
 				gs.CompositingMode= CompositingMode.SourceCopy;
 				gs.CompositingQuality= CompositingQuality.HighQuality;

@@ -448,7 +448,9 @@ namespace Zennorio.Gui
         {
             // A null Label comes from an edit the user cancelled or left unchanged. Cancelling
             // keeps the old text, and an empty title is never reported to ChangeImageTitle.
-            if (string.IsNullOrEmpty(e.Label) || e.Item < 0 || e.Item >= Image_ListView.Items.Count)
+            // Mono's label editor ends the text with the newline of the Return that committed it.
+            string title = e.Label?.TrimEnd('\n');
+            if (string.IsNullOrEmpty(title) || e.Item < 0 || e.Item >= Image_ListView.Items.Count)
             {
                 e.CancelEdit = true;
             }
@@ -457,7 +459,9 @@ namespace Zennorio.Gui
                 // The item text is committed by the ListView after this handler unless a
                 // subscriber sets e.CancelEdit.
                 if (ChangeImageTitle != null)
-                    this.ChangeImageTitle(this, new ChangeImageTitleEventArgs(e.Item, e.Label));
+                    this.ChangeImageTitle(this, new ChangeImageTitleEventArgs(e.Item, title));
+                // A trimmed title is not committed from the editor's text: the item shows the new title.
+                e.CancelEdit = title != e.Label;
             }
         }
         #endregion
