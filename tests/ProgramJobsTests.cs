@@ -121,13 +121,13 @@ namespace Zennorio.Tests
                 {
                     var units = Find<ComboBox>(form, "Units_ComboBox");
                     Assert.Equal(new[] { "Metric", "Imperial" }, units.Items.Cast<string>());
-                    Find<ComboBox>(form, "Language_ComboBox").SelectedIndex = app.Translator.Languages.IndexOf(app.Translator.FindLanguageByCode("de-DE"));
+                    Find<ComboBox>(form, "Language_ComboBox").SelectedIndex = app.Translator.Languages.IndexOf(app.Translator.FindLanguageByCode("hu-HU"));
                     units.SelectedIndex = 1;
                     Find<Button>(form, "Ok_Button").PerformClick();
                 });
                 ApplicationOptionsForm.ShowDialog(host, app.Registry, false);
 
-                Assert.Equal("Abbrechen", cancel.Text);
+                Assert.Equal("Mégse", cancel.Text);
                 Assert.Equal("10 in", ShownText(height));
                 Assert.Equal("ft²", app.Units.GetSymbol(Model.Units.Area.SquareMetre_SquareFootGroup.Default));
                 entries.Clear();
@@ -136,7 +136,7 @@ namespace Zennorio.Tests
 
             // the next start reads them back as Program.Main does
             var settings = Reloaded(app);
-            Assert.Equal("de-DE", app.Translator.FindLanguageByCode(settings.ReadString("/Gui/Language", "en-US")).Name);
+            Assert.Equal("hu-HU", app.Translator.FindLanguageByCode(settings.ReadString("/Gui/Language", "en-US")).Name);
             Assert.Equal(MeasurementSystem.American, EnumHelper<MeasurementSystem>.Parse(settings.ReadString("/Gui/MeasurementSystem", "Metric")));
         }
 

@@ -2,7 +2,11 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Mechanical.FileFormats;
+using Mechanical.IO;
 using Xunit;
 using Zennorio.OldCommon;
 using Zennorio.OldCommon.Module;
@@ -16,11 +20,22 @@ namespace Zennorio.Tests
     {
         static readonly CultureInfo English = CultureInfo.GetCultureInfo("en-US");
         static readonly CultureInfo German = CultureInfo.GetCultureInfo("de-DE");
+        static readonly CultureInfo Hungarian = CultureInfo.GetCultureInfo("hu-HU");
 
         static readonly object shared = new object();
 
+        // The texts that callers format, with the number of values they pass.
+        static readonly (string Catalog, string Key, int Values)[] FormattedTexts = {
+            ("EvaluationPanel", "SafetyFactor_Label", 1), ("ProjectController", "CloseModifiedProject_Question", 1),
+            ("VelocityPanel", "MinLineVelocityWarning_Label", 1), ("EvaluationPanel", "ImageEditorExport_Name", 1),
+            ("ProjectController", "NewLayer_Name", 1), ("ImageContainer", "ImageImport_Failed_MsgText", 1),
+            ("ImageContainer", "ImageExport_Failed_MsgText", 1), ("ImageContainer", "ImageOverwrite_Confirm_Text", 1),
+            ("ImageContainer", "ImageRemove_Confirm_Text", 1), ("RowBasedTimeContentEditor", "RemoveAllRows_Message", 1),
+            ("RowBasedTimeContentEditor", "RemoveSelectedRows_Message", 1), ("AppMainForm", "ForeignFileFormat_Message", 3),
+            ("AppMainForm", "ZipRecovery_Question", 1), ("AppMainForm", "ZipRecovery_Failed", 1), ("AppMainForm", "OpenError_Message", 2) };
+
         [Fact]
-        public void CatalogEntryInEnglishAndGermanWithFallbacks()
+        public void CatalogEntryInEveryOfferedLanguageWithFallbacks()
         {
             var translator = TestApp.Translator;
             lock (shared)
@@ -30,9 +45,36 @@ namespace Zennorio.Tests
                     translator.Language = English;
                     Assert.Equal("Cancel", translator.Get("Common", "Cancel"));
 
+                    translator.Language = Hungarian;
+                    Assert.Equal("Mégse", translator.Get("Common", "Cancel"));
+
+                    // every language offered has its own text for each English one, with the same placeholders
+                    var rows = new System.Collections.Generic.List<string[]>();
+                    using (var stream = typeof(Translator).Assembly.GetManifestResourceStream("Zennorio.translations.csv"))
+                    using (var csv = new CsvReader(new StreamReader(stream, Encoding.UTF8).ToTextReader(), CsvFormat.International))
+                        while (csv.Read())
+                            rows.Add(Enumerable.Range(0, csv.Record.Count).Select(i => csv.Record[i].ToString()).ToArray());
+                    foreach (var row in rows.Skip(1))
+                        foreach (var language in translator.Languages)
+                        {
+                            string own = row.ElementAtOrDefault(Array.IndexOf(rows[0], language.Name));
+                            Assert.False(string.IsNullOrWhiteSpace(own), language.Name + " lacks " + row[0] + "." + row[1]);
+                            Assert.Equal(Placeholders(row[Array.IndexOf(rows[0], "en-US")]), Placeholders(own));
+                        }
+                    // the formatted texts show every value their callers pass
+                    foreach (var language in translator.Languages)
+                    {
+                        translator.Language = language;
+                        foreach (var (catalog, key, values) in FormattedTexts)
+                        {
+                            var args = Enumerable.Range(0, values).Select(i => (object)("<value" + i + ">")).ToArray();
+                            string shown = string.Format(translator.Get(catalog, key), args);
+                            Assert.All(args, a => Assert.Contains((string)a, shown));
+                        }
+                    }
+
+                    // a language not offered: the English text
                     translator.Language = German;
-                    Assert.Equal("Abbrechen", translator.Get("Common", "Cancel"));
-                    // no German text: the English one
                     Assert.Equal("Invalid layer heights", translator.Get("ProjectController", "InvalidLayerHeights_Title"));
                     // unknown key: null from Get, a not-found text from the catalog
                     Assert.Null(translator.Get("Common", "NoSuchKey"));
@@ -45,6 +87,8 @@ namespace Zennorio.Tests
                 }
             }
         }
+
+        static string[] Placeholders(string text) => Regex.Matches(text, @"\{\d+\}").Cast<Match>().Select(m => m.Value).Distinct().OrderBy(p => p).ToArray();
 
         [Fact]
         public void LanguageChangeRelabelsEntryGroupControl()
@@ -61,8 +105,8 @@ namespace Zennorio.Tests
                         entries.Add(new ControlEntry(button));
                         Assert.Equal("Cancel", button.Text);
 
-                        translator.Language = German;
-                        Assert.Equal("Abbrechen", button.Text);
+                        translator.Language = Hungarian;
+                        Assert.Equal("Mégse", button.Text);
                     }
                     finally
                     {
