@@ -342,6 +342,11 @@ namespace Zennorio.Tests
                 Assert.Equal("Close modified project", Assert.Single(host.DialogCaptions));
                 Assert.Same(host.Tabs, project.page.Parent);
 
+                // Yes, then the Save As dialog left without OK: the tab and the program stay open
+                Assert.False(host.Close(project, DialogResult.Yes));
+                Assert.Equal("Save Project", host.DialogCaptions.Last());
+                Assert.Same(host.Tabs, project.page.Parent);
+
                 Assert.True(host.Close(project, DialogResult.No));
                 Assert.Empty(host.Tabs.TabPages);
             });

@@ -715,7 +715,8 @@ namespace Zennorio.Controller {
 
 		private async Task OnProjectTabPageClosingAsync__UIThread(object sender, CancelEventArgs e) {
 			var tce = (TabPage.TabCancelEventArgs)e;	// Controller must also close tab, not just close app
-			// Both flags default to closing; only Cancel in the dialog below resets them.
+			// Both flags default to closing; Cancel in the dialog below, or a save after Yes that
+			// does not happen, resets them.
 			tce.CloseTab = true;
 			tce.CloseForm = true;
 			// Closes without asking when nothing has changed since the last regular save. Changes
@@ -743,8 +744,15 @@ namespace Zennorio.Controller {
 				this.CloseProject__UIThread();
 			}
 			if (result == DialogResult.Yes) {
-				// After "Yes" the project is closed even if the save was aborted or failed.
+				// The tab and the program stay open unless the save succeeds. A failed save
+				// comes back here only after the tab has been kept.
+				tce.CloseTab = false;
+				tce.CloseForm = false;
 				await OnSaveButtonClickedAsync__UIThread(this, EventArgs.Empty);
+				if (this.hasUnsavedChanged_RegularSave)
+					return;
+				tce.CloseTab = true;
+				tce.CloseForm = true;
 				this.CloseProject__UIThread();
 			}
 		}
