@@ -1,6 +1,8 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Xunit;
 using Zennorio.ArborSonic3D.Utils.IO;
@@ -11,7 +13,8 @@ namespace Zennorio.Tests
     public class GuiTests
     {
         // Program.Main runs through the splash, registry and content types to the main window, which opens
-        // a new project; nothing on the way ends in error.txt or an error report.
+        // a new project; nothing on the way ends in error.txt or an error report. Closing the window ends the
+        // run normally: the crash flag is removed and the setting the start wrote is in AppSettings.xml.
         [Fact]
         public void ProgramStartsToMainWindowWithNewProject()
         {
@@ -28,6 +31,11 @@ namespace Zennorio.Tests
                     Assert.True(Directory.GetDirectories(projects).Any());
                     Assert.False(File.Exists(Path.Combine(dir, "error.txt")));
                     Assert.False(Directory.Exists(Path.Combine(dir, "ErrorReport")) && Directory.EnumerateFileSystemEntries(Path.Combine(dir, "ErrorReport")).Any());
+
+                    CloseWindow("ArborSonic3D");
+                    Assert.True(p.WaitForExit(60000));
+                    Assert.False(File.Exists(Path.Combine(dir, "crashflag.txt")));
+                    Assert.Contains("SerialPortTimeRowReader", File.ReadAllText(Path.Combine(dir, "AppSettings.xml")));
                 }
                 finally {
                     if (!p.HasExited)
@@ -64,6 +72,36 @@ namespace Zennorio.Tests
                 }
             }
         }
+
+        // Asks each window whose title starts so to close, as a desktop's close button does (WM_DELETE_WINDOW).
+        private static void CloseWindow(string titleStart)
+        {
+            IntPtr display = XOpenDisplay(null);
+            XQueryTree(display, XDefaultRootWindow(display), out _, out _, out IntPtr children, out int count);
+            for (int i = 0; i < count; i++) {
+                IntPtr window = Marshal.ReadIntPtr(children, i * IntPtr.Size), name;
+                if (XFetchName(display, window, out name) == 0 || !Marshal.PtrToStringAnsi(name).StartsWith(titleStart))
+                    continue;
+                // an XClientMessageEvent in an XEvent: type, serial, send_event, display, window, message_type, format, data
+                var message = new IntPtr[24];
+                message[0] = (IntPtr)33;
+                message[3] = display;
+                message[4] = window;
+                message[5] = XInternAtom(display, "WM_PROTOCOLS", false);
+                message[6] = (IntPtr)32;
+                message[7] = XInternAtom(display, "WM_DELETE_WINDOW", false);
+                XSendEvent(display, window, false, IntPtr.Zero, message);
+            }
+            XCloseDisplay(display);
+        }
+
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(string name);
+        [DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+        [DllImport("libX11.so.6")] private static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+        [DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, IntPtr[] message);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
 
         // The built program with the given arguments; its temporary folder (where the copies of the program find
         // each other off Windows) is the test's own folder, apart from other runs on this machine.

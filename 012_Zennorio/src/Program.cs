@@ -418,6 +418,9 @@ namespace Zennorio
                         splashScreen.Close();
                         FLog.Debug("Opening Main Form...");
                         Application.Run(new MainForm(registry, settings));
+                        // The settings changed during the run (the recent species, ...) are kept
+                        // for the next start.
+                        settings.FlushToFile();
                     }
                     else
                     {
