@@ -50,6 +50,8 @@ namespace Zennorio.Gui
 			if (ReferenceEquals(selected, last_selected))
 				return;
 			last_selected = selected;
+			// Mono leaves hidden the page that takes the place of a removed selected page.
+			selected?.Show();
 			SelectedTabChanged?.Invoke(this, EventArgs.Empty);
 		}
 	}
