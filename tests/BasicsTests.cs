@@ -263,8 +263,19 @@ namespace Zennorio.Tests
                 Assert.Equal(2, layer.SensorPositions.Value.PenetrationDepth, 6);
                 Assert.Equal(1, layer.SensorPositions.Value.BarkThickness, 6);
 
-                Field<ZennorioNumericUpDown>(editor, "planeHeight_NumericUpDown").Value = 130m;
+                var height = Field<ZennorioNumericUpDown>(editor, "planeHeight_NumericUpDown");
+                height.Value = 130m;
                 Assert.Equal(130, layer.PlaneHeight.Value);
+
+                // "1.5" typed over the last digit of a layer below another at 131: it moves up past that one and stays selected
+                host.SpatialPanel.LayerAddButton.PerformClick();
+                host.SpatialPanel.LayerList.SelectedIndex = 1;
+                var text = Field<TextBox>(height, "textBox");
+                text.Select(2, 1);
+                foreach (char key in "1.5")
+                    text.SelectedText = key.ToString();
+                Assert.Equal(131.5, layer.PlaneHeight.Value);
+                Assert.Same(layer, Spatial(host.SpatialPanel.LayerList.SelectedLayer));
             });
         }
 

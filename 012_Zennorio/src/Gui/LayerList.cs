@@ -16,6 +16,8 @@ namespace Zennorio.Gui
 	internal class LayerList : ListBox
 	{
 		private IObservableReadOnlyList<LayerContent> items;
+		private LayerContent selectedLayer;
+		private int reloading;
 
 		public LayerList()
 		{
@@ -79,6 +81,16 @@ namespace Zennorio.Gui
 			}
 		}
 
+		protected override void OnSelectedIndexChanged(EventArgs e)
+		{
+			// Reload reports only a change of the selected layer, not the steps of its rebuild.
+			if (this.reloading != 0)
+				return;
+			// Kept for Reload: when the layers were re-sorted, the old index holds another layer.
+			this.selectedLayer = this.SelectedLayer;
+			base.OnSelectedIndexChanged(e);
+		}
+
 		private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
 			// The layer set may have changed in any way, so the name handlers are attached anew.
@@ -100,7 +112,8 @@ namespace Zennorio.Gui
 
 		private void Reload()
 		{
-			LayerContent selected = this.SelectedLayer;
+			LayerContent selected = this.selectedLayer;
+			this.reloading++;
 			this.BeginUpdate();
 			try
 			{
@@ -129,6 +142,9 @@ namespace Zennorio.Gui
 			if (index == -1 && this.AutoSelect && base.Items.Count > 0)
 				index = 0;
 			this.SelectedIndex = index;
+			this.reloading--;
+			if (!ReferenceEquals(this.SelectedLayer, selected))
+				this.OnSelectedIndexChanged(EventArgs.Empty);
 		}
 
 		private static string LayerText(LayerContent layer)
