@@ -3,7 +3,9 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Windows.Forms;
 using Xunit;
 using Zennorio.SerialPort;
 using Zennorio.TimeRowReaders;
@@ -65,9 +67,27 @@ namespace Zennorio.Tests
         public void ChannelMixerMovesRedirectedChannelsAndDisablesTheDisplacedOne()
         {
             var mixer = new TimeRowReaderChannelMixer();
+            // physical channel 1 -> virtual channel 3, typed into the reader configuration's grid and taken with Enter;
+            // channel 3 has nowhere to go
+            TestApp.OnStaThread(() =>
+            {
+                using (var form = new Form())
+                {
+                    var control = new TimeRowReaderChannelMixerControl();
+                    form.Controls.Add(control);
+                    form.Show();
+                    control.SetInitialMappings(mixer);
+                    var grid = Ui.Field<DataGridView>(control, "ChannelMixer_Grid");
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    grid.BeginEdit(false);
+                    grid.EditingControl.Text = "3";
+                    typeof(DataGridView).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { Keys.Enter });
+                    Application.DoEvents();
+                    Assert.Equal(new[] { "3", "2", "0" }, grid.Rows.Cast<DataGridViewRow>().Take(3).Select(r => (string)r.Cells[0].Value));
+                    control.ApplyChanges();
+                }
+            });
             var copy = mixer.CreateCopy();
-            copy.SetMapping(1, 3); // physical channel 1 -> virtual channel 3; channel 3 has nowhere to go
-            mixer.SetMappingsTo(copy);
 
             Assert.Equal(Row(-1, 20, 10, 40), string.Join(" ", mixer.Apply(new[] { 10, 20, 30, 40 })));
             Assert.Equal("1->3, 3->0", mixer.ToAsciiString());

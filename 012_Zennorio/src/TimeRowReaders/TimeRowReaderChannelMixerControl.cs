@@ -165,12 +165,12 @@ namespace Zennorio.TimeRowReaders {
 			// becomes 0.
 			val_i = Math.Min(32, Math.Max(0, val_i));
 
-			// Suppressed so the redraw below does not re-enter this handler for every cell it
-			// writes.
+			// The redraw waits until the grid has committed the edit and moved to the next cell:
+			// rebuilding the rows in here pulls the cells from under that move.
 			ignoreEvents++;
 			newChannelMixer.SetMapping(ch, val_i);
 
-			PopulateDataGridView();
+			BeginInvoke((Action)PopulateDataGridView);
 			ignoreEvents--;
 		}
 
