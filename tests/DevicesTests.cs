@@ -39,6 +39,11 @@ namespace Zennorio.Tests
                 var lines = parser.ReadToEnd().Where(i => !i.IsComment).Select(i => i.Line.TrimEnd('\r', '\n')).ToArray();
                 Assert.Equal(new[] { "IN 01 00000 01250", "IN 02 01600 01950", "IN 03 01620 01270", "IN 01 01234 01250", "IN 02 01500 01510", "IN 01 00000 01300", ">>>86" }, lines);
             }
+
+            // the device diagnostics ("show recordings") of these three hits: 6 sensors, box 03 (sensors 5 and 6) only in the first
+            var recordings = Zennorio.Gui.DeviceDiagnosticsForm.RecordingCollection.Parse(dir);
+            Assert.Equal(6, recordings.SensorCount);
+            Assert.Equal(new[] { 3, 3, 2, 2, 1, 1 }, Enumerable.Range(1, 6).Select(recordings.GetSensorMeasurementCount));
         }
 
         [Fact]

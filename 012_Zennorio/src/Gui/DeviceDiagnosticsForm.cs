@@ -199,8 +199,9 @@ namespace Zennorio.Gui
             }
 
             /// <summary>
-            /// This takes the first two digits after "IN ", e.g. 5 for "IN 05 ...". It is null when
-            /// no such text is present.
+            /// This takes the first two digits after "IN ", counted from 0 like ToBlackBoxId, while
+            /// the device counts its boxes from 1: 4 for "IN 05 ...". It is null when no such text
+            /// is present.
             /// </summary>
             internal int? BlackBoxId
             {
@@ -211,7 +212,7 @@ namespace Zennorio.Gui
                         return null;
 
                     string num = match.Groups[1].Value;
-                    return int.Parse(num, NumberStyles.Integer, CultureInfo.InvariantCulture);
+                    return int.Parse(num, NumberStyles.Integer, CultureInfo.InvariantCulture) - 1;
                 }
             }
 
