@@ -344,9 +344,9 @@ namespace Zennorio.Gui
             var combinedData = bgReader.GetCombinedDataRead(out var deviceInfo);
             if (combinedData == null) return;
 
-            // The file name comes from the port name, then the BLE name, then the BLE address. If
-            // none of these is set, the suggested name is just ".bin".
-            var filename = deviceInfo?.PortName ?? deviceInfo?.BleName ?? deviceInfo?.BleAddress;
+            // The file name comes from the port's own name (ttyUSB0 of /dev/ttyUSB0), then the BLE
+            // name, then the BLE address. If none of these is set, the suggested name is just ".bin".
+            var filename = Path.GetFileName(deviceInfo?.PortName) ?? deviceInfo?.BleName ?? deviceInfo?.BleAddress;
             FileSave_Dialog.FileName = $"{filename}.bin";
             if (FileSave_Dialog.ShowDialog(this) == DialogResult.OK)
             {
