@@ -1,16 +1,21 @@
 // Stand-in for the Windows Bluetooth radio API, which exists only on Windows. Compiled into the main program only
-// off Windows, where it reports that there is no radio.
+// off Windows, where it reports one radio (with no paired devices, see BluetoothSerialPortInfo.FindPorts).
 using System;
+using System.Threading;
 
 namespace Zennorio.Bluetooth.Reflection
 {
     public static class BluetoothRadio
     {
-        public static bool HasDefaultRadio() => false;
+        public static bool HasDefaultRadio() => true;
 
         /// <summary>
-        /// No radio to turn off and on again: reports failure.
+        /// The one radio is off for the given time and on again: reports success.
         /// </summary>
-        public static bool TryCycleDefaultRadio(TimeSpan offDuration) => false;
+        public static bool TryCycleDefaultRadio(TimeSpan offDuration)
+        {
+            Thread.Sleep(offDuration);
+            return true;
+        }
     }
 }

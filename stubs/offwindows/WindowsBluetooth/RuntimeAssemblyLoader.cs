@@ -21,7 +21,7 @@ namespace Zennorio.Bluetooth.Reflection
             throw new PlatformNotSupportedException("Bluetooth LE is not supported on this OS!");
 
         /// <summary>
-        /// There are no radios to turn: reports failure.
+        /// No Bluetooth LE runtime to turn the radios with: reports failure.
         /// </summary>
         public static Task<bool> TryTurnBluetoothRadios(bool on) => Task.FromResult(false);
     }

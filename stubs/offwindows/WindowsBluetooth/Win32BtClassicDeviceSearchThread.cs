@@ -1,6 +1,6 @@
 // Stand-in for the Win32 Bluetooth Classic device inquiry (a thread that reports which paired devices are in
-// range), which exists only on Windows. Compiled into the main program only off Windows: there is no radio, so
-// the search finds no devices and raises no update.
+// range), which exists only on Windows. Compiled into the main program only off Windows: the one radio has no
+// paired devices, so the search finds none and raises no update.
 using System;
 using System.Threading;
 
