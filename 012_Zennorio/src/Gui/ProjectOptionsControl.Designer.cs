@@ -131,7 +131,6 @@ namespace Zennorio.Gui
             // 
             // MeasurementParameters_GroupBox
             // 
-            this.MeasurementParameters_GroupBox.AutoSize = true;
             this.MeasurementParameters_GroupBox.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.MeasurementParameters_GroupBox.Controls.Add(this.tableLayoutPanel3);
             this.MeasurementParameters_GroupBox.Dock = System.Windows.Forms.DockStyle.Fill;
