@@ -23,6 +23,16 @@ namespace Zennorio.Evaluation
 		{
 			InitializeComponent();
 
+			// Mono's auto-sized form leaves the bottom-anchored OK and Cancel row out of its size,
+			// so that row covers the last rows of the table; the form grows to put it below them.
+			Load += delegate
+			{
+				var overlap = Math.Max(0, tableLayoutPanelTop.Bottom - tableLayoutPanelOkCancel.Top);
+				AutoSizeMode = AutoSizeMode.GrowOnly;
+				Height += overlap;
+				tableLayoutPanelOkCancel.Top += overlap;
+			};
+
 			units_srv = units_service;
 
 			// setup measurements
