@@ -538,7 +538,6 @@ namespace Zennorio.Gui
             //
             // Gps_GroupBox
             //
-            this.Gps_GroupBox.AutoSize = true;
             this.Gps_GroupBox.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.Gps_GroupBox.Controls.Add(this.tableLayoutPanel1);
             this.Gps_GroupBox.Dock = DockStyle.Fill;
@@ -581,6 +580,7 @@ namespace Zennorio.Gui
             this.Gps_TextBox.ReadOnly = true;
             this.Gps_TextBox.Size = new Size(134, 21);
             this.Gps_TextBox.TabIndex = 1;
+            this.Gps_TextBox.Visible = false;
             //
             // EditGps_Button
             //
