@@ -584,6 +584,9 @@ namespace Zennorio.Gui
                         VelocityMatrix.Rows[j].Cells[i].Value = string.Format("{0:0.} m/s", v);
                 });
 
+            // Mono sizes AllCells columns when they and the rows are added, not when values are set.
+            VelocityMatrix.AutoResizeColumns();
+
             // Brought to the front because the matrix shares the fill area with the renderer and
             // the crack grid.
             VelocityMatrix.BringToFront();
