@@ -538,6 +538,7 @@ namespace Zennorio.Gui
             // Status_Label
             // 
             this.Status_Label.AutoEllipsis = true;
+            this.Status_Label.AutoSize = true;
             this.Status_Label.Dock = DockStyle.Top;
             this.Status_Label.Location = new Point(3, 17);
             this.Status_Label.Name = "Status_Label";
@@ -644,6 +645,7 @@ namespace Zennorio.Gui
             // PortNames_Label
             // 
             this.PortNames_Label.AutoEllipsis = true;
+            this.PortNames_Label.AutoSize = true;
             this.PortNames_Label.Dock = DockStyle.Top;
             this.PortNames_Label.Location = new Point(3, 0);
             this.PortNames_Label.Name = "PortNames_Label";
