@@ -69,15 +69,7 @@ namespace Zennorio.Tests
                 Pump();
             }
 
-            public void Pump()
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(200);
-                while (DateTime.UtcNow < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
-            }
+            public void Pump() => Ui.Pump(200);
 
             public void Dispose()
             {

@@ -108,15 +108,7 @@ namespace Zennorio.Tests
                 return path;
             }
 
-            public void Pump()
-            {
-                var end = DateTime.UtcNow.AddMilliseconds(200);
-                while (DateTime.UtcNow < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(10);
-                }
-            }
+            public void Pump() => Ui.Pump(200);
 
             public void Dispose()
             {

@@ -62,15 +62,7 @@ namespace Zennorio.Tests
         public ProjectPanel Panels => Ui.Field<ProjectPanel>(Project, "gui");
         public TreeContent Tree => (TreeContent)Project.Content.Find("Tree");
 
-        public void Pump(int milliseconds)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
-            while (DateTime.UtcNow < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
+        public void Pump(int milliseconds) => Ui.Pump(milliseconds);
 
         public virtual void Dispose()
         {
@@ -89,6 +81,17 @@ namespace Zennorio.Tests
     /// <summary>Reaching the controls of a form or panel as a user reaches them.</summary>
     static class Ui
     {
+        // The window's messages handled for the given time, as the program's loop would.
+        public static void Pump(int milliseconds)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+            while (DateTime.UtcNow < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
         public static T Field<T>(object owner, string name)
         {
             for (var type = owner.GetType(); type != null; type = type.BaseType)
