@@ -176,10 +176,10 @@ namespace Zennorio.Tests
         private static ImageContainerContent Images(ProjectController project) => (ImageContainerContent)project.Content.Find("ImageContainer");
 
         /// <summary>
-        /// A new project with a named layer at 130 cm, one time row and one image, saved as the
-        /// save button does it.
+        /// A new project with a named layer at 130 cm, one time row and one image (unless told
+        /// not to), saved as the save button does it.
         /// </summary>
-        private static string SaveEditedProject(Host host, string fileName)
+        private static string SaveEditedProject(Host host, string fileName, bool image = true)
         {
             var project = host.New();
             var layer = Tree(project).Layers[0];
@@ -188,7 +188,8 @@ namespace Zennorio.Tests
             Time(layer).TimeRows.Value.Add(new Zennorio.Model.TimeRows.Row(Enumerable.Range(0, Time(layer).SensorLayout.Value.FullSensorCount).Select(i => 100 + i).ToArray(), null), true, null);
             string jpeg = NewPath("photo.jpg");
             WriteJpeg(jpeg);
-            Images(project).AddImageFromFilePath(jpeg);
+            if (image)
+                Images(project).AddImageFromFilePath(jpeg);
             string path = NewPath(fileName);
             using (var file = FileLocker.Lock(path, FileMode.Create))
                 ProjectController.SaveProjectContent__Locked(file, project.Content, isAutoSave: false);
@@ -395,22 +396,23 @@ namespace Zennorio.Tests
         {
             OnUiThread(host =>
             {
-                // Cut off inside the last entry, so the central directory is lost; and cut off
-                // half-way through the central directory, with every entry whole.
+                // Cut off inside the last entry, so the central directory is lost; half-way through
+                // the central directory, with every entry whole; and, with project.f3d the last
+                // entry, 20 bytes into the central directory, inside its first header.
                 string path = SaveEditedProject(host, "damaged.f3d");
                 string cutDirectory = NewPath("cutdirectory.f3d");
                 File.Copy(path, cutDirectory);
-                using (var file = File.Open(path, FileMode.Open))
-                using (var copy = File.Open(cutDirectory, FileMode.Open))
-                {
-                    var eocd = new byte[22];
-                    file.Seek(-22, SeekOrigin.End);
-                    file.Read(eocd, 0, 22);
-                    file.SetLength(BitConverter.ToUInt32(eocd, 16) - 10);
-                    copy.SetLength(BitConverter.ToUInt32(eocd, 16) + BitConverter.ToUInt32(eocd, 12) / 2);
-                }
+                var cuts = new[] { path, cutDirectory, SaveEditedProject(host, "cutheader.f3d", image: false) };
+                for (int i = 0; i < cuts.Length; i++)
+                    using (var file = File.Open(cuts[i], FileMode.Open))
+                    {
+                        var eocd = new byte[22];
+                        file.Seek(-22, SeekOrigin.End);
+                        file.Read(eocd, 0, 22);
+                        file.SetLength(BitConverter.ToUInt32(eocd, 16) + new[] { -10L, BitConverter.ToUInt32(eocd, 12) / 2, 20 }[i]);
+                    }
 
-                foreach (string damaged in new[] { path, cutDirectory })
+                foreach (string damaged in cuts)
                 {
                     Assert.Throws<ProjectController.ZipException>(() => host.Open(damaged));
                     Assert.Equal(ZipRecovery.ZipRecovery.Result.RecoverySuccess, ZipRecovery.ZipRecovery.RecoverProject(damaged, out _));

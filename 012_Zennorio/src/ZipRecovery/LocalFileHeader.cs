@@ -85,9 +85,10 @@ namespace Zennorio.ZipRecovery
         internal byte[] ExtraFieldBytes { get; private set; }
 
         /// <summary>
-        /// Copies the entry data up to the next signature, dropping each stored-block header found
-        /// at the expected place. When a chain breaks, output written since the last accepted
-        /// header end is rolled back and reread as plain bytes.
+        /// Copies the entry data up to the next signature or the end of its last stored block,
+        /// dropping each stored-block header found at the expected place. When a chain breaks,
+        /// output written since the last accepted header end is rolled back and reread as plain
+        /// bytes.
         /// </summary>
         internal MemoryStream RemoveDeflateBlockHeadersFromCompressedBytes(Stream zipFileStream)
         {
@@ -95,12 +96,13 @@ namespace Zennorio.ZipRecovery
             var buffer = new byte[4096];
             var lastDeflateHeaderOffset = UNKNOWN_POS;
             var nextBlockHeaderPos = UNKNOWN_POS;
+            var lastBlockEndPos = UNKNOWN_POS;
             zipFileStream.Position = FirstCompressedByteOffset;
             while (zipFileStream.Position < NextSignatureOffset)
             {
                 if (nextBlockHeaderPos == UNKNOWN_POS)
                 {
-                    if (!TryReadDeflateBlockHeader_OrRestoreLastPos(zipFileStream, NextSignatureOffset, ref lastDeflateHeaderOffset, ref nextBlockHeaderPos))
+                    if (!TryReadDeflateBlockHeader_OrRestoreLastPos(zipFileStream, NextSignatureOffset, ref lastDeflateHeaderOffset, ref nextBlockHeaderPos, ref lastBlockEndPos))
                     {
                         var ch = zipFileStream.ReadByte();
                         if (ch == -1)
@@ -114,7 +116,11 @@ namespace Zennorio.ZipRecovery
                     // copied in bulk.
                     if (nextBlockHeaderPos == zipFileStream.Position)
                     {
-                        if (!TryReadDeflateBlockHeader_OrRestoreLastPos(zipFileStream, NextSignatureOffset, ref lastDeflateHeaderOffset, ref nextBlockHeaderPos))
+                        // Whatever follows the last block, e.g. a central directory cut off by
+                        // the file end, is not entry data
+                        if (lastBlockEndPos == nextBlockHeaderPos)
+                            break;
+                        if (!TryReadDeflateBlockHeader_OrRestoreLastPos(zipFileStream, NextSignatureOffset, ref lastDeflateHeaderOffset, ref nextBlockHeaderPos, ref lastBlockEndPos))
                         {
                             //reset deflate header (otherwise we would cut out only the first "blockheaderpos", but cut out all next deflate 
                             //block headers!)
@@ -156,7 +162,7 @@ namespace Zennorio.ZipRecovery
         /// <summary>
         /// On failure the stream position is restored, so the caller can copy the byte as data.
         /// </summary>
-        private static bool TryReadDeflateBlockHeader_OrRestoreLastPos(Stream zipFileStream, long nextSignatureOffset, ref long lastHeaderOffset, ref long nextBlockHeaderPos)
+        private static bool TryReadDeflateBlockHeader_OrRestoreLastPos(Stream zipFileStream, long nextSignatureOffset, ref long lastHeaderOffset, ref long nextBlockHeaderPos, ref long lastBlockEndPos)
         {
             var prevPos = zipFileStream.Position;
             //do not try to read deflate block that would exceed next signature
@@ -167,8 +173,10 @@ namespace Zennorio.ZipRecovery
                 {
                     lastHeaderOffset = prevPos;
                     nextBlockHeaderPos = prevPos + DeflateStoredBlockHeader.TotalSize + deflateBlockHeaderMaybe.Value.BlockLength;
+                    if (deflateBlockHeaderMaybe.Value.IsLastBlock)
+                        lastBlockEndPos = nextBlockHeaderPos;
                     //avoid reading next block header that would exceed next signature
-                    if (nextBlockHeaderPos + DeflateStoredBlockHeader.TotalSize > nextSignatureOffset)
+                    else if (nextBlockHeaderPos + DeflateStoredBlockHeader.TotalSize > nextSignatureOffset)
                         nextBlockHeaderPos = UNKNOWN_POS;
                     return true;
                 }
