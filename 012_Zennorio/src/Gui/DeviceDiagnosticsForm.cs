@@ -1295,9 +1295,12 @@ namespace Zennorio.Gui
             // 
             this.tableLayoutPanel1.AutoSize = true;
             this.tableLayoutPanel1.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-            this.tableLayoutPanel1.ColumnCount = 2;
+            // A third, empty column: Mono sizes the columns by the table that spans the first two only
+            // when that span ends before the last column, and it would widen a Percent second column
+            // to the whole table.
+            this.tableLayoutPanel1.ColumnCount = 3;
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
-            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
             this.tableLayoutPanel1.Controls.Add(this.Table_TableLayoutPanel, 0, 1);
             this.tableLayoutPanel1.Controls.Add(this.TotalHitsValue_Label, 1, 0);
             this.tableLayoutPanel1.Controls.Add(this.Close_Button, 1, 2);

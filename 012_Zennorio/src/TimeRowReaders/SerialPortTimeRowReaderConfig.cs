@@ -350,6 +350,9 @@ namespace Zennorio.TimeRowReaders
             FindBluetoothButton.Width = maxWidth;
             FindCableButton.AutoSize = false;
             FindCableButton.Width = maxWidth;
+            // Mono leaves the cable button, which spans the last two columns, out of their widths, so
+            // the first of them gets what the refresh button's column lacks, as Windows gives it.
+            tableLayoutPanel1.ColumnStyles[3] = new ColumnStyle(SizeType.Absolute, maxWidth - RefreshSerialPorts_Button.Width - RefreshSerialPorts_Button.Margin.Horizontal);
         }
 
         private void InvokeIfRequired(Action action)
