@@ -131,13 +131,23 @@ namespace Zennorio.Tests
             OnUiThread(e =>
             {
                 e.Panel.SelectedWindModel = WindModel.EN1991;
-                e.Panel.SelectedTerrainCategory = TerrainCategory.Village;
+                e.Panel.SelectedTerrainCategory = TerrainCategory.City;
+                e.Panel.SelectedCrownModel = CrownModel.Drawn;
                 e.Panel.EN1991BaseWindVelocityInMps = 23.6;
                 e.Panel.DryAirTemperatureInCelsius = 5;
                 e.Pump();
 
+                // a language switch, as Options makes it, keeps the choices and changes no data
+                var changed = false;
+                e.Tree.Root.HardDataChangedCallback = () => changed = true;
+                foreach (var language in new[] { "hu-HU", "en-US" })
+                    TestApp.Translator.Language = TestApp.Translator.FindLanguageByCode(language);
+                e.Pump();
+                Assert.False(changed);
+                Assert.Equal(WindModel.EN1991, e.Panel.SelectedWindModel);
+                Assert.Same(TerrainCategory.City, e.Panel.SelectedTerrainCategory);
                 Assert.Equal(WindModel.EN1991, e.Crown.WindModelToUse.Value);
-                Assert.Same(TerrainCategory.Village, e.Crown.TerrainCategory.Value);
+                Assert.Same(TerrainCategory.City, e.Crown.TerrainCategory.Value);
                 Assert.Equal(23.6, e.Crown.EN1991BaseWindVelocity.Value, 6);
                 Assert.Equal(5, e.Crown.DryAirTemperatureInCelsius.Value, 6);
             });

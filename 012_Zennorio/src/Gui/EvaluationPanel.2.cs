@@ -165,11 +165,13 @@ namespace Zennorio.Gui
 		private void LanguageChanged(object sender, EventArgs e)
 		{
 			// The combo box items are translated strings, so they are rebuilt whenever the
-			// language changes.
+			// language changes. The choices are kept, and the rebuild is not reported as a change.
+			this.IsLoadingInitialWindModel = true;
 			this.LoadWindModelItems();
 			this.LoadTerrainCategoryItems();
 			this.LoadCrownModelItems();
 			this.LoadTiltDirectionItems();
+			this.IsLoadingInitialWindModel = false;
 
 			this.UpdateGlobalSafetyFactorText();
 
@@ -710,6 +712,7 @@ namespace Zennorio.Gui
 			this.WindModel_ComboBox.SuspendLayout();
 			this.WindModel_ComboBox.BeginUpdate();
 
+			int selectedIndex = this.WindModel_ComboBox.SelectedIndex;
 			this.WindModel_ComboBox.Items.Clear();
 
 			// The enum values and their translated names are kept in the same order, so a combo
@@ -720,11 +723,8 @@ namespace Zennorio.Gui
 			this.windModelNames = windModels.Select(v => evalTranslations.ToWindModel(v)).ToArray();
 			this.WindModel_ComboBox.Items.AddRange(this.windModelNames);
 
-			// The first model is chosen only when nothing is selected yet.
-			if (this.WindModel_ComboBox.SelectedIndex == -1)
-			{
-				this.WindModel_ComboBox.SelectedIndex = 0;
-			}
+			// The previous model is kept; the first model is chosen only when nothing was selected yet.
+			this.WindModel_ComboBox.SelectedIndex = Math.Max(selectedIndex, 0);
 
 			this.WindModel_ComboBox.EndUpdate();
 			this.WindModel_ComboBox.ResumeLayout();

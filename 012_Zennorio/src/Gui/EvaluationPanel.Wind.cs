@@ -77,6 +77,7 @@ namespace Zennorio.Gui
         private void LoadTerrainCategoryItems()
         {
             TerrainCategory_ComboBox.BeginUpdate();
+            var selectedIndex = TerrainCategory_ComboBox.SelectedIndex;
             TerrainCategory_ComboBox.Items.Clear();
 
             terrainCategoryValues = TerrainCategory.GetAll();
@@ -86,10 +87,9 @@ namespace Zennorio.Gui
 
             TerrainCategory_ComboBox.Items.AddRange(terrainCategoryNames);
 
-            // Clearing removes the selection, so the first category is selected. An empty category
-            // list would throw here.
-            if (TerrainCategory_ComboBox.SelectedIndex == -1)
-                TerrainCategory_ComboBox.SelectedIndex = 0;
+            // The previous category is kept; the first is selected only when nothing was selected
+            // yet. An empty category list would throw here.
+            TerrainCategory_ComboBox.SelectedIndex = Math.Max(selectedIndex, 0);
 
             TerrainCategory_ComboBox.EndUpdate();
         }

@@ -100,7 +100,8 @@ namespace Zennorio.TreeProperties
 
         /// <summary>
         /// When the current file is a default template, a language change loads the default
-        /// template of the new language (the first match in sorted order). The menu is refilled
+        /// template of the new language (the first match in sorted order), unless that is the one
+        /// already shown: loading it again would flag the project as changed. The menu is refilled
         /// only under the language filter.
         /// </summary>
         void OnLanguageChanged(object sender, EventArgs e)
@@ -114,7 +115,8 @@ namespace Zennorio.TreeProperties
                 foreach (var fn in filenames)
                     if (TreePropertyList.IsDefaultPath(fn))
                     {
-                        LoadListFromFullPath(fn);
+                        if (fn != CurrentFilePath)
+                            LoadListFromFullPath(fn);
                         break;
                     }
         }
