@@ -323,7 +323,7 @@ namespace Zennorio.Tests
             {
                 string f3d = SaveEditedProject(host, "shared.f3d");
                 host.Open(f3d);
-                var imported = host.Open(WriteF3dx(Path.ChangeExtension(f3d, ".f3dx")));
+                var imported = host.Open(WriteF3dx(Path.ChangeExtension(f3d, ".f3dx"), speciesId: 4)); // Quercus robur
                 host.DialogCaptions.Clear();
 
                 imported.page.SaveKeysPressed(imported.page, EventArgs.Empty);
@@ -331,6 +331,11 @@ namespace Zennorio.Tests
 
                 Assert.Equal("File in use", host.DialogCaptions[0]);
                 Assert.Null(imported.Content.F3dFile);
+
+                // a panel of this second tab fills the page below the panel buttons
+                var panels = Ui.Field<ProjectPanel>(imported, "gui");
+                panels.SelectPanel(Ui.Field<SpatialController>(imported, "spatial_cnt").Panel);
+                Assert.Equal(new Rectangle(0, 32, panels.Width, panels.Height - 32), panels.SelectedPanel.Bounds);
             });
         }
 

@@ -104,6 +104,9 @@ namespace Zennorio.Gui {
                 // selected_panel is assigned before Show and OnPanelChanged, so handlers and
                 // SelectedPanel already see the new tab.
                 selected_panel = panel;
+                // Sized again as AddPanel sizes it: Mono's anchor layout leaves hidden panels at
+                // their old size.
+                selected_panel.Panel.SetBounds(0, 32, this.ClientSize.Width, this.ClientSize.Height - 32);
                 selected_panel.Panel.Show();
                 selected_panel.Panel.Select();
                 selected_panel.Button.BackColor = SystemColors.Highlight;
@@ -163,8 +166,8 @@ namespace Zennorio.Gui {
             
             panel.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom);
             // The panel starts 32 pixels down, below the 30-pixel toolbar, and fills the rest. The
-            // anchor keeps it sized with the control. For example, at 473x276 the panel gets
-            // 473x244.
+            // anchor keeps the shown panel sized with the control, and SelectPanel sizes a panel
+            // again as it is shown. For example, at 473x276 the panel gets 473x244.
             panel.SetBounds(0, 32, this.ClientSize.Width, this.ClientSize.Height - 32);
             // Panels stay hidden until selected, because SelectedPanel reports the first visible
             // one.
