@@ -230,8 +230,7 @@ namespace Zennorio.Tests
                 var project = host.New();
 
                 // a language switch there and back, as Options makes it, changes nothing
-                foreach (var language in new[] { "hu-HU", "en-US" })
-                    TestApp.Translator.Language = TestApp.Translator.FindLanguageByCode(language);
+                TestApp.SwitchLanguage("hu-HU", "en-US");
                 host.Pump(() => false, 300);
                 Assert.Equal("New project", project.page.Text);
                 Assert.IsType<BasicsPanel>(((ProjectPanel)project.page.Controls[0]).SelectedPanel);

@@ -140,8 +140,7 @@ namespace Zennorio.Tests
                 // a language switch, as Options makes it, keeps the choices and changes no data
                 var changed = false;
                 e.Tree.Root.HardDataChangedCallback = () => changed = true;
-                foreach (var language in new[] { "hu-HU", "en-US" })
-                    TestApp.Translator.Language = TestApp.Translator.FindLanguageByCode(language);
+                TestApp.SwitchLanguage("hu-HU", "en-US");
                 e.Pump();
                 Assert.False(changed);
                 Assert.Equal(WindModel.EN1991, e.Panel.SelectedWindModel);

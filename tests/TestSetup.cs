@@ -42,6 +42,13 @@ namespace Zennorio.Tests
 
         public static AppPaths Paths => (AppPaths)Registry.GetOne<IApplicationPaths>();
 
+        /// <summary>Switches the program's language to each code in turn, as Options does.</summary>
+        public static void SwitchLanguage(params string[] codes)
+        {
+            foreach (var code in codes)
+                Translator.Language = Translator.FindLanguageByCode(code);
+        }
+
         static Registry Start()
         {
             var r = new Registry();
