@@ -116,6 +116,19 @@ namespace Zennorio.Tests
                 Assert.False(host.BasicsPanel.TaxonomyRecentListView.Enabled);
                 host.Panels.SelectPanel(host.SpatialPanel);
                 Assert.Same(host.SpatialPanel, host.Panels.SelectedPanel);
+
+                // each selection lays Basics out again: its boxes keep their size, Tree Properties its place
+                host.Panels.SelectPanel(host.BasicsPanel);
+                host.Pump(100);
+                var options = Field<GroupBox>(host.BasicsPanel, "SensorType_GroupBox");
+                var treeProperties = Field<TreePropertiesControl>(host.BasicsPanel, "treePropertiesControl");
+                var before = (options.Height, treeProperties.Top);
+                for (int i = 0; i < 3; i++)
+                {
+                    host.Panels.SelectPanel(host.BasicsPanel);
+                    host.Pump(100);
+                }
+                Assert.Equal(before, (options.Height, treeProperties.Top));
             }, () => Program.RecentTreeSpeciesList.Set(new TaxonomyNode[0]));
         }
 

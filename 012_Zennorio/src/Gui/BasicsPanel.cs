@@ -485,7 +485,6 @@ namespace Zennorio.Gui
             //
             // SensorType_GroupBox
             //
-            this.SensorType_GroupBox.AutoSize = true;
             this.SensorType_GroupBox.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.SensorType_GroupBox.Controls.Add(this.tableLayoutPanel2);
             this.SensorType_GroupBox.Dock = DockStyle.Fill;
@@ -606,7 +605,6 @@ namespace Zennorio.Gui
             //
             // notesGroupBox
             //
-            this.notesGroupBox.AutoSize = true;
             this.notesGroupBox.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.notesGroupBox.Controls.Add(this.notesTextBox);
             this.notesGroupBox.Dock = DockStyle.Fill;
