@@ -242,11 +242,12 @@ namespace Zennorio.View
 
 			public object Clone()
 			{
-				// Clone copies Labeled, LabelColor, Font and Visible, but not ShowUnit or
-				// Decimals, which keep the values from the constructor. The Font instance is
-				// shared with the original, not copied.
+				// Clone copies Labeled, LabelColor, Font, Visible, ShowUnit and Decimals. The
+				// Font instance is shared with the original, not copied.
 				Line line = new Line(this.Step, this.UnscaledWidth, this.Color);
 				line.Labeled = Labeled;
+				line.ShowUnit = ShowUnit;
+				line.Decimals = Decimals;
 				line.LabelColor = LabelColor;
 				line.Font = Font;
 				line.Visible = Visible;
