@@ -76,13 +76,12 @@ namespace Zennorio.View
 		public CharacterSet Add(char low, char high)
 		{
 			CheckReadOnly();
-			// When high is char.MaxValue, i <= high is always true and ++i wraps to zero, so this
-			// loop never ends.
-			for (char i = low; i <= high; ++i)
+			// An int counter is used so that the loop also ends when high is char.MaxValue.
+			for (int i = low; i <= high; ++i)
 			{
 				try
 				{
-					set.Add(i, true);
+					set.Add((char)i, true);
 				}
 				catch (System.ArgumentException)
 				{ /* ignore */ }
@@ -124,10 +123,10 @@ namespace Zennorio.View
 		public CharacterSet Remove(char low, char high)
 		{
 			CheckReadOnly();
-			// Same wraparound applies when high is char.MaxValue.
-			for (char i = low; i <= high; ++i)
+			// An int counter likewise lets the loop end when high is char.MaxValue.
+			for (int i = low; i <= high; ++i)
 			{
-				set.Remove(i);
+				set.Remove((char)i);
 			}
 			return this;
 		}
