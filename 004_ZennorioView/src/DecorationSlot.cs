@@ -67,6 +67,7 @@ namespace Zennorio.View
         {
             // Slots start visible, so adding decorations is enough to show them.
             Visible = true;
+            Normal = new Vector3D(0, 0, 1);
             // The list is created once and only exposed through a private setter, so callers add
             // to and remove from this instance rather than replacing it.
             Decorations = new List<Decoration>();
