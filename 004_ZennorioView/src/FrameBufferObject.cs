@@ -64,9 +64,9 @@ namespace Zennorio.View
             Gl.glFramebufferRenderbufferEXT(Gl.GL_FRAMEBUFFER_EXT, Gl.GL_DEPTH_ATTACHMENT_EXT, Gl.GL_RENDERBUFFER_EXT, this.rb_depth_id);
 
             // test fbo
-            if (Gl.glCheckFramebufferStatusEXT(Gl.GL_FRAMEBUFFER_EXT) == 0)
+            if (Gl.glCheckFramebufferStatusEXT(Gl.GL_FRAMEBUFFER_EXT) != Gl.GL_FRAMEBUFFER_COMPLETE_EXT)
             {
-                // Only a status of 0 is treated as failure here.
+                // Any status other than complete is treated as failure here.
                 throw new System.ApplicationException("Failed to setup FBO.");
             }
         }

@@ -53,7 +53,7 @@ namespace Tao.OpenGl
         public const int GL_FRAMEBUFFER_EXT = 0x8D40;
         public const int GL_RENDERBUFFER_EXT = 0x8D41;
 
-        private const int GL_FRAMEBUFFER_COMPLETE_EXT = 0x8CD5;
+        public const int GL_FRAMEBUFFER_COMPLETE_EXT = 0x8CD5;
 
         private static readonly object sync = new object();
         private static readonly HashSet<int> enabled = new HashSet<int>();
