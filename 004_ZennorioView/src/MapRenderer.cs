@@ -50,10 +50,10 @@ namespace Zennorio.View {
 				break;
 			}
 
-			// The map is indexed as [column, row]. A map with fewer than 2 rows or columns makes
-			// the loop bounds negative, so the != conditions never stop it.
-			for (int i = 0; i != Map.RowCount - 1; i++) {
-				for (int j = 0; j != Map.ColumnCount - 1; j++) {
+			// The map is indexed as [column, row]. A map with fewer than 2 rows or columns has
+			// no cells, so nothing is drawn.
+			for (int i = 0; i < Map.RowCount - 1; i++) {
+				for (int j = 0; j < Map.ColumnCount - 1; j++) {
 					// make a flag array, mutating false:
 					// if the value is zero, then that vertex isn't
 					// going to be drawn
