@@ -5,6 +5,7 @@ using Tao.Platform.Windows;
 
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 namespace Zennorio.View {
 
@@ -71,12 +72,22 @@ namespace Zennorio.View {
 				ImageLockMode.WriteOnly,
 				PixelFormat.Format32bppArgb);
 			// BGRA bytes match Format32bppArgb's memory layout, so no channel swap is needed.
-			Gl.glReadPixels(source.X, source.Y, source.Width, source.Height,
-				Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, data.Scan0);
-			bmp.UnlockBits(data);
+			int rowBytes = source.Width * 4;
+			byte[] pixels = new byte[rowBytes * source.Height];
+			GCHandle handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+			try {
+				Gl.glReadPixels(source.X, source.Y, source.Width, source.Height,
+					Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, handle.AddrOfPinnedObject());
+			} finally {
+				handle.Free();
+			}
 
-			// GL rows run bottom-up; this flips the bitmap vertically into top-down order.
-			bmp.RotateFlip(RotateFlipType.Rotate180FlipX);
+			// GL rows run bottom-up; they are written into the locked region in top-down order.
+			for (int y = 0; y < source.Height; y++) {
+				Marshal.Copy(pixels, (source.Height - 1 - y) * rowBytes,
+					new IntPtr(data.Scan0.ToInt64() + (long)y * data.Stride), rowBytes);
+			}
+			bmp.UnlockBits(data);
 		}
 
 
