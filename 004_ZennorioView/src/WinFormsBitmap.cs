@@ -154,11 +154,13 @@ namespace Zennorio.View {
 		public static void CopyPixels(byte[] srcBuffer, Size srcSize, Bitmap dstBitmap, Point dstPos) {
 			if (dstBitmap is null)
 				throw new ArgumentNullException(nameof(dstBitmap));
-			// srcSize must fit inside dstBitmap at dstPos, and srcBuffer is copied as one block,
-			// so it should hold exactly the locked rows.
+			// srcSize must fit inside dstBitmap at dstPos, and srcBuffer is copied row by row,
+			// so it should hold srcSize rows packed without padding.
 			var data = dstBitmap.LockBits(new Rectangle(dstPos, srcSize), ImageLockMode.WriteOnly, PixelFormat);
 			try {
-				Marshal.Copy(srcBuffer, 0, data.Scan0, srcBuffer.Length);
+				int rowBytes = srcSize.Width * bytesPerPixel;
+				for (int y = 0; y < srcSize.Height; y++)
+					Marshal.Copy(srcBuffer, y * rowBytes, IntPtr.Add(data.Scan0, y * data.Stride), rowBytes);
 			} finally {
 				dstBitmap.UnlockBits(data);
 			}
