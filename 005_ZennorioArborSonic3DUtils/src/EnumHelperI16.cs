@@ -258,9 +258,12 @@ namespace Zennorio.ArborSonic3D.Utils
 			}
 			result = (TEnum)Enum.Parse(EnumHelperI16<TEnum>.s_EnumType, sValue);
 			EnumHelperI16<TEnum>.s_ValuesByNames.Add(sValue, result);
-			// Throws if the parsed value already has a cached name, for example numeric text for a
-			// defined value.
-			EnumHelperI16<TEnum>.s_NamesByValues.Add(result, sValue);
+			// A parsed value that already has a cached name, for example numeric text for a
+			// defined value, keeps that name.
+			if (!EnumHelperI16<TEnum>.s_NamesByValues.ContainsKey(result))
+			{
+				EnumHelperI16<TEnum>.s_NamesByValues.Add(result, sValue);
+			}
 			return result;
 		}
 
@@ -289,7 +292,10 @@ namespace Zennorio.ArborSonic3D.Utils
 			}
 			result2 = (TEnum)Enum.Parse(EnumHelperI16<TEnum>.s_EnumType, sValue);
 			EnumHelperI16<TEnum>.s_ValuesByNames.Add(sValue, result2);
-			EnumHelperI16<TEnum>.s_NamesByValues.Add(result2, sValue);
+			if (!EnumHelperI16<TEnum>.s_NamesByValues.ContainsKey(result2))
+			{
+				EnumHelperI16<TEnum>.s_NamesByValues.Add(result2, sValue);
+			}
 			return result2;
 		}
 
@@ -538,7 +544,10 @@ namespace Zennorio.ArborSonic3D.Utils
 			}
 			value2 = Enum.GetName(EnumHelperI16<TEnum>.s_EnumType, value);
 			EnumHelperI16<TEnum>.s_NamesByValues.Add(value, value2);
-			EnumHelperI16<TEnum>.s_ValuesByNames.Add(value2, value);
+			if (value2 != null)
+			{
+				EnumHelperI16<TEnum>.s_ValuesByNames.Add(value2, value);
+			}
 			return value2;
 		}
 
