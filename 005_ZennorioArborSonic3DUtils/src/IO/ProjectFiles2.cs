@@ -378,7 +378,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO
 
             private string ToRelativeZipPath(string path)
             {
-                path = Path.GetFullPath(path);
+                path = Path.GetFullPath(Path.Combine(extractionDirPath, path));
 
                 // Produces a forward-slash path relative to the extraction folder, e.g.
                 // "recordings/a.bin"; a folder gets a trailing "/" so folder items can match it.
@@ -622,6 +622,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO
                         {
                             //There has been a problem saving the file
                             FLog.Error("Failed to write ZIP entry! (" + entrySource.FullFilePath + ")", ex);
+                            throw;
                         }
                     }
                 }
