@@ -185,6 +185,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                 foreach (var element in GetVariationsFrom(list, array, iEnumerateFrom + 1)) {
                     yield return element;
                 }
+                list[iEnumerateFrom + 1] = ValidOtherLetters.GetEnumerator();
             }
         }
 
@@ -202,11 +203,10 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                         foreach (string potentialName in Setting.GetVariationsFrom(list, array, 0)) {
                             yield return potentialName;
                         }
-                        // The enumerators are rewound before the next name length starts.
-                        foreach (IEnumerator<char> e in list) {
-                            e.Reset();
-                        }
+                        // The first enumerator is renewed before the next name length starts.
+                        list[0] = ValidFirstLetters.GetEnumerator();
                         list.Add(ValidOtherLetters.GetEnumerator());
+                        array = new char[list.Count];
                     }
                 }
             }
@@ -249,9 +249,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                             if (node == null) {
                                 return null;
                             }
-                        }
-
-                        if (node.IsObject) {
+                        } else if (node.IsObject) {
                             var objectNode = (SettingObject)node;
                             // A missing field ends the walk with null instead of throwing.
                             if (!objectNode.TryGetValue((string)element, out node)) {
