@@ -165,6 +165,9 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
         ISettingNode[] Zennorio.ArborSonic3D.Utils.Collections.IReadOnlyCollection<ISettingNode>.ToArray {
             get {
                 ISettingNode[] array = new ISettingNode[Count];
+                if (array.Length == 0) {
+                    return array;
+                }
                 ((Zennorio.ArborSonic3D.Utils.Collections.IReadOnlyCollection<ISettingNode>)this).CopyTo(array, 0);
                 return array;
             }
@@ -315,6 +318,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                     break;
                 }
             }
+            RenameFrom(index + 1);
         }
 
 
@@ -334,6 +338,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                     throw CallInfo.DecorateException(new ArgumentException("Tried to tie a node into a setting tree, while it's already a part of another tree!"));
                 }
             } else {
+                ISettingArray original = index < this.Count ? this[index] : null;
                 switch (item.ItemType) {
                     case SettingNodeType.Value:
                     {
@@ -356,6 +361,9 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                         o.SetNameAndParent(index.ToString(CultureInfo.InvariantCulture), this);
                         break;
                     }
+                }
+                if (original != null) {
+                    SetChildNameAndParent(original, string.Empty, null);
                 }
             }
         }
@@ -393,6 +401,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                     break;
                 }
             }
+            RenameFrom(index);
         }
 
 
@@ -599,6 +608,26 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
         internal void SetNameAndParent() {
             this.sName = string.Empty;
             this.parent = null;
+        }
+
+        private void RenameFrom(int iStart) {
+            for (int i = iStart; i < this.Count; ++i) {
+                SetChildNameAndParent(this[i], i.ToString(CultureInfo.InvariantCulture), this);
+            }
+        }
+
+        private static void SetChildNameAndParent(ISettingArray item, string sNewName, ISettingNode newParent) {
+            switch (item.ItemType) {
+                case SettingNodeType.Value:
+                    ((SettingArrayOfValues)item).SetNameAndParent(sNewName, newParent);
+                    break;
+                case SettingNodeType.Object:
+                    ((SettingArrayOfObjects)item).SetNameAndParent(sNewName, newParent);
+                    break;
+                case SettingNodeType.Array:
+                    ((SettingArrayOfArrays)item).SetNameAndParent(sNewName, newParent);
+                    break;
+            }
         }
     }
 }
