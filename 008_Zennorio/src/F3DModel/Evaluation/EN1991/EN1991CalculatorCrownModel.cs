@@ -126,10 +126,10 @@ namespace Zennorio.F3DModel.Evaluation.EN1991 {
 			maxHeight -= MinHeightInMeters;
 
 			// Map the point to have an area inside the crown
-			minHeight = Math.Max(0, minHeight);
+			minHeight = Math.Min(HeightInMeters, Math.Max(0, minHeight));
 			// Clamping keeps the slice formulas within their valid range; a range fully outside
-			// the crown leaves max below min and gives a negative or NaN area.
-			maxHeight = Math.Min(HeightInMeters, maxHeight);
+			// the crown collapses to an empty slice with zero area.
+			maxHeight = Math.Max(0, Math.Min(HeightInMeters, maxHeight));
 
 			double areaInSquareMeters;
 
