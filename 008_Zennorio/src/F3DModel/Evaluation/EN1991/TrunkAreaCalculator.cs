@@ -126,16 +126,17 @@ namespace Zennorio.F3DModel.Evaluation.EN1991
                     totalArea += area;
 
                     double centroidHeight = GetTrapezoidCentroidHeightFromBottom(sliceBottom, sliceTop, sliceHeight);
-                    // The centre starts at the bottom of the first overlapping segment, and each
-                    // segment's centroid offset is then added on.
+                    // Each segment's centroid height is weighted by its area and summed; the sum
+                    // is divided by the total area after the loop.
                     if (double.IsNaN(centerHeight))
                     {
-                        centerHeight = hMin;
+                        centerHeight = 0;
                     }
-                    centerHeight += centroidHeight;
+                    centerHeight += area * (hMin + centroidHeight);
                 }
             }
 
+            centerHeight /= totalArea;
             return totalArea;
         }
 
