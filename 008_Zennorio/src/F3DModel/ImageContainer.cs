@@ -52,8 +52,8 @@ namespace Zennorio.F3DModel
                 File.Delete(f);
             }
 
-            // IsFileEmpty throws if a listed file disappears before it is checked.
-            return filePaths.Where(path => !IsFileEmpty(path)).Select(path => Path.GetFileName(path)).ToArray();
+            // Deleted empty files are left out of the result.
+            return filePaths.Except(filesForDeletion).Select(path => Path.GetFileName(path)).ToArray();
         }
 
         /// <summary>
