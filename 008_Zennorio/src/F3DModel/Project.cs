@@ -357,8 +357,8 @@ namespace Zennorio.F3DModel
             var location = ReadLatLong(element, XmlKey.GpsLocation_Android_Latitude, XmlKey.GpsLocation_Android_Longitude, XmlKey.GpsLocation_Android_Timestamp);
             var batteryBoxLocation = ReadLatLong(element, XmlKey.GpsLocation_BatteryBox_Latitude, XmlKey.GpsLocation_BatteryBox_Longitude, XmlKey.GpsLocation_BatteryBox_Timestamp);
             project.GpsLocations = ProjectLocations.From(
-                android: batteryBoxLocation,
-                batteryBox: location,
+                android: location,
+                batteryBox: batteryBoxLocation,
                 unknownLocationSource: null);
 
             var notes = XElementHelper.FindFirst(element, XmlKey.Notes);
