@@ -261,8 +261,36 @@ namespace Zennorio.F3DModel
                 val = -1;
 
             double theta = Math.Acos(val);
-            // Near zero, theta/(2 sin theta) tends to 0.5. Near theta = pi sin goes to 0 and the
-            // division grows without bound.
+
+            if (val < 0)
+            {
+                // Past 90 degrees the axis is read from the symmetric part, which stays well
+                // conditioned up to theta = pi, where the antisymmetric part vanishes.
+                double oneMinusCos = 1 - val;
+                int a = 0;
+                if (rotationMatrix[4] > rotationMatrix[a * 4])
+                    a = 1;
+                if (rotationMatrix[8] > rotationMatrix[a * 4])
+                    a = 2;
+
+                double[] axis = new double[3];
+                axis[a] = Math.Sqrt(Math.Max(0, (rotationMatrix[a * 4] - val) / oneMinusCos));
+                for (int b = 0; b < 3; b++)
+                {
+                    if (b != a)
+                        axis[b] = (rotationMatrix[a * 3 + b] + rotationMatrix[b * 3 + a]) / (2 * oneMinusCos * axis[a]);
+                }
+
+                double sign = (rotationMatrix[7] - rotationMatrix[5]) * axis[0]
+                    + (rotationMatrix[2] - rotationMatrix[6]) * axis[1]
+                    + (rotationMatrix[3] - rotationMatrix[1]) * axis[2];
+                double scale = sign < 0 ? -theta : theta;
+
+                return new[] { axis[0] * scale, axis[1] * scale, axis[2] * scale };
+            }
+
+            // Near zero, theta/(2 sin theta) tends to 0.5. Angles past 90 degrees are handled
+            // above, so sin stays away from zero here.
             double delta = Math.Abs(theta) > ThetaEpsilon ? theta / (2 * Math.Sin(theta)) : 0.5;
 
             return new[]
