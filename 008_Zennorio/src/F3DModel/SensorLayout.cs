@@ -867,8 +867,8 @@ namespace Zennorio.F3DModel
 			// The last two raw-data slots are PD and BT, which were already set above.
 			for(int i = 0; i < rawDataCount - 2; ++i) {
 				var indexes = GetRawIrregularIndexes(i, snapshot);
-				var C = PlaneCoordinates[indexes.Value.Key];
-				var D = PlaneCoordinates[indexes.Value.Value];
+				var C = PlaneCoordinates[ToSensorIndex(indexes.Value.Key, false)];
+				var D = PlaneCoordinates[ToSensorIndex(indexes.Value.Value, false)];
 				// Both ends are moved outward from the centroid by the old PD, restoring the
 				// outline distances that the Irregular inputs expect.
 				var pC = center + (C - center).Normalize() * ((C - center).Length + oldPD);
@@ -1813,8 +1813,11 @@ namespace Zennorio.F3DModel
 			var PD = layoutInputs.Parameters.TryGetValue(ParameterNames.PD, out var pd) ? pd : settings.LastValidPD;
 			var BT = layoutInputs.Parameters.TryGetValue(ParameterNames.BT, out var bt) ? bt : settings.LastValidBT;
 
-			// Setting the shape directly skips SetShape, so the defaults are not applied and
-			// Ludwig sensors are not turned off here.
+			// Setting the shape directly skips SetShape, so the defaults are not applied;
+			// Ludwig sensors are turned off first.
+			if(HasLudwigSensors) {
+				SetSensorCount(false, RegularSensorCount, false, out _);
+			}
 			layoutInputs.Shape = SensorLayoutShape.Optocaliper;
 			layoutInputs.Parameters.Clear();
 
