@@ -64,8 +64,8 @@ namespace Zennorio.F3DModel.Velocity
                 if(Intersection.Line2DWithSection2D(r, e, this.planeCoords[i], this.planeCoords[j], out var p)
                     == Intersection.Result.Exact)
                 {
-                    // t is the position along e2; the division avoids the zero component of e2.
-                    double t = e2.X == 0 ? (p.Y - r.Y) / e2.Y : (p.X - r.X) / e2.X;
+                    // t is the position along e2; the division uses the larger component of e2.
+                    double t = Math.Abs(e2.X) < Math.Abs(e2.Y) ? (p.Y - r.Y) / e2.Y : (p.X - r.X) / e2.X;
                     intersectionPoints.Add(new PolygonIntersectionPoint { T = t, I = i, J = j, IntersectionPoint = p });
                 }
             }
