@@ -85,7 +85,8 @@ namespace Zennorio.F3DModel.Velocity
             {
                 for (int j = 0; j != n; j++)
                 {
-                    if (i != j)
+                    if (i != j && (Math.Abs(i - j) == 1 || Math.Abs(i - j) == n - 1 || Math.Abs(i - j) == 2 ||
+                        Math.Abs(i - j) == n - 2))
                     {
                         if (minraw > symm_avg_times[i, j])
                         {
@@ -108,10 +109,11 @@ namespace Zennorio.F3DModel.Velocity
             {
                 for (int j = 0; j != n; j++)
                 {
-                    // The fit uses first and second ring neighbors only and skips the single
-                    // smallest and largest averaged time, which are the likeliest outliers.
+                    // The fit uses first and second ring neighbors only and skips the smallest and
+                    // largest averaged time among them (both mirrored entries), the likeliest outliers.
                     if ((Math.Abs(i - j) == 1 || Math.Abs(i - j) == n - 1 || Math.Abs(i - j) == 2 ||
-                        Math.Abs(i - j) == n - 2) && (i != minx || j != miny) && (i != maxx || j != maxy))
+                        Math.Abs(i - j) == n - 2) && (i != minx || j != miny) && (i != maxx || j != maxy) &&
+                        (i != miny || j != minx) && (i != maxy || j != maxx))
                     {
                         // tetti is the angle between the two sensors as seen from the origin,
                         // folded to 0..pi.
