@@ -57,16 +57,20 @@ namespace Zennorio.F3DModel.Velocity
                         // Rows are indexed by sending sensor; each TimeRow holds one repeated tap,
                         // and Data[j] is the time received at sensor j.
                         var row_data = rows[i];
+                        int valid = 0;
                         for (int get = 0; get < row_data.Length; get++)
                         {
-                            // A missing reading counts as zero but still enters the divisor below,
-                            // so gaps pull the average down: readings 100, null, 200 give 100, not
-                            // 150.
-                            matr[i, j] += row_data[get].Data[j].GetValueOrDefault();
+                            // A missing reading is skipped and kept out of the divisor below:
+                            // readings 100, null, 200 give 150.
+                            if (row_data[get].Data[j] != null)
+                            {
+                                matr[i, j] += row_data[get].Data[j].Value;
+                                valid++;
+                            }
                         }
 
                         // An empty row would divide by zero here and leave NaN in that cell.
-                        matr[i, j] /= row_data.Length;
+                        matr[i, j] /= valid > 0 ? valid : row_data.Length;
                     }
                     else
                     {
