@@ -433,7 +433,7 @@ namespace Zennorio.F3DModel
 
 		public static void RemoveAll(this XElement element, string name)
 		{
-			foreach (var child in element.FindAll(name))
+			foreach (var child in element.FindAll(name).ToList())
 				child.Remove();
 		}
 	}
