@@ -227,7 +227,7 @@ namespace Zennorio
         /// </returns>
         public bool ReadBoolean(SettingPath path)
         {
-            return FindValue(path, create: false).ReadBoolean();
+            return FindValue(path, create: false)?.ReadBoolean() ?? false;
         }
         /// <summary>
         ///     The reader of the Boolean value at the specified value node path.
@@ -269,7 +269,7 @@ namespace Zennorio
         /// </returns>
         public int ReadInt32(SettingPath path)
         {
-            return FindValue(path, create: false).ReadInt32();
+            return FindValue(path, create: false)?.ReadInt32() ?? 0;
         }
         /// <summary>
         ///     The reader of the Int32 value at the specified value node path.
@@ -305,7 +305,7 @@ namespace Zennorio
         /// </returns>
         public long ReadInt64(SettingPath path)
         {
-            return FindValue(path, create: false).ReadInt64();
+            return FindValue(path, create: false)?.ReadInt64() ?? 0L;
         }
         /// <summary>
         ///     The reader of the Int64 value at the specified value node path.
@@ -350,7 +350,7 @@ namespace Zennorio
         /// </returns>
         public string ReadString(SettingPath path)
         {
-            return FindValue(path, create: false).ReadString();
+            return FindValue(path, create: false) is SettingValue value ? value.ReadString() : string.Empty;
         }
         /// <summary>
         ///     The reader of the String value at the specified value node path.
@@ -391,7 +391,7 @@ namespace Zennorio
         /// </returns>
         public double ReadDouble(SettingPath path)
         {
-            return FindValue(path, create: false).ReadDouble();
+            return FindValue(path, create: false)?.ReadDouble() ?? 0.0;
         }
         /// <summary>
         ///     The reader of the <see cref="double"/> value at the specified value node path.
