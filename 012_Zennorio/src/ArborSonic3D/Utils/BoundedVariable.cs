@@ -134,9 +134,11 @@ namespace Zennorio.ArborSonic3D.Utils
                         {
                             // Shifts by whole periods of (High - Low). For example, with bounds
                             // 0..10, the value 23 becomes 13 and then 3, and -4 becomes 6. If High
-                            // equals Low the period is zero, so any out-of-range value never
-                            // terminates the loop.
+                            // equals Low the period is zero, so the value is set to that single
+                            // bound.
                             this.value = value;
+                            if (HighBound == LowBound)
+                                this.value = LowBound;
                             while (LowBound > this.value)
                                 this.value += (HighBound - LowBound);
                             while (HighBound < this.value)
