@@ -65,9 +65,9 @@ namespace Zennorio.ArborSonic3D.Utils.Collections
         public virtual void CopyTo(T[] array, int iArrayIndex)
         {
             Ensure.IsNotNull(array, nameof(array));
-            // The index must lie inside the array even when Count is 0, so copying into an empty
-            // array always fails the range check.
-            Ensure.IsInRange(iArrayIndex, nameof(iArrayIndex), 0, 0.ToString(), array.Length - 1, "array.Length - 1");
+            // The index may equal array.Length, so copying an empty collection into an empty
+            // array passes the range check.
+            Ensure.IsInRange(iArrayIndex, nameof(iArrayIndex), 0, 0.ToString(), array.Length, "array.Length");
 
             var iCnt = Count;
             // Example: with array.Length 5, index 3 and Count 3, the end would be 6, which exceeds
@@ -99,7 +99,7 @@ namespace Zennorio.ArborSonic3D.Utils.Collections
         public virtual void CopyTo(Array array, int iArrayIndex)
         {
             Ensure.IsNotNull(array, nameof(array));
-            Ensure.IsInRange(iArrayIndex, nameof(iArrayIndex), 0, 0.ToString(), array.Length - 1, "array.Length - 1");
+            Ensure.IsInRange(iArrayIndex, nameof(iArrayIndex), 0, 0.ToString(), array.Length, "array.Length");
 
             var iCnt = Count;
             Ensure.IsLessThanOrEqualTo(iArrayIndex + iCnt, "iArrayIndex + iCnt", array.Length, "array.Length");
@@ -126,8 +126,7 @@ namespace Zennorio.ArborSonic3D.Utils.Collections
         }
 
         /// <summary>
-        /// An empty collection produces new T[0], and CopyTo's range check would reject index 0 on
-        /// it.
+        /// An empty collection produces new T[0], which CopyTo's range check accepts at index 0.
         /// </summary>
         public T[] ToArray
         {
