@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 using Zennorio.ArborSonic3D.Utils.Info;
@@ -244,6 +245,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// The cache key is the trimmed text, so numeric text such as "3" is cached like a name. It
         /// only becomes the value's name if the value had none yet.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static TEnum Parse(
             string sValue)
         {
@@ -270,6 +272,7 @@ namespace Zennorio.ArborSonic3D.Utils
             return value;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static TEnum Parse(
             string sValue,
             bool bIgnoreCase)
@@ -414,6 +417,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// Results are cached for any sbyte, including undefined ones, so each value is computed
         /// once.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool IsValid(sbyte underlyingValue)
         {
             bool bValid;
@@ -589,6 +593,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// An undefined value caches null here, so later calls skip reflection. Only a non-null
         /// name is added to the name-keyed table.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string GetName(TEnum value)
         {
             if (s_NamesByValues.TryGetValue(value, out string result))
@@ -607,6 +612,7 @@ namespace Zennorio.ArborSonic3D.Utils
             return result;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string GetName(sbyte underlyingValue)
         {
             if (s_NamesByUnderlying.TryGetValue(underlyingValue, out string result))
@@ -630,6 +636,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// names. With flags 1 "A" and 2 "B" and no member for 3, it gives "A, B". An invalid value
         /// yields null, and that null is cached.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string GetNameFromValid(sbyte underlyingValue)
         {
             string result = GetName(underlyingValue);
@@ -717,6 +724,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// <summary>
         /// Fills both flag caches the first time an uncached value is asked for.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static TEnum[] GetFlags(sbyte underlyingValue) //Fast after the fist invocation for underlying value
         {
             if (s_ValueFlagsByUnderlying.TryGetValue(underlyingValue, out TEnum[] result))
@@ -735,6 +743,7 @@ namespace Zennorio.ArborSonic3D.Utils
             return result;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void GetFlags(sbyte underlyingValue, out sbyte[] array)
         {
             if (s_UnderlyingFlagsByUnderlying.TryGetValue(underlyingValue, out array) == false)
@@ -760,6 +769,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// Undefined values are converted too, and they are cached the same way as declared
         /// members.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static TEnum ToObject(
             sbyte underlyingValue)
         {
