@@ -314,11 +314,11 @@ namespace Zennorio.ArborSonic3D.Utils
                 return result;
 
             result = (TEnum)Enum.Parse(s_EnumType, sValue);
-            // Each new spelling is added to both caches. Both use Add, so a fresh string that
-            // parses to a value already in s_NamesByValues, such as "1" for a named value, throws
-            // ArgumentException.
+            // Each new spelling is added to s_ValuesByNames, and to s_NamesByValues only when that
+            // value has no name there yet.
             s_ValuesByNames.Add(sValue, result);
-            s_NamesByValues.Add(result, sValue);
+            if (!s_NamesByValues.ContainsKey(result))
+                s_NamesByValues.Add(result, sValue);
             return result;
         }
 
@@ -349,7 +349,8 @@ namespace Zennorio.ArborSonic3D.Utils
 
                 result = (TEnum)Enum.Parse(s_EnumType, sValue);
                 s_ValuesByNames.Add(sValue, result);
-                s_NamesByValues.Add(result, sValue);
+                if (!s_NamesByValues.ContainsKey(result))
+                    s_NamesByValues.Add(result, sValue);
                 return result;
             }
         }
