@@ -320,7 +320,10 @@ namespace Zennorio.ArborSonic3D.Utils
             // Whatever it accepts is cached here under the trimmed input text.
             valueTemp = (TEnum)Enum.Parse( s_EnumType, sValue );
             s_ValuesByNames.Add( sValue, valueTemp );
-            s_NamesByValues.Add( valueTemp, sValue );
+            if (!s_NamesByValues.ContainsKey( valueTemp ))
+            {
+                s_NamesByValues.Add( valueTemp, sValue );
+            }
             return valueTemp;
         }
 
@@ -360,7 +363,10 @@ namespace Zennorio.ArborSonic3D.Utils
 
             valueTemp = (TEnum)Enum.Parse( s_EnumType, sValue );
             s_ValuesByNames.Add( sValue, valueTemp );
-            s_NamesByValues.Add( valueTemp, sValue );
+            if (!s_NamesByValues.ContainsKey( valueTemp ))
+            {
+                s_NamesByValues.Add( valueTemp, sValue );
+            }
             return valueTemp;
         }
 
