@@ -229,7 +229,7 @@ namespace Zennorio.ArborSonic3D.Utils
             {
                 // A value already mapped keeps its earlier name, so parsing an alias never renames
                 // a value.
-                s_NamesByValues.Add(theEnum, sValue);
+                s_NamesByValues.Add(theEnum, Enum.GetName(s_EnumType, theEnum));
             }
 
             return theEnum;
@@ -268,7 +268,7 @@ namespace Zennorio.ArborSonic3D.Utils
             s_ValuesByNames.Add(sValue, theEnum);
             if (!s_NamesByValues.ContainsKey(theEnum))
             {
-                s_NamesByValues.Add(theEnum, sValue);
+                s_NamesByValues.Add(theEnum, Enum.GetName(s_EnumType, theEnum));
             }
 
             return theEnum;
