@@ -28,7 +28,9 @@ namespace Zennorio.ArborSonic3D.Utils.IO
                 return fullPath;  // not a rooted path: returned unchanged
             // A path of 248 or more characters gets the prefix; shorter ones are returned trimmed.
             if (trimmedPath.Length >= MAX_PATH)
-                return Prefix + trimmedPath;
+                return trimmedPath.StartsWith(@"\\", StringComparison.Ordinal)
+                    ? Prefix + "UNC" + trimmedPath.Substring(1)
+                    : Prefix + trimmedPath;
             return trimmedPath;
         }
 
