@@ -80,7 +80,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO
             /// </summary>
             private string ToRelativeZipPath(string path)
             {
-                path = Path.GetFullPath(path);
+                path = Path.GetFullPath(Path.Combine(extractionDirPath, path));
                 string rel = GetRelativePath(path, extractionDirPath);
                 if (Directory.Exists(path))
                 {
@@ -148,7 +148,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO
 
                 FileSystemScanner scanner = filter == null
                     ? new FileSystemScanner((string)null, (string)null)
-                    : new FileSystemScanner(filter, filter);
+                    : new FileSystemScanner(filter);
                 scanner.ProcessFile += (object sender, ScanEventArgs e)
                     => {
                         if (!e.ContinueRunning)
@@ -323,6 +323,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO
                         catch (Exception ex)
                         {
                             FLog.Error($"Failed to write ZIP entry! ({fileEntry.FullFilePath})", ex);
+                            throw;
                         }
                     }
                     
