@@ -203,8 +203,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
 
     /// <summary>
     /// Only a detached item can be inserted. The name is set after base.Insert so it matches the
-    /// final position. The names of items already stored are left unchanged, so any that shift keep
-    /// their old index as their name.
+    /// final position. Items already stored that shift are renamed to their new index.
     /// </summary>
     public override void Insert(Int32 index, ISettingArray item)
     {
@@ -241,6 +240,27 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
           }
           break;
       }
+
+      RenameFrom(index + 1);
+    }
+
+    private void RenameFrom(Int32 iStart)
+    {
+      for (Int32 i = iStart; i < this.Count; i++)
+      {
+        String sIndexName = i.ToString(CultureInfo.InvariantCulture);
+        ISettingArray child = this[i];
+        if (child is SettingArrayOfValues values) values.SetNameAndParent(sIndexName, this);
+        else if (child is SettingArrayOfObjects objects) objects.SetNameAndParent(sIndexName, this);
+        else if (child is SettingArrayOfArrays arrays) arrays.SetNameAndParent(sIndexName, this);
+      }
+    }
+
+    private static void Detach(ISettingArray child)
+    {
+      if (child is SettingArrayOfValues values) values.SetNameAndParent();
+      else if (child is SettingArrayOfObjects objects) objects.SetNameAndParent();
+      else if (child is SettingArrayOfArrays arrays) arrays.SetNameAndParent();
     }
 
     /// <summary>
@@ -258,6 +278,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
         throw CallInfo.DecorateException(new ArgumentException("Tried to tie a node into a " +
           "setting tree, while it's already a part of another tree!"));
       }
+
+      ISettingArray oldItem = (index >= 0 && index < this.Count) ? this[index] : null;
 
       switch (item.ItemType)
       {
@@ -289,6 +311,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
           break;
 
       }
+
+      if (oldItem != null) Detach(oldItem);
     }
 
     /// <summary>
@@ -327,6 +351,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
           }
           break;
       }
+
+      RenameFrom(index);
     }
 
     public SettingArrayOfValues InsertArrayOfValues(Int32 iIndex)
