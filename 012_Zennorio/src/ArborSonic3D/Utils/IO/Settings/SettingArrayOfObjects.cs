@@ -318,8 +318,10 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 base.Insert(index, item);
 
                 // The name is set after the base insert, so if that insert throws the item keeps
-                // no parent. Items after the insertion point keep their old index names here.
+                // no parent. Items after the insertion point are then renumbered.
                 item.SetNameAndParent(index.ToString(CultureInfo.InvariantCulture), this as ISettingNode);
+                for(int i = index + 1; i < Count; ++i)
+                    this[i].SetNameAndParent(i.ToString(CultureInfo.InvariantCulture), this as ISettingNode);
             }
 
             protected override void Setter(int iIndex, SettingObject item)
@@ -340,7 +342,12 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                             new ArgumentException("Tried to tie a node into a setting tree, while it's already a part of another tree!"));
                 }
 
+                SettingObject oldItem = (iIndex >= 0 && iIndex < Count) ? this[iIndex] : null;
+
                 base.Setter(iIndex, item);
+
+                if(oldItem != null)
+                    oldItem.SetNameAndParent();
 
                 // The index becomes the name, written with invariant digits, so index 12 is always
                 // named "12" under any culture.
@@ -357,8 +364,10 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 base.RemoveAt(index);
 
                 // The removed item is detached, so it can be inserted again elsewhere. Names of
-                // later items are not renumbered here.
+                // later items are renumbered here.
                 item.SetNameAndParent();
+                for(int i = index; i < Count; ++i)
+                    this[i].SetNameAndParent(i.ToString(CultureInfo.InvariantCulture), this as ISettingNode);
             }
 
             /// <summary>
@@ -416,6 +425,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
 
                     // The old item is removed first so that it is detached before the new one
                     // takes its index.
+                    Ensure.IsNull(sObj.Parent, "sObj.Parent");
                     RemoveAt(index);
                     Insert(index, sObj);
                 }
