@@ -319,8 +319,9 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 base.Insert(index, item);
 
                 // The name is set after the base insert, so if that insert throws the value keeps
-                // no parent. Values after the insertion point keep their old index names here.
-                item.SetNameAndParent(index.ToString(CultureInfo.InvariantCulture), this as ISettingNode);
+                // no parent. Values after the insertion point are renamed to their new indices.
+                for(int i = index; i < Count; ++i)
+                    this[i].SetNameAndParent(i.ToString(CultureInfo.InvariantCulture), this as ISettingNode);
             }
 
             protected override void Setter(int index, SettingValue item)
@@ -358,8 +359,10 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 base.RemoveAt(index);
 
                 // The removed value is detached, so it can be inserted again elsewhere. Names of
-                // later values are not renumbered here.
+                // later values are renumbered to match their new positions.
                 item.SetNameAndParent();
+                for(int i = index; i < Count; ++i)
+                    this[i].SetNameAndParent(i.ToString(CultureInfo.InvariantCulture), this as ISettingNode);
             }
 
             /// <summary>
