@@ -285,6 +285,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 throw CallInfo.DecorateException(new System.ArgumentException("Tried to tie a node into a setting tree, while it's already a part of another tree!"));
             }
 
+            this.Remove(key);
+
             switch(value.NodeType)
             {
                 case SettingNodeType.Value:
@@ -775,12 +777,16 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 if(object.ReferenceEquals(tempNode, oldNode))
                     return true;
 
+                // A serialized node that already has a parent somewhere else is refused before the
+                // old node is touched.
+                if(tempNode != null && tempNode.Parent != null)
+                    return false;
+
                 // The old node is detached before the new one is added. If removal fails, nothing
                 // is added and the result is false.
                 if(!this.Remove(sName))
                     return false;
 
-                // Add still throws if the serialized node already has a parent somewhere else.
                 this.Add(sName, tempNode);
                 return true;
             }
