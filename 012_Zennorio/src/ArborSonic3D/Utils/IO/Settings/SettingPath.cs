@@ -411,6 +411,9 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
             if(firstElement.Equals(String.Empty, StringComparison.Ordinal))
             {
                 // Setting paths starting with a lone slash represent absolute names.
+                if(ramElement.Length == 0)
+                    return SettingPath.Root;
+
                 firstSetPath = SettingPath.Root;
             }
             else
