@@ -669,6 +669,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
                 e.Data["dst"] = FilePath;
 
                 FLog.Error("Failed to write file!", e);
+                throw;
             }
             finally
             {
