@@ -67,9 +67,9 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Streams
 
                 if (bIsDisposing)
                 {
-                    // Closing first throws if the stream was already closed by an earlier Close
-                    // call, so Dispose after Close fails before reaching the children.
-                    Close();
+                    // Closing is skipped if the stream was already closed by an earlier Close
+                    // call, so Dispose after Close still reaches the children.
+                    if (bIsOpen) Close();
 
                     // Children are disposed only when CanDispose is set; otherwise they stay owned
                     // by the caller, and Clear just drops the references.
