@@ -117,9 +117,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Streams
         {
             Ensure.IsNotDisposed(this, "this");
             Ensure.IsNotNull(buffer, "buffer");
-            // An empty buffer always fails because the upper bound becomes -1, even when iCnt is
-            // 0.
-            Ensure.IsInRange(iOffset, "iOffset", 0, "0", buffer.Length - 1, "buffer.Length - 1");
+            // The offset may equal buffer.Length, so an empty write with iCnt 0 is accepted.
+            Ensure.IsInRange(iOffset, "iOffset", 0, "0", buffer.Length, "buffer.Length");
             Ensure.IsInRange(iCnt, "iCnt", 0, "0", buffer.Length - iOffset, "buffer.Length - iOffset");
 
             sb.Append(buffer, iOffset, iCnt);
