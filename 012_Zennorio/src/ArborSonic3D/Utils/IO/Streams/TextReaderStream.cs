@@ -130,7 +130,12 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Streams
             Ensure.IsNotDisposed(this, "this");
             Ensure.That<IStreamBase>(this, "this", StreamConditions.IsOpen);
             Ensure.That<IInputStreamBase>(this, "this", StreamConditions.IsNotAtEnd);
-            ch = (char)reader.Read();
+            int value = reader.Read();
+            if (value == -1)
+            {
+                throw new EndOfStreamException();
+            }
+            ch = (char)value;
         }
 
         public int Read(char[] buffer, int iOffset, int iCnt)
