@@ -107,7 +107,7 @@ namespace Zennorio.ArborSonic3D.Utils.Reflection
         private static bool IsDescendantOfOpenGenericClassDefinition(Type type, string sBaseFullName)
         {
             // The walk up the base types stops at object and returns false there.
-            if (type == typeof(object))
+            if (type == null || type == typeof(object))
             {
                 return false;
             }
