@@ -644,7 +644,7 @@ namespace Zennorio
             try
             {
                 // We dont want to handle new exceptions until the current handling event has completed.
-                handleLock.Wait();
+                await handleLock.WaitAsync();
 
                 // The call site is recorded as "file:line; member", for example "MainForm.cs:120;
                 // OnLoad", so it travels with the exception into the report.
@@ -663,6 +663,17 @@ namespace Zennorio
                     }
                     catch { return null; }
                 });
+
+                if (report == null)
+                {
+                    if (terminateOnFatalError && isFatalError)
+                    {
+                        FLog.Debug("Terminating application due to fatal error!");
+                        MainForm.FatalErrorEncountered = true;
+                        ErrorReportForm.ExitApp();
+                    }
+                    return;
+                }
 
                 // Show GUI to the user
                 bool sendClicked = await UI.InvokeAsync(() => ErrorReportForm.ShowDialog(report, parentForm));
