@@ -18,7 +18,7 @@ namespace Zennorio
             this.backgroundTask = Task.Factory.StartNew(
                 function: this.BackgroundWorkAsync,
                 creationOptions: TaskCreationOptions.LongRunning
-            );
+            ).Unwrap();
         }
 
         private async Task BackgroundWorkAsync()
@@ -32,10 +32,11 @@ namespace Zennorio
                     // queued are still handled after BeginStop.
                     try { item = queue.Take(); }
                     catch(InvalidOperationException) { break; }
-                    await this.HandleAsync(item, cts.Token);
+                    try { await this.HandleAsync(item, cts.Token); }
+                    catch(Exception ex) { FLog.Warn("Exception caught by background queue!", ex); }
                 }
-                // OnQueueStopped runs only after a normal drain. Any exception from HandleAsync
-                // ends the loop and is only logged, so OnQueueStopped is skipped.
+                // OnQueueStopped runs after the queue drains. An exception from HandleAsync
+                // is logged and the loop moves on to the next item.
                 this.OnQueueStopped();
             }
             catch(Exception ex) { FLog.Warn("Exception caught by background queue!", ex); }
