@@ -39,7 +39,7 @@ namespace Zennorio.Content {
 		public bool IsDisposed { get; private set; }
 		public event DisposingEventHandler Disposing;
 		/// <summary>
-		/// The finalizer passes false, but ReleaseContent and gui.Dispose still run on this path.
+		/// The finalizer passes false, so ReleaseContent and gui.Dispose are skipped on this path.
 		/// </summary>
 		~ImageContainerContentEditor() {
 			this.Dispose(false);
@@ -62,9 +62,9 @@ namespace Zennorio.Content {
 
 			// ReleaseContent is skipped on a second call, so content events are unsubscribed only
 			// once.
-			if(!this.IsDisposed)
+			if(is_disposing && !this.IsDisposed)
 				this.ReleaseContent();
-			if(this.gui != null) {
+			if(is_disposing && this.gui != null) {
 				if(!this.gui.IsDisposed)
 					this.gui.Dispose();
 				this.gui = null;
