@@ -512,10 +512,6 @@ namespace Zennorio.Content
                                imageContainer.AddAndDisposeImage_NoExifCheck(ref bitmap, name, imgDPI);
                     }
 
-                    // change back RenderTarget
-                    spatial_stage.RenderWindow = gui.Renderer.RenderWindow;
-                    spatial_stage.RenderWindow.Activate(true);
-                    spatial_stage.Camera.AspectRatio = gui.Renderer.RenderWindow.Rectangle.Width / (double)gui.Renderer.RenderWindow.Rectangle.Height;
                 }
                 catch(Exception ex)
                 {
@@ -524,6 +520,13 @@ namespace Zennorio.Content
                     // Setting this flag lets the screen-sized branch below still produce a picture
                     // after the failure.
                     pictureIsScreenSized = true;
+                }
+                finally
+                {
+                    // change back RenderTarget
+                    spatial_stage.RenderWindow = gui.Renderer.RenderWindow;
+                    spatial_stage.RenderWindow.Activate(true);
+                    spatial_stage.Camera.AspectRatio = gui.Renderer.RenderWindow.Rectangle.Width / (double)gui.Renderer.RenderWindow.Rectangle.Height;
                 }
             }
 
@@ -577,7 +580,7 @@ namespace Zennorio.Content
                 else
                     gui.PlaneHeightInCM = content.Plane.Value.Center.Z;
 
-                gui.PlaneHeightReadOnly = false;
+                gui.PlaneHeightReadOnly = this.read_only;
             }
             this.plane_changed = false;
             this.plane_busy--;
@@ -647,7 +650,7 @@ namespace Zennorio.Content
                     this.UpdateSensorDistances();
                 }
 
-                gui.SensorPositionsReadOnly = false;
+                gui.SensorPositionsReadOnly = this.read_only;
             }
             this.sensor_pos_changed = false;
             this.sensor_pos_busy--;
