@@ -256,6 +256,7 @@ namespace Zennorio.Controller
 					gui.treePropertiesControl.IsDisplayingAllLists = mIsShowingAllLists.ReadBoolean();
 				}
 
+				bool load_failed = false;
 				// restore template from either: embedded data (old way), alternatively from external file (newer version)
 				if(p.ContainsKey(c_sTemplate))
 				{
@@ -277,6 +278,7 @@ namespace Zennorio.Controller
 					}
 					catch(Exception ex)
 					{
+						load_failed = true;
 						FLog.Warn("Exception handled.", ex);
 					}
 				}
@@ -296,12 +298,12 @@ namespace Zennorio.Controller
 
 				// remove carbon-copy of template
 				bool deleted = false;
-				if(p.ContainsKey(c_sFile))
+				if(!load_failed && p.ContainsKey(c_sFile))
 				{
 					p.Remove(c_sFile);
 					deleted = true;
 				}
-				if(p.ContainsKey(c_sStates))
+				if(!load_failed && p.ContainsKey(c_sStates))
 				{
 					p.Remove(c_sStates);
 					deleted = true;
