@@ -1115,7 +1115,7 @@ namespace Zennorio.Controller
 				// algorithm collection before the editor is updated.
 				ImageContainer_CollectionChanged(image_container_content.Images,
 					new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add,
-					(System.Collections.IList)image_container_content.Images.ToArray));
+					(System.Collections.IList)image_container_content.Images.ToArray()));
 			}
 			UpdateImageEditorControls();
 		}
