@@ -59,7 +59,7 @@ namespace Zennorio
             // call.
             lock (action)
             {
-                if (isDisposed)
+                if (isDisposed || cts == null || !cts.IsCancellationRequested)
                     return;
 
                 ReleaseCTS();
