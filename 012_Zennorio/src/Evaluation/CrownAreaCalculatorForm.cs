@@ -229,9 +229,9 @@ namespace Zennorio.Evaluation
 			}
 
 			// Formats to at most one decimal place: a 4.0 × 3.0 ellipse gives 4 × 3 × π/4 ≈ 9.42
-			// and shows as "9.4". The value is in square metres while the symbol comes from the
-			// units service, so the two agree only when that service reports square metres.
-			AreaValue_Label.Text = string.Format("{0:0.#} {1}", _area, units_srv.GetSymbol(Area.SquareMetre_SquareFootGroup.Default));
+			// and shows as "9.4". The value in square metres is converted to the unit whose symbol
+			// the units service reports.
+			AreaValue_Label.Text = string.Format("{0:0.#} {1}", Area.SquareMetre_SquareFootGroup.Default.ConvertToUnit(units_srv.MeasurementSystem, _area), units_srv.GetSymbol(Area.SquareMetre_SquareFootGroup.Default));
 			// OK stays disabled whenever the area is exactly zero, which covers a missing width or
 			// height, a zero input, and a custom factor of zero.
 			Ok_Button.Enabled = (_area != 0);
