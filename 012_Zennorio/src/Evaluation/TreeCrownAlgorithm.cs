@@ -296,6 +296,7 @@ namespace Zennorio.Evaluation
                     {
                         ptList.Insert(insertionPoint, absolutePt);
                         polygonData.SetPoints(ptList.ToArray());
+                        curveArea = -1;
                         bNeedsToPaint = true;
                     }
                 }
