@@ -594,7 +594,7 @@ namespace Zennorio.Evaluation {
 
 			Point movedPoint;
 			// The point not used for the central line is the one that defines the horizontal.
-			if (yellowTop == ptArray[1]) {
+			if (yellowTop == ptArray[1] || trunkBottom == ptArray[1]) {
 				movedPoint = ptArray[2];
 			} else {
 				movedPoint = ptArray[1];
