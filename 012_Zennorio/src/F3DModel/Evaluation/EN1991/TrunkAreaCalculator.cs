@@ -107,9 +107,10 @@ namespace Zennorio.F3DModel.Evaluation.EN1991
 			}
 			
 			double area = 0.0;
+			double moment = 0.0;
 
-			// Seeded with the lower edge of the first overlapping segment, then each segment's
-			// centroid offset is added on top.
+			// Stays NaN until an overlapping segment is found, then becomes the area-weighted
+			// centroid of all overlapping pieces.
 			centerHeight = double.NaN; // Approximates center of mass
 
 			for (int nextIndex = 1; nextIndex < values.Length; ++nextIndex)
@@ -155,10 +156,15 @@ namespace Zennorio.F3DModel.Evaluation.EN1991
 						centerHeight = heightMin;
 					}
 
-					// Offsets are summed, not weighted by area. Example: slice 0 to 2 over
-					// segments 0 to 1 and 1 to 2, each with centroid 0.5, gives 0 + 0.5 + 0.5 = 1.
-					centerHeight += sliceCenterFromHeightMin;
+					// Each piece's absolute centroid is weighted by its area. Example: slice 0 to 2
+					// over segments 0 to 1 and 1 to 2 of equal area gives (0.5 + 1.5) / 2 = 1.
+					moment += sliceArea * (heightMin + sliceCenterFromHeightMin);
 				}
+			}
+
+			if (!double.IsNaN(centerHeight))
+			{
+				centerHeight = moment / area;
 			}
 
 			return area;
