@@ -242,11 +242,11 @@ namespace Zennorio.F3DModel
                 // The start sensor measures against itself, so its deviation is fixed at zero.
                 varTimings[startSensor] = 0; // always perfectly synchron
 
-                // Unlike the mean, this sum does not skip non-positive timings, yet it is divided
-                // by the count of positive ones only.
+                // Like the mean, this sum skips non-positive timings and is divided by the count
+                // of positive ones only.
                 foreach (var tm in timings)
                 {
-                    if (tm.StartSensor == startSensor)
+                    if (tm.StartSensor == startSensor && tm.Microseconds > 0)
                     {
                         double diff = tm.Microseconds - meanTimings[tm.StopSensor];
                         varTimings[tm.StopSensor] += diff * diff;
@@ -344,9 +344,10 @@ namespace Zennorio.F3DModel
         public bool RemoveReading(Zennorio.SerialPort.BrabeLor.F3DTimeRow timeRow)
         {
             // Collects every position whose row equals the given one under the row type's ==
-            // operator, which may be reference equality. The positions are ascending, so after the
-            // first RemoveAt the later ones point one place too far.
+            // operator, which may be reference equality. The positions are removed in descending
+            // order, so each RemoveAt leaves the remaining positions valid.
             var indexesToDelete = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(readings.Select((a, index) => (a, index)), t => t.a == timeRow), t => t.index));
+            indexesToDelete.Reverse();
             indexesToDelete.ForEach(idx => this.readings.RemoveAt(idx));
             return indexesToDelete.Count > 0;
         }
@@ -398,15 +399,14 @@ namespace Zennorio.F3DModel
         {
             foreach (string file in this.serialPortRecordingFiles)
             {
-                // Only entries that are bare file names are passed to File.Delete, which resolves
-                // them against the current working directory. Entries that contain a directory
-                // part are skipped.
+                // Only entries that are bare file names are deleted, resolved against the
+                // project's recordings folder. Entries that contain a directory part are skipped.
                 if (!string.Equals(file, System.IO.Path.GetFileName(file), System.StringComparison.Ordinal))
                 {
                     continue;
                 }
 
-                System.IO.File.Delete(file);
+                System.IO.File.Delete(System.IO.Path.Combine(this.project.Files.ExtractedFilesDir, RecordingsDirectoryName, file));
             }
         }
 
