@@ -367,6 +367,7 @@ namespace Zennorio.F3DModel
                         catch (Exception exc)
                         {
                             FLog.Error("Failed to write ZIP entry! (" + zipEntry.FullFilePath + ")", exc);
+                            throw;
                         }
                     }
                 }
