@@ -44,7 +44,9 @@ namespace Zennorio.F3DModel.Velocity
          // either the floor or infinity.
          for (int i = 0; i < distances.RowCount; ++i)
             for (int j = 0; j < distances.ColumnCount; ++j)
-               graph[i, j] = Math.Max(minLineVelocityMps, FromCmToM(distances[i, j]) / FromUSecToSec(regularizedTimes[i, j]));
+               graph[i, j] = distances[i, j] == 0.0
+                  ? minLineVelocityMps
+                  : Math.Max(minLineVelocityMps, FromCmToM(distances[i, j]) / FromUSecToSec(regularizedTimes[i, j]));
 
          return graph;
       }
