@@ -383,13 +383,13 @@ namespace Zennorio.Gui
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose( bool disposing )
         {
-            // UnloadTranslations and ClearEventHandlers run only when components is not null, so
-            // whether they run at all depends on the designer having created a container.
-            if( disposing && (components != null) )
+            // UnloadTranslations and ClearEventHandlers run whenever disposing; components is
+            // disposed only if the designer created a container.
+            if( disposing )
             {
                 this.UnloadTranslations();
                 this.ClearEventHandlers();
-                components.Dispose();
+                components?.Dispose();
             }
             base.Dispose( disposing );
         }
