@@ -211,8 +211,8 @@ namespace Zennorio.Gui
 					dropdown.Width = dropdown.Width + SystemInformation.VerticalScrollBarWidth + 2;
 
 					// If the form is wider then the screen, then we need to set it to the width of the screen
-					if (dropdown.Left + dropdown.Width > Screen.PrimaryScreen.WorkingArea.Width)
-						dropdown.Left = dropdown.Left - ((dropdown.Left + dropdown.Width) - Screen.PrimaryScreen.WorkingArea.Width);
+					if (dropdown.Left + dropdown.Width > Screen.FromControl(this).WorkingArea.Right)
+						dropdown.Left = dropdown.Left - ((dropdown.Left + dropdown.Width) - Screen.FromControl(this).WorkingArea.Right);
 				}
 
 				// To address the possible vertical width of the combobox that exceeds the screeen height
