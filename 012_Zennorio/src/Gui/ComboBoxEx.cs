@@ -36,6 +36,7 @@ namespace Zennorio.Gui
 						width = w;
 					}
 				}
+				g.Dispose();
 				DropDownWidth = width;
 			}
 		}
