@@ -167,19 +167,17 @@ namespace Zennorio.Gui
         }
 
         /// <summary>
-        /// Visible only in ShowToolTip mode, with ShouldBeVisible set and a non-empty title or
-        /// text. In design mode nothing is changed.
+        /// Visible with ShouldBeVisible set and a non-empty title or text, in either mode. In
+        /// design mode nothing is changed.
         /// </summary>
         private void UpdateVisibility()
         {
-            var tooltip_mode = Mode == HelpMode.ShowToolTip;
-
             var enable = HasHelpText || HasHelpTitle;
 
             updating_visibility++;
             if (!DesignMode)
             {
-                Visible = tooltip_mode && should_be_visible && enable;
+                Visible = should_be_visible && enable;
 
                 // Hack to bypass WinForms Designer bug, where it draws the control's
                 // background because it doesn't know about the BackColor "hack" of
