@@ -27,10 +27,6 @@ namespace Zennorio.Gui
   {
     private void TiltDirection_ComboBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-      // Remember the last committed choice so SelectionChangeCommitted can restore it if the
-      // Manual dialog is cancelled or returns no value.
-      tiltDirectionComboBoxFallback = SelectedTiltDirectionOption;
-
       // Manual has no fixed azimuth, so it keeps whatever tilt value it already has. Only the
       // preset directions overwrite it.
       if (SelectedTiltDirectionOption != TreeTiltDirection.BasicOptions.Manual)
@@ -73,13 +69,13 @@ namespace Zennorio.Gui
           }
           else
           {
-            SelectedTiltDirectionOption = tiltDirectionComboBoxFallback;
+            UpdateTiltDirectionComboBoxSelection();
           }
         }
         else
         {
           // Revert selection
-          SelectedTiltDirectionOption = tiltDirectionComboBoxFallback;
+          UpdateTiltDirectionComboBoxSelection();
         }
       }
 

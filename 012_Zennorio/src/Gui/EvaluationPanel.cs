@@ -344,8 +344,7 @@ namespace Zennorio.Gui
         private int crownHeightTextChangedCount = 0;
         private bool _hasValidCrownCalculatorParams = false;
         /// <summary>
-        /// Paired by index with tiltDirectionOptionNames. tiltDirectionComboBoxFallback holds the
-        /// option to use when the combo box has no valid selection.
+        /// Paired by index with tiltDirectionOptionNames.
         /// </summary>
         private TreeTiltDirection.BasicOptions[] tiltDirectionOptionValues;
         private string[] tiltDirectionOptionNames;
@@ -360,7 +359,6 @@ namespace Zennorio.Gui
         private readonly MeasurementUnitNumeric.NoPanel ReadOnlyCrownBottomHeight_UnitNumeric = new MeasurementUnitNumeric.NoPanel();
         private readonly MeasurementUnitNumeric.NoPanel ManualTiltAngle_UnitNumeric = new MeasurementUnitNumeric.NoPanel();
         private readonly MeasurementUnitNumeric.NoPanel ReadOnlyTiltAngle_UnitNumeric = new MeasurementUnitNumeric.NoPanel();
-        private TreeTiltDirection.BasicOptions tiltDirectionComboBoxFallback;
         /// <summary>
         /// The tilt direction starts at the azimuth for North, so a direction exists before the
         /// user chooses one.
