@@ -437,7 +437,7 @@ namespace Zennorio.Gui
 
         private void CenterPictureBox() {
             // Top is clamped to 0, so a picture box taller than the panel starts at the top edge.
-            this.pictureBox.Left = (this.pictureBoxPanel.ClientSize.Width - this.pictureBox.Width) / 2;
+            this.pictureBox.Left = Math.Max(0, (this.pictureBoxPanel.ClientSize.Width - this.pictureBox.Width) / 2);
             this.pictureBox.Top = Math.Max(0, (this.pictureBoxPanel.ClientSize.Height - this.pictureBox.Height) / 2);
         }
         /// <summary>
