@@ -1005,6 +1005,16 @@ namespace Zennorio.Gui
         {
             if (disposing)
             {
+                if (content != null)
+                {
+                    content.AvgTimes.Changed -= content_Changed;
+                    content.StdDeviations.Changed -= content_Changed;
+                    content.SymmDifferences.Changed -= content_Changed;
+                    content.RegularizedTimes.Changed -= content_Changed;
+                    content.SensorLayout.Changed -= content_Changed;
+                    content.ProjectOptions.Changed -= content_Changed;
+                    content = null;
+                }
                 TeardownTranslation();
                 if (components != null)
                 {
