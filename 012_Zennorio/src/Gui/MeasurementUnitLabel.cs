@@ -509,7 +509,7 @@ namespace Zennorio.Gui
                         {
                             try
                             {
-                                var dSIFix = ConvertToUnit(unitValue);
+                                var dSIFix = unitValue;
                                 valueInSI = dSIFix;
                                 UpdateNumberText();
                             }
