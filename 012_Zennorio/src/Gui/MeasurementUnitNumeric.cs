@@ -176,17 +176,17 @@ namespace Zennorio.Gui
                 this.noPanel.ShowUnit = value;
 
                 // A unit label is shown by adding a second auto-sized column and putting the label
-                // back into it. Setting true twice in a row adds a second column style.
-                if (value)
+                // back into it, only when that second column style is not there yet.
+                if (value && this.tableLayoutPanel.ColumnStyles.Count < 2)
                 {
                     this.tableLayoutPanel.ColumnCount = 2;
                     this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
                     this.tableLayoutPanel.Controls.Add(this.label, 1, 0);
                 }
-                else
+                else if (!value && this.tableLayoutPanel.ColumnStyles.Count > 1)
                 {
-                    // The label is removed before its column style. RemoveAt(1) assumes the second
-                    // column exists, so setting false twice throws.
+                    // The label is removed before its column style. RemoveAt(1) runs only while the
+                    // second column exists.
                     this.tableLayoutPanel.Controls.Remove(this.label);
                     this.tableLayoutPanel.ColumnStyles.RemoveAt(1);
                     this.tableLayoutPanel.ColumnCount = 1;
@@ -436,6 +436,7 @@ namespace Zennorio.Gui
                 // Maximum is reapplied before minimum, and the value after both, so the spin box's
                 // limits are in the new units before the value is pushed through them.
                 this.MinimumInSI = this.MinimumInSI;
+                this.IncrementInSI = this.IncrementInSI;
                 // A cleared box stays cleared across a system change: only when the last value
                 // change parsed a number is the SI value redisplayed in the new units.
                 this.NullableValueInSI = lastValueChange.ParsedNumber != null ? this.ValueInSI : (double?)null;
@@ -528,11 +529,11 @@ namespace Zennorio.Gui
                     this.dIncrementInSI = value;
                     if (this.CanConvert())
                     {
-                        // The step is converted like a value. For example, an SI step of 1 in a
-                        // unit group whose ConvertToUnit multiplies by 1000 spins by 1000 in the
-                        // box.
+                        // The step is converted as a difference, so a unit offset (temperature)
+                        // drops out. For example, an SI step of 1 in a unit group whose
+                        // ConvertToUnit multiplies by 1000 spins by 1000 in the box.
                         this._numericUpDown.Increment =
-                            (decimal)this.ConvertToUnit(this.dIncrementInSI);
+                            (decimal)this.ConvertToUnit(this.dIncrementInSI) - (decimal)this.ConvertToUnit(0);
                     }
                     else
                     {
