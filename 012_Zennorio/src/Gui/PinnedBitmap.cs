@@ -15,7 +15,7 @@ namespace Zennorio.Gui
 		{
 			// Rows are padded up to a multiple of four bytes, which GDI+ requires of a stride. For
 			// example, width 10 at 24 bits gives 30 bytes, padded to 32.
-			iStride = (iWidth * System.Drawing.Image.GetPixelFormatSize(Format)) / 8;
+			iStride = (iWidth * System.Drawing.Image.GetPixelFormatSize(Format) + 7) / 8;
 			int iOffset = iStride % 4;
 			if (iOffset != 0)
 				iStride += 4 - iOffset;
