@@ -554,7 +554,10 @@ namespace Zennorio.Gui
 		{
 			// No sound is wanted for counter changes caused by clearing.
 			playSoundOnAutoAdvance = false;
+			var hasBlindRowIndicator = ShowBlindRowIndicator;
 			RowList.Items.Clear();
+			if (hasBlindRowIndicator != ShowBlindRowIndicator)
+				RecreateTimeRowListView();
 
 			if (sourceIsUserAction)
 				OptionallyFallBackToNormalTimeRows();
@@ -597,7 +600,10 @@ namespace Zennorio.Gui
 		public void RemoveRow(int index)
 		{
 			playSoundOnAutoAdvance = false;
+			var hasBlindRowIndicator = ShowBlindRowIndicator;
 			RowList.Items.RemoveAt(index);
+			if (hasBlindRowIndicator != ShowBlindRowIndicator)
+				RecreateTimeRowListView();
 			OptionallyFallBackToNormalTimeRows();
 		}
 
