@@ -24,7 +24,10 @@ namespace Zennorio.Gui
                 // fail.
                 using (var imgStream = typeof(RulerSplitButton).Assembly.GetManifestResourceStream(streamName))
                 {
-                    return Image.FromStream(imgStream);
+                    using (var img = Image.FromStream(imgStream))
+                    {
+                        return new Bitmap(img);
+                    }
                 }
             }
 
