@@ -514,11 +514,12 @@ namespace Zennorio.Gui
         private void RemovePreviouslySelectedBleDeviceFromBleSearchResults_NotLocked()
         {
             // The remembered device's live search result replaces the stored one only when the new
-            // results contain its address. Otherwise the older result is kept, so the remembered
-            // entry keeps its live name after the device drops out of a search.
+            // results contain its address. Otherwise the older result is kept while it has the same
+            // address, so the remembered entry keeps its live name after the device drops out of a
+            // search.
             this.prevBleDeviceSearchResult = _bleDevices?
                 .FirstOrDefault(ble => IsSameBleAddress(ble.BluetoothAddress, this.previousBleDeviceAddress))
-                ?? this.prevBleDeviceSearchResult;
+                ?? (IsSameBleAddress(this.prevBleDeviceSearchResult?.BluetoothAddress, this.previousBleDeviceAddress) ? this.prevBleDeviceSearchResult : null);
             // The remembered device is taken out of the search list, so it shows up once, as its
             // own entry ahead of the other BLE devices. An emptied list becomes null, which
             // GenerateComboBoxItems treats the same as no devices.
