@@ -31,7 +31,11 @@ namespace Zennorio.Gui
                     // yet.
                     BeginInvoke(new MethodInvoker(AdjustPanel));
                 }
-                catch (InvalidOperationException) { }
+                catch (InvalidOperationException)
+                {
+                    bVScroll = !vbar;
+                    bBusy = false;
+                }
             }
         }
 
