@@ -51,10 +51,10 @@ namespace Zennorio.Log {
 				} catch (Exception ex) {
 					var fileName = Path.GetFileName(csvFilePath);
 					FLog.CloseFileAndLogErrorToMemory("File compression failed on: " + fileName + "! (not unexpected when multiple process instances are active)", ex);
+					continue;
 				}
 
-				// The source is deleted even when compression threw, so a failed file's data
-				// exists in neither form afterwards.
+				// The source is deleted only once compression has completed without an exception.
 				if (deleteSourceFilesOnceCompressed) {
 					File.Delete(csvFilePath);
 				}
