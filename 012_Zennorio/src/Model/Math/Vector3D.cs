@@ -129,12 +129,12 @@ namespace Zennorio.Model.Math
             if (vect.X != 0)
             {
                 var tmp = vect.Project(Dim.X, Dim.Y);
-                return new Vector3D(tmp.X, tmp.Y);
+                return new Vector3D(-tmp.Y, tmp.X);
             }
             else
             {
                 var tmp = vect.Project(Dim.Y, Dim.Z);
-                return new Vector3D(0, tmp.X, tmp.Y);
+                return new Vector3D(0, -tmp.Y, tmp.X);
             }
 
         }
