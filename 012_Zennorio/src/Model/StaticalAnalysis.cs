@@ -218,7 +218,7 @@ namespace Zennorio.Model
             // area makes it zero.
             double temp = i_xx * i_yy - i_xy * i_xy;
             double moment_x = -1.0 * (force_y * i_xx + force_x * i_xy) / temp;
-            double moment_y = (force_x * i_yy - force_y * i_xy) / temp;
+            double moment_y = (force_x * i_yy + force_y * i_xy) / temp;
 
             double max_stress = 0;
             foreach (Vector2D temp_p in map_points)
