@@ -177,7 +177,7 @@ namespace Zennorio.Model
                             }
                             else
                             {
-                                adjusted[i] = raw[i] + LongSensorLengthCorrection;
+                                adjusted[i] = raw[i] > 0 ? raw[i] + LongSensorLengthCorrection : raw[i];
                             }
                         }
                         else
@@ -265,7 +265,7 @@ namespace Zennorio.Model
             /// </summary>
             internal Row TrimEnd(int? expectedSensorCount)
             {
-                int firstTrailingNegativeIndex = (expectedSensorCount - 1).GetValueOrDefault();
+                int firstTrailingNegativeIndex = expectedSensorCount.GetValueOrDefault();
                 int i;
                 for (i = Data.Length - 1; i >= firstTrailingNegativeIndex && Data[i] == -1; i--) ;
 
