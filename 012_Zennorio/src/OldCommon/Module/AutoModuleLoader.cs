@@ -7,7 +7,7 @@ namespace Zennorio.OldCommon.Module
 {
     /// <summary>
     /// Fallback loader for assemblies with no IModuleLoader of their own. It exposes every concrete
-    /// type that implements Zennorio.IService and has a public parameterless constructor.
+    /// type that implements IService and has a public parameterless constructor.
     /// </summary>
     class AutoModuleLoader : IModuleLoader
     {
@@ -27,7 +27,7 @@ namespace Zennorio.OldCommon.Module
                     continue;
                 // The interface is matched by its full name, case-sensitively, so a same-named
                 // interface in another namespace would not count.
-                if(type.GetInterface("Zennorio.IService", false) == null)
+                if(type.GetInterface(typeof(IService).FullName, false) == null)
                     continue;
                 if(type.GetConstructor(Type.EmptyTypes) == null)
                     continue;
