@@ -43,6 +43,7 @@ namespace Zennorio.OldCommon.Translation
         }
         public override void OnUnregister()
         {
+            CsvTranslations.LanguageChanged -= this.OnLanguageChanged;
             base.OnUnregister();
         }
 
@@ -227,6 +228,8 @@ namespace Zennorio.OldCommon.Translation
                 CsvTranslations.CurrentLanguage = CsvTranslations.EnglishLanguage;
                 WinFormsUtils.Translations.SetAppLanguage(CsvTranslations.CurrentLanguage);
             }
+            else
+                CsvTranslations.LanguageChanged += this.OnLanguageChanged;
 
             // Languages and catalogs are filled for every instance, even ones that skipped the
             // one-time load above.
