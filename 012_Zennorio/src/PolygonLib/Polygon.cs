@@ -68,7 +68,9 @@ namespace PolygonLib
         public override int GetHashCode()
         {
             var hashCode = 480822998;
-            hashCode = hashCode + EqualityComparer<IList<Vector>>.Default.GetHashCode(Points);
+            if (Points != null)
+                foreach (var point in Points)
+                    hashCode = unchecked(hashCode + EqualityComparer<Vector>.Default.GetHashCode(point));
             return hashCode;
         }
 
