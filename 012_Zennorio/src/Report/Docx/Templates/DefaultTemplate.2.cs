@@ -314,7 +314,7 @@ namespace Zennorio.Report.Docx.Templates
             elements.Add(table2);
 
             elements.Add(CreateParagraph("0"));
-            var table3 = CreateTable(4, "04A0", 9212);
+            var table3 = CreateTable(5, "04A0", 9212);
             table3.Append(CreateRow(CreateTextParagraph_Bold(evalTranslator.LayerName_Header, null), CreateTextParagraph_Bold(evalTranslator.Height_Header, null), CreateTextParagraph_Bold(evalTranslator.DecayedAreaRatio, null), CreateTextParagraph_Bold(evalTranslator.SafetyFactor_Header, null), CreateTextParagraph_Bold(evalTranslator.RiskRating_Header, null)));
             for (int i = 0; i < layers.Count; i++)
             {
