@@ -312,7 +312,7 @@ namespace ScipyLeastSquares
             for (int i = 0; i < n; i++)
             {
                 if (i + 1 < n) M[i + 1, i] = 1.0;
-                M[i, n - 1] = -c[i + 1];
+                M[i, n - 1] = -c[n - i];
             }
             // The general nonsymmetric eigen solver is needed because the roots may be complex.
             var evd = M.Evd(Symmetricity.Unknown);
