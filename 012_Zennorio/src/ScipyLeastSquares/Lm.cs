@@ -61,7 +61,7 @@ namespace ScipyLeastSquares
                 double jandf = LinAlg.Norm2(fvec);
                 double[] gNorm = new double[n];
                 for (int i = 0; i < n; i++)
-                    gNorm[i] = Math.Abs(b0[i]) / (cn[i] * jandf);
+                    gNorm[i] = cn[i] * jandf == 0.0 ? 0.0 : Math.Abs(b0[i]) / (cn[i] * jandf);
                 if (gNorm.Max() <= gtol) { status = 4; break; }
                 if (nfev >= maxev) { status = 5; break; }
 
