@@ -606,9 +606,8 @@ namespace ScipyLeastSquares
                     {
                         xiPlus[i] = x0[i] + h[i];
                         // The one-sided second-order rule needs x0 + h and x0 + 2h: f' is about
-                        // (-3f0 + 4f(x+h) - f(x+2h)) / 2h. dx below equals h, which matches the
-                        // factor 2 given the 2h spacing only because the formula divides by the
-                        // rounded h. Read it together with the sparse branch.
+                        // (-3f0 + 4f(x+h) - f(x+2h)) / 2h. dx below equals the rounded 2h, the
+                        // displacement from x0 to x0 + 2h. Read it together with the sparse branch.
                         xiMinus[i] = x0[i] + 2 * h[i];
                     }
                     else
@@ -630,7 +629,7 @@ namespace ScipyLeastSquares
                     var f_minus = fs[fi++];
                     if (useOneSided[i])
                     {
-                        double dx = (x0[i] + h[i]) - x0[i];
+                        double dx = (x0[i] + 2 * h[i]) - x0[i];
                         // f_diff = -3 * f0 + 4 * f_plus - f_minus  (element-wise)
                         var f_diff = new double[m];
                         for (int r = 0; r < m; r++)
