@@ -49,7 +49,16 @@ namespace Zennorio.SerialPorts
 
                 this.task = Task.Run(() =>
                 {
-                    OnPortsFound(SerialPortInfo.FindQuick()); // Task pool thread
+                    SerialPortInfo[] found;
+                    try
+                    {
+                        found = SerialPortInfo.FindQuick();
+                    }
+                    catch (Exception)
+                    {
+                        found = new SerialPortInfo[0];
+                    }
+                    OnPortsFound(found); // Task pool thread
                 });
             }
         }
@@ -70,7 +79,7 @@ namespace Zennorio.SerialPorts
         {
             if (!this.IsTaskFinished)
             {
-                // If FindQuick threw, Wait rethrows it wrapped in an AggregateException.
+                // If FindQuick threw, the scan finishes with an empty list of port names.
                 this.task.Wait();
             }
         }
