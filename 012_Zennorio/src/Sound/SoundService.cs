@@ -187,9 +187,10 @@ namespace Zennorio.Sound
 
                 // Loading runs off the calling thread so a language change does not block;
                 // PlaySync loads anything that is not ready yet.
+                var toLoad = new List<ISound>(this.sounds.Values);
                 ThreadPool.QueueUserWorkItem(state =>  // thread pool thread
                 {
-                    foreach (var sound in this.sounds.Values)
+                    foreach (var sound in toLoad)
                     {
                         sound.LoadSync();
                     }
