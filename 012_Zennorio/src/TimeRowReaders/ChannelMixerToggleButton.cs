@@ -10,6 +10,7 @@ namespace Zennorio.TimeRowReaders
     {
         public ChannelMixerToggleButton()
         {
+            FlatStyle = FlatStyle.Flat;
             FlatAppearance.BorderSize = 0;
             SetStyle(ControlStyles.Selectable, false);
         }
