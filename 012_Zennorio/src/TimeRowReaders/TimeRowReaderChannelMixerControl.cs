@@ -67,10 +67,10 @@ namespace Zennorio.TimeRowReaders {
 		}
 
 		/// <summary>
-		/// Only redraws the grid from the pending copy; the copy itself is not reset to the stored
-		/// mappings.
+		/// Resets the pending copy to the stored mappings and redraws the grid from it.
 		/// </summary>
 		public void DiscardChanges() {
+			if (oldChannelMixer != null) newChannelMixer = oldChannelMixer.CreateCopy();
 			PopulateDataGridView();
 		}
 
