@@ -63,7 +63,7 @@ namespace Zennorio.Translation
                             // translations and leave missing ones blank.
                             if ((i == 0 && allowEnglishInFirstColumn))
                             {
-                                if (catalog.Find(key, out translation, languages[i], false) != TranslationResult.None)
+                                if (catalog.Find(key, out translation, languages[i], true) != TranslationResult.None)
                                     writer.Write(translation);
                                 else
                                     writer.Write();
