@@ -125,10 +125,11 @@ namespace Zennorio.TreeProperties
             set
             {
                 // Replaces every item. A null value leaves the combo empty.
+                List<KeyValuePair<bool, string>> newItems = value != null ? new List<KeyValuePair<bool, string>>(value) : null;
                 ctrl.Items.Clear();
-                if (value != null)
+                if (newItems != null)
                 {
-                    foreach (var item in value)
+                    foreach (var item in newItems)
                     {
                         ctrl.Items.Add(item.Value, item.Key);
                     }
