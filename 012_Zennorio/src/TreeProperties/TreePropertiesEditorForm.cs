@@ -111,7 +111,7 @@ namespace Zennorio.TreeProperties
 
 		/// <summary>
 		/// Yes saves before the form closes; if Save falls through to Save As and that dialog is
-		/// cancelled, the form still closes and the changes are lost.
+		/// cancelled, the close is cancelled and the changes are kept.
 		/// </summary>
 		private void TreePropertiesEditorForm_FormClosing(object sender, FormClosingEventArgs e)
 		{
@@ -121,6 +121,7 @@ namespace Zennorio.TreeProperties
 				{
 					case DialogResult.Yes:
 						toolStripBtnSave_Click(this, EventArgs.Empty);
+						e.Cancel = bTemplateChanged;
 						break;
 
 					case DialogResult.No:
@@ -580,8 +581,8 @@ namespace Zennorio.TreeProperties
 		}
 		
 		/// <summary>
-		/// Deleting does not set bTemplateChanged, so a template changed only by deletions closes
-		/// without the save prompt.
+		/// Deleting sets bTemplateChanged, so a template changed only by deletions still prompts
+		/// to save on close.
 		/// </summary>
 		private void DeleteMenuItem_Click(object sender, EventArgs e)
 		{
@@ -590,6 +591,7 @@ namespace Zennorio.TreeProperties
 				treePropertiesControl.CurrentList.RemoveAt(treePropertiesControl.SelectedIndex);
 				treePropertiesControl.ApplyListChanges(false, true);
 				UpdateToolStripButtons();
+				bTemplateChanged = true;
 			}
 		}
 
