@@ -27,8 +27,8 @@ namespace Zennorio.View
                     alignment == System.Drawing.ContentAlignment.MiddleRight ||
                     alignment == System.Drawing.ContentAlignment.TopRight)
             {
-                // With area 100 and content 40, this gives 100 - 30 = 70.
-                x_offset = area.X - (area.X-content_size.X) / 2.0;
+                // With area 100 and content 40, this gives 100 - 40 = 60.
+                x_offset = area.X - content_size.X;
             }
 
             double y_offset = 0;
@@ -43,8 +43,8 @@ namespace Zennorio.View
                     alignment == System.Drawing.ContentAlignment.TopRight)
             {
                 // The vertical result mirrors the right-aligned horizontal case: 100 and 40 give
-                // 70.
-                y_offset = area.Y - (area.Y - content_size.Y) / 2;
+                // 60.
+                y_offset = area.Y - content_size.Y;
             }
 
 
