@@ -72,9 +72,11 @@ namespace Zennorio.View
 					sb.Append(" Regular");
 				}
 				// If Style only holds flags other than Bold or Italic (for example Underline
-				// alone), nothing is appended, and removing one character from an empty builder
-				// throws.
-				sb.Remove(0, 1);
+				// alone), nothing is appended, and the builder is left empty.
+				if (sb.Length > 0)
+				{
+					sb.Remove(0, 1);
+				}
 				return sb.ToString();
 			}
 		}
