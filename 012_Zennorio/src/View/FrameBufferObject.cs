@@ -155,7 +155,7 @@ namespace Zennorio.View
 			Gl.glFramebufferRenderbufferEXT(Gl.GL_FRAMEBUFFER_EXT, Gl.GL_DEPTH_ATTACHMENT_EXT, Gl.GL_RENDERBUFFER_EXT, rb_depth_id);
 
 			// check FBO status
-			if (Gl.glCheckFramebufferStatusEXT(Gl.GL_FRAMEBUFFER_EXT) == 0)
+			if (Gl.glCheckFramebufferStatusEXT(Gl.GL_FRAMEBUFFER_EXT) != Gl.GL_FRAMEBUFFER_COMPLETE_EXT)
 			{
 				throw new ApplicationException("Failed to setup FBO.").DecorateException();
 			}
