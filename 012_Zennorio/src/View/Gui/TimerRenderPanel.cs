@@ -86,7 +86,7 @@ namespace Zennorio.View.Gui
 		}
 
 		[Browsable(true)]
-		[DefaultValue(false)]
+		[DefaultValue(true)]
 		[Category("Behavior")]
 		public bool RenderEnabled
 		{
