@@ -741,9 +741,12 @@ namespace Zennorio.View
             // label for the new factor.
             this.VelocityInfoFont = this.VelocityInfoFont;
               
-            foreach( var i in this.rulers )
+            if( this.rulers != null )
             {
-                i.OnCustomTextScaleFactorChanged( this.MaxRadius );
+                foreach( var i in this.rulers )
+                {
+                    i.OnCustomTextScaleFactorChanged( this.MaxRadius );
+                }
             }
         }
 
