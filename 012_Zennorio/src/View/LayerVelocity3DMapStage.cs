@@ -220,9 +220,9 @@ namespace Zennorio.View {
         void UpdateCalibrationLabelFont() {
             var f = this.TryGetScaledRasterFont(this.unscaledCalibrationLabelFont);
             this.cb_dist_labeled_line.Font  = f;
-            // Distance labels are always switched on. Velocity labels are shown only when a scaled
+            // Distance and velocity labels are shown only when a scaled
             // font is available.
-            this.cb_dist_labeled_line.Labeled = true;
+            this.cb_dist_labeled_line.Labeled = (f != null);
             this.cb_velo_labeled_line.Font  = f;
             this.cb_velo_labeled_line.Labeled = (f != null);
         }
