@@ -101,8 +101,8 @@ namespace Zennorio.View {
             // is close enough.
             this.HideEdgeSelection();
 
-            // The tolerance and the cursor mapping use the render window's own size.
-            var window_size_2d = new Vector2D( this.RenderWindow.Rectangle.Width, this.RenderWindow.Rectangle.Height );
+            // The tolerance and the cursor mapping use the size of the window containing the panel.
+            var window_size_2d = render_window_size;
             var cursor          = this.Screen2Plane( scr_x, scr_y, window_size_2d );
 
             // Calculate a rough drawing space.
