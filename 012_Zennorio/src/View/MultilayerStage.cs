@@ -1019,7 +1019,7 @@ namespace Zennorio.View
 							{
 								max = velo <= VelocityStandardizer.HighBound ? velo : VelocityStandardizer.HighBound;
 							}
-							else if (min > velo)
+							if (min > velo)
 							{
 								min = velo >= VelocityStandardizer.LowBound ? velo : VelocityStandardizer.LowBound;
 							}
