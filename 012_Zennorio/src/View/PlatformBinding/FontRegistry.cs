@@ -68,9 +68,9 @@ namespace Zennorio.View.PlatformBinding
         /// </summary>
         public void RegisterFont(string font_file)
         {
+            IntPtr C_Face = IntPtr.Zero;
             try
             {
-                IntPtr C_Face;
                 int error = FT.FT_New_Face(ftLib, font_file, 0, out C_Face);
 
                 if (error != 0)
@@ -114,6 +114,13 @@ namespace Zennorio.View.PlatformBinding
             {
                 FLog.Warn(SafeString.InvariantFormat("Failed to register font file: {0}", font_file), ex);
                 throw;
+            }
+            finally
+            {
+                if (C_Face != IntPtr.Zero)
+                {
+                    FT.FT_Done_Face(C_Face);
+                }
             }
         }
 
