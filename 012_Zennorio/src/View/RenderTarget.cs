@@ -78,16 +78,18 @@ namespace Zennorio.View
 
             // Reads from the current OpenGL read buffer, so this target must be active. GL_BGRA
             // matches the memory order of Format32bppArgb.
-            Gl.glReadPixels(
-              source.X, source.Y, source.Width, source.Height,
-              Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE, bmp_data.Scan0
-            );
+            // glReadPixels fills rows bottom-up, so each row is read on its own and written to the
+            // mirrored row of the locked area, using the bitmap's stride.
+            for (int row = 0; row < source.Height; row++)
+            {
+                Gl.glReadPixels(
+                  source.X, source.Y + row, source.Width, 1,
+                  Gl.GL_BGRA, Gl.GL_UNSIGNED_BYTE,
+                  new IntPtr(bmp_data.Scan0.ToInt64() + (long)(source.Height - 1 - row) * bmp_data.Stride)
+                );
+            }
 
             bmp.UnlockBits(bmp_data); // Unlocks and copies memory back
-
-            // glReadPixels fills rows bottom-up; rotating 180 degrees and flipping horizontally is
-            // a vertical flip. This flips the whole bitmap, not only the copied part.
-            bmp.RotateFlip(RotateFlipType.Rotate180FlipX);
         }
 
         /// <summary>
