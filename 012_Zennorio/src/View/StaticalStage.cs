@@ -103,6 +103,10 @@ namespace Zennorio.View
                 {
                     sens_label_padding = value;
                     ext_rnd.SensorNames.ZOffset = max_radius * sens_label_padding;
+                    if (max_radius != 0)
+                    {
+                        scale = 1 / (max_radius * (1 + sens_label_padding) * 2.15);
+                    }
                 }
             }
         }
