@@ -32,7 +32,7 @@ namespace BluetoothServiceRestarter
             {
                 Console.WriteLine("Stopping " + svcController.ServiceName);
                 svcController.Stop();
-                while (svcController.Status == ServiceControllerStatus.Running)
+                while (svcController.Status != ServiceControllerStatus.Stopped)
                 {
                     // Waits at most STOP_SERVICE_TIMEOUT_SEC seconds, polling every 100 ms.
                     // Running past the limit still returns true.
@@ -66,7 +66,14 @@ namespace BluetoothServiceRestarter
                 startInfo.Arguments = String.Join(" ", args.Select(s => "\"" + s + "\"").ToArray());
                 startInfo.Verb = "runas";
                 // The non-elevated process exits at once and does not wait for the elevated copy.
-                Process.Start(startInfo);
+                try
+                {
+                    Process.Start(startInfo);
+                }
+                catch (System.ComponentModel.Win32Exception ex)
+                {
+                    Console.WriteLine($"{ex}");
+                }
                 return;
             }
 
