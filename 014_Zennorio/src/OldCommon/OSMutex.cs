@@ -32,7 +32,15 @@ namespace Zennorio.OldCommon
 
             // A false result means the timeout passed without ownership; a timeout of 0 just tests
             // and returns at once.
-            bRecievedSignal = this.mutex.WaitOne(iMillisecondsTimeout, false);
+            try
+            {
+                bRecievedSignal = this.mutex.WaitOne(iMillisecondsTimeout, false);
+            }
+            catch (AbandonedMutexException)
+            {
+                // Ownership passes to this thread even when the previous owner did not release it.
+                bRecievedSignal = true;
+            }
         }
 
         public OSMutex(string sID, TimeSpan timeout)
@@ -42,7 +50,15 @@ namespace Zennorio.OldCommon
 
             this.mutex = new Mutex(false, sID);
 
-            bRecievedSignal = this.mutex.WaitOne(timeout, false);
+            try
+            {
+                bRecievedSignal = this.mutex.WaitOne(timeout, false);
+            }
+            catch (AbandonedMutexException)
+            {
+                // Ownership passes to this thread even when the previous owner did not release it.
+                bRecievedSignal = true;
+            }
         }
 
         protected override void Dispose(bool bIsDisposing)
