@@ -86,6 +86,7 @@ namespace Zennorio.Content
         {
             //Save this node into setting
             Ensure.IsNotNull(content, "this.content");
+            setting.GetOrSetValue(c_sNameName).Write(content.Name);
             setting.SaveTo(c_sDataName, content);
 
             //Save the children array into setting
