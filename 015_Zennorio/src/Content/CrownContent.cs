@@ -426,6 +426,8 @@ namespace Zennorio.Content
 					}
 				case Evaluation.CrownModel.DrawnAround:
 					return (ICrownModel)DrawnAreaCalculator;
+				case Evaluation.CrownModel.Manual:
+					return null;
 				default:
 					throw new NotSupportedException().Store("crownModel", CrownModel.Value);
 				}
