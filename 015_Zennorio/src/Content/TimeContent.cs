@@ -124,8 +124,8 @@ namespace Zennorio.Content
                 float regular_time_correction, full_time_correction;
                 // Only the auto-filtered averages are regularized; the unfiltered ones are only
                 // checked for size.
-                regular_times = RegularizeTimes(AvgTimes.Value.AutoFiltered.Matrix, out full_time_correction, true);
-                full_times = RegularizeTimes(AvgTimes.Value.AutoFiltered.Matrix, out regular_time_correction, false);
+                full_times = RegularizeTimes(AvgTimes.Value.AutoFiltered.Matrix, out full_time_correction, true);
+                regular_times = RegularizeTimes(AvgTimes.Value.AutoFiltered.Matrix, out regular_time_correction, false);
                 reg_times.Value = BlindMatrices.From(
                     full_layout: full_times,
                     regular_layout: regular_times,
