@@ -191,9 +191,9 @@ namespace Zennorio.Content
         protected override void OnChildRemoved(Content child, bool dispose)
         {
             var layer = child as LayerContent;
-            // On a disposing removal, the handlers, the layers list and heights are left as they
-            // are.
-            if (layer != null && !dispose)
+            // On any removal, disposing or not, the handlers, the layers list and heights are
+            // cleared for the layer.
+            if (layer != null)
             {
                 LayerContent layerContent = (LayerContent)child;
                 layerContent.SpatialContent.Changed -= LayerPlaneChanged;
