@@ -85,7 +85,7 @@ namespace Zennorio.Gui
       // Order of precedence: the converted value when both service and group are set, then
       // non-blank FixedValue text, then the raw SI value.
       if (this.UnitsService != null && this.UnitGroup != null)
-        sText = this.UnitGroup?.ConvertToUnit(this.UnitsService.MeasurementSystem, this.valueInSI)?.ToString(fmt, numberCulture);
+        sText = this.UnitGroup?.ConvertToUnit(this.UnitsService.MeasurementSystem, this.valueInSI).ToString(fmt, numberCulture);
       else if (!string.IsNullOrWhiteSpace(this.FixedValue))
         sText = this.FixedValue;
       else
@@ -308,15 +308,17 @@ namespace Zennorio.Gui
           // The column count, column style and child placement change together, so the table
           // layout stays consistent with the unit label's visibility.
           this.tableLayoutPanel.ColumnCount = 2;
-          this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+          if (this.tableLayoutPanel.ColumnStyles.Count < 2)
+            this.tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
           this.tableLayoutPanel.Controls.Add(this.unitLabel, 1, 0);
         }
         else
         {
-          // Hiding removes the second column's style by index, so it expects the two-column layout
-          // that showing the unit builds.
+          // Hiding removes the second column's style by index when the two-column layout that
+          // showing the unit builds is present.
           this.tableLayoutPanel.Controls.Remove(this.unitLabel);
-          this.tableLayoutPanel.ColumnStyles.RemoveAt(1);
+          if (this.tableLayoutPanel.ColumnStyles.Count > 1)
+            this.tableLayoutPanel.ColumnStyles.RemoveAt(1);
           this.tableLayoutPanel.ColumnCount = 1;
         }
       }
