@@ -188,10 +188,11 @@ namespace Zennorio.Gui
         private void RemovePreviouslySelectedBleDeviceFromBleSearchResults_NotLocked()
         {
             // When the previous device is in this search, its fresh result is kept; when it is
-            // not, the last stored result stays, so the item still shows a name after a search
-            // that missed it.
+            // not, the last stored result for that address stays, so the item still shows a name
+            // after a search that missed it.
             var searchedPrevDevice = _bleDevices?.FirstOrDefault(ble => IsSameBleAddress(ble.BluetoothAddress, previousBleDeviceAddress));
-            prevBleDeviceSearchResult = searchedPrevDevice ?? prevBleDeviceSearchResult;
+            prevBleDeviceSearchResult = searchedPrevDevice
+                ?? (IsSameBleAddress(prevBleDeviceSearchResult?.BluetoothAddress, previousBleDeviceAddress) ? prevBleDeviceSearchResult : null);
             _bleDevices = _bleDevices?.Where(ble => !IsSameBleAddress(ble.BluetoothAddress, previousBleDeviceAddress))?.ToArray();
             // An empty result list is stored as null, so later checks need only test for null or
             // length.
