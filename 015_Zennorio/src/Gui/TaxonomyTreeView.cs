@@ -94,6 +94,8 @@ namespace Zennorio.Gui
             // search must query again.
             currSearch = null;
             currSearchEnumerable = null;
+            this.treeView.Nodes.Clear();
+            this.BuildData();
             HandleResizing();
             SelectedTaxonomyNode = this.nodeSelectedInLastLanguage;
         }
