@@ -53,9 +53,9 @@ namespace Zennorio.Model
                 Vector2D corners;
                 if (Intersection.Line2DWithSection2D(ray_base, ray_vect, plane_coords[i], plane_coords[j], out corners) == Intersection.Result.Exact)
                 {
-                    // Divides by whichever component of ray_n is nonzero, so a ray parallel to
-                    // either axis still yields a finite t.
-                    double t = ray_n.X == 0.0 ? (corners.Y - ray_base.Y) / ray_n.Y : (corners.X - ray_base.X) / ray_n.X;
+                    // Projects the crossing onto the unit direction ray_n along the ray, so a ray
+                    // parallel to either axis still yields a finite, distinct t.
+                    double t = (corners.X - ray_base.X) * ray_n.X + (corners.Y - ray_base.Y) * ray_n.Y;
                     intersections.Add(new PolygonIntersectionPoint { t = t, i = i, j = j, IntersectionPoint = corners });
                 }
             }
