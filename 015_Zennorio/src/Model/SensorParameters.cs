@@ -179,7 +179,7 @@ namespace Zennorio.Model
 
             // Old windows are rewritten before construction; e.g. stored 45/60 loads as 45/75 with
             // the stored velocity kept.
-            if (IsOldNormal(minT0, maxT0))
+            if (IsOldNormal(minT0, maxT0) && maxVelocity != Concrete.MaxVelocityMps)
             {
                 minT0 = Normal.MinT0;
                 maxT0 = Normal.MaxT0;
