@@ -304,13 +304,14 @@ namespace Zennorio
                 }
 
                 /// <summary>
-                /// ShowUnit and Decimals are not copied, so a clone always has ShowUnit true and
-                /// Decimals 0. ScaledWidth is reset to the raw width.
+                /// ScaledWidth is reset to the raw width.
                 /// </summary>
                 public object Clone()
                 {
                     Line line = new Line(Step, UnscaledWidth, Color);
                     line.Labeled = this.Labeled;
+                    line.ShowUnit = this.ShowUnit;
+                    line.Decimals = this.Decimals;
                     line.LabelColor = this.LabelColor;
                     line.Font = this.Font;
                     line.Visible = this.Visible;
