@@ -99,8 +99,8 @@ namespace Zennorio
             {
                 CheckReadOnly();
 
-                for (char ch = low; ch <= high; ++ch)
-                    set.Remove(ch);
+                for (int ch = low; ch <= high; ++ch)
+                    set.Remove((char)ch);
 
                 return this;
             }
