@@ -69,11 +69,11 @@ namespace Zennorio.View
                     break;
             }
 
-            // Iterates cells, so both counts must be at least 1; an empty map would make the loop
-            // bounds -1 and never stop. Note Map is indexed [column, row] here.
-            for (int i = 0; i != Map.RowCount - 1; ++i)
+            // Iterates cells; a map with fewer than 2 rows or columns has none. Note Map is
+            // indexed [column, row] here.
+            for (int i = 0; i < Map.RowCount - 1; ++i)
             {
-                for (int j = 0; j != Map.ColumnCount - 1; ++j)
+                for (int j = 0; j < Map.ColumnCount - 1; ++j)
                 {
                     // Order is (j,i), (j,i+1), (j+1,i), (j+1,i+1); the three-corner branches below
                     // rely on it.
