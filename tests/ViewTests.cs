@@ -168,6 +168,37 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void MultilayerCutThresholdCountsTheFirstSampledVelocity()
+        {
+            // A 20 x 20 layer cut along y = 0 from x = 10 to x = -10; the map cell at x = 10 is the
+            // slowest, all others are 3000.
+            var map = new GeneralMatrix(21, 21);
+            for (int c = 0; c < 21; c++)
+                for (int r = 0; r < 21; r++)
+                    map[c, r] = c == 20 ? 1000 : 3000;
+            var world2map = GeneralMatrix.Identity(3, 3);
+            world2map[0, 2] = 10;
+            world2map[1, 2] = 10;
+            var layer = new MultilayerStage.LayerData(new MultilayerStage())
+            {
+                Plane = new Zennorio.Model.Plane(new Vector3D(0, 0, 0), new Vector3D(0, 0, 1), 0),
+                PlaneCoordinates = new[] { new Vector2D(-10, -10), new Vector2D(10, -10), new Vector2D(10, 10), new Vector2D(-10, 10) }
+                    .Select((v, i) => new LayoutValue<Vector2D>(RawDataKind.RegularSensor, i, (i + 1).ToString(), v, -1, -1)).ToList(),
+                VelocityMap = map,
+                World2Map = world2map,
+                VelocityStandardizer = new Zennorio.Model.VelocityStandardizer(500, 5000),
+            };
+
+            layer.UpdateIntersection(new Zennorio.Model.Plane(new Vector3D(0, 0, 0), new Vector3D(0, 1, 0), 0));
+            Assert.Equal(2, layer.IntersectionPointCount);
+            layer.UpdateInterpolation(10);
+
+            // The threshold lies halfway between 1000 and 3000, so no cell after the start is below
+            // it and the first section shrinks to the start point.
+            Assert.Single(layer.InterpolationSections[0]);
+        }
+
+        [Fact]
         public void StageRendersInTimerPanelWithStandIns()
         {
             using (var form = new System.Windows.Forms.Form { Size = new Size(300, 200) })
