@@ -46,7 +46,9 @@ namespace Zennorio.F3DModel.Velocity
 
             for (int i = 0; i < distances.RowCount; i++)
                 for (int j = 0; j < distances.ColumnCount; j++)
-                    velocity[i, j] = Math.Max(minLineVelocityMps, FromCmToM(distances[i, j]) / FromUSecToSec(regularizedTimes[i, j]));
+                    velocity[i, j] = distances[i, j] == 0.0
+                        ? minLineVelocityMps
+                        : Math.Max(minLineVelocityMps, FromCmToM(distances[i, j]) / FromUSecToSec(regularizedTimes[i, j]));
             return velocity;
         }
 
