@@ -99,6 +99,17 @@ namespace Zennorio.Tests
             Assert.True(EN1991Momentum(25) > 0);
         }
 
+        // The EN1991 slices take the trunk's centre height as their lever arm. A trunk tapering
+        // from 1 m to 0.5 m over the first metre, then 0.5 m up to the crown at 2 m, has pieces
+        // of 0.75 and 0.5 m² with centroids at 4/9 m and 1.5 m: (0.75 * 4/9 + 0.5 * 1.5) / 1.25.
+        [Fact]
+        public void TrunkCentreHeightIsTheAreaWeightedCentroid()
+        {
+            var trunk = new TrunkAreaCalculator(new[] { 0.0, 1.0 }, new[] { 1.0, 0.5 }, 2.0);
+            Assert.Equal(1.25, trunk.GetAreaBetween(0.0, 2.0, out double centreHeight), 10);
+            Assert.Equal(0.8667, centreHeight, 4);
+        }
+
         [Fact]
         public void CrownAreaCalculatorGivesEllipseArea()
         {
