@@ -41,6 +41,22 @@ namespace Zennorio.Tests
             Assert.Equal(0, map[0, 0]);
         }
 
+        // A ray along the y axis (phi = 0, x = 3) crosses a C-shaped outline four times; its
+        // travel time runs between the outermost crossings: 3 cm at 10 µs/cm.
+        [Fact]
+        public void TravelTimeOfAnAxisRaySpansTheOutermostCrossings()
+        {
+            var coords = new[] { new Vector2D(2, 1), new Vector2D(2, 2), new Vector2D(4, 2), new Vector2D(4, 3),
+                new Vector2D(0, 3), new Vector2D(0, 0), new Vector2D(4, 0), new Vector2D(4, 1) };
+            var times = new GeneralMatrix(8, 8);
+            for (int i = 0; i < 8; i++)
+                for (int j = 0; j < 8; j++)
+                    times[i, j] = (coords[i] - coords[j]).Length * 10;
+
+            var radon = new LinSRadonTransformator(coords, times, 1);
+            Assert.Equal(30, radon.GetTravelTime(3, 0), 6);
+        }
+
         [Fact]
         public void GeneralMatrixInverseUndoesTheMatrix()
         {
