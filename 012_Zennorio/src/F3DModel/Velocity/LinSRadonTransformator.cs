@@ -85,9 +85,8 @@ namespace Zennorio.F3DModel.Velocity
                 Vector2D isec_pt;
                 if (Intersection.Line2DWithSection2D(ray_begin, undirected_ray_point, planeCoords[i], planeCoords[j], out isec_pt) == Intersection.Result.Exact)
                 {
-                    // Parameter along the ray direction; the component that is not zero is used to
-                    // avoid dividing by zero.
-                    double t = ray_point.X == 0 ? (isec_pt.Y - ray_begin.Y) / ray_point.Y : (isec_pt.X - ray_begin.X) / ray_point.X;
+                    // Parameter along the ray direction; the larger component is used to divide by.
+                    double t = Math.Abs(ray_point.X) < Math.Abs(ray_point.Y) ? (isec_pt.Y - ray_begin.Y) / ray_point.Y : (isec_pt.X - ray_begin.X) / ray_point.X;
                     isecs.Add(new PolygonIntersectionPoint { T = t, I = i, J = j, IntersectionPoint = isec_pt });
                 }
             }
