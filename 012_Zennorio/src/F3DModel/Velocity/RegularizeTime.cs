@@ -58,12 +58,11 @@ namespace Zennorio.F3DModel.Velocity
             int max_col = 0;
             var min_val = double.MaxValue;
             var max_val = double.MinValue;
-            // Finds the single shortest and the single longest off-diagonal pair, so the fit below
-            // can leave them out. Because the matrix is symmetric, the mirror cell (j, i) stays in
-            // the fit.
+            // Finds the shortest and the longest pair among the neighbours used below, so the fit
+            // can leave out both their cells, (i, j) and the mirror (j, i).
             for (int i = 0; i != number_of_sensors; ++i)
                for (int j = 0; j != number_of_sensors; ++j)
-                  if (i != j)
+                  if (i != j && (Math.Abs(i - j) == 1 || Math.Abs(i - j) == number_of_sensors - 1 || Math.Abs(i - j) == 2 || Math.Abs(i - j) == number_of_sensors - 2))
                   {
                      if (min_val > symm_avg_times[i, j])
                      {
@@ -84,8 +83,8 @@ namespace Zennorio.F3DModel.Velocity
             for (int i = 0; i != number_of_sensors; i++)
                for (int j = 0; j != number_of_sensors; j++)
                   if ((Math.Abs(i - j) == 1 || (Math.Abs(i - j) == (number_of_sensors - 1)) || Math.Abs(i - j) == 2 || Math.Abs(i - j) == number_of_sensors - 2)
-                     && (min_row != i || min_col != j)
-                     && (max_row != i || max_col != j))
+                     && (min_row != i || min_col != j) && (min_row != j || min_col != i)
+                     && (max_row != i || max_col != j) && (max_row != j || max_col != i))
                   {
                      // alpha is the central angle between the two sensors, folded into the range 0
                      // to π. The chord of a unit circle is 2·sin(alpha/2).
