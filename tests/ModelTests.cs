@@ -57,6 +57,21 @@ namespace Zennorio.Tests
             Assert.Equal(30, radon.GetTravelTime(3, 0), 6);
         }
 
+        // Inertia 2, 2 and product 1 put the principal axes at 45°; a moment about the axis
+        // y = x bends the section about it, so points on that axis carry no bending stress.
+        [Fact]
+        public void MomentAboutAPrincipalAxisLeavesThatAxisUnstressed()
+        {
+            var identity = new GeneralMatrix(3, 3);
+            for (int i = 0; i < 3; i++)
+                identity[i, i] = 1;
+            var onAxis = new List<Vector2D> { new Vector2D(100, 100), new Vector2D(-200, -200) };
+
+            double stress = Zennorio.Model.StaticalAnalysis.MaxDirectedStress(1000, Math.PI / 4, 1, onAxis,
+                identity, 2, 2, 1, Vector2D.Null, 0, 0, 0, 0);
+            Assert.Equal(0, stress, 9);
+        }
+
         [Fact]
         public void GeneralMatrixInverseUndoesTheMatrix()
         {
