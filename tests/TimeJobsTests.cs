@@ -146,6 +146,12 @@ namespace Zennorio.Tests
                 host.Dialogs.Enqueue(dialog => dialog.DialogResult = DialogResult.Yes);
                 Click(editor, "RemoveAllRowsButton");
                 Assert.Empty(rows);
+
+                // a missing box (-1) on a long sensor is still a missing box
+                rows.SetIsLongSensor(2, true);
+                rows.Add(new TimeRows.Row(new[] { 0, 1600, -1, 1900, 1600, 1300 }, null), addToFront: true, expectedSensorCount: 6);
+                host.Pump(200);
+                Assert.False(host.TimeContent.TimeRowInfos.Value.GetRowState(0).IsOK);
             });
         }
         [Fact]
