@@ -449,7 +449,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO
                 var result = new ZipFileBuilder(dirPath);
 
                 FileSystemScanner scanner = filter != null
-                    ? new FileSystemScanner(filter, filter)
+                    ? new FileSystemScanner(filter)
                     : new FileSystemScanner((string)null, (string)null);
 
                 scanner.ProcessFile += (sender, e) =>
