@@ -200,7 +200,8 @@ internal static class EnumHelperI16<TEnum>
 
         value = (TEnum)Enum.Parse(s_EnumType, sValue);
         s_ValuesByNames.Add(sValue, value);
-        s_NamesByValues.Add(value, sValue);
+        if (!s_NamesByValues.ContainsKey(value))
+            s_NamesByValues.Add(value, sValue);
         return value;
     }
     public static TEnum     Parse(string sValue, bool bIgnoreCase)
@@ -227,7 +228,8 @@ internal static class EnumHelperI16<TEnum>
 
             value = (TEnum)Enum.Parse(s_EnumType, sValue);
             s_ValuesByNames.Add(sValue, value);
-            s_NamesByValues.Add(value, sValue);
+            if (!s_NamesByValues.ContainsKey(value))
+                s_NamesByValues.Add(value, sValue);
             return value;
         }
     }
