@@ -47,6 +47,10 @@ namespace Zennorio.Tests
                 Assert.Equal(new short[] { 0, 10, 20 }, Enumerable.Range(0, sensors.Count).Select(i => sensors[i].ReadInt16()).ToArray());
                 Assert.Equal(SettingValueType.Int16, sensors[1].ValueType);
             }
+
+            // A write that cannot land (its folder is gone) is reported, not taken as saved.
+            using (var file = new XmlSettingFile(root, Path.Combine(Path.GetDirectoryName(path), "gone", "AppSettings.xml"), Encoding.UTF8))
+                Assert.ThrowsAny<IOException>(() => file.WriteFile());
         }
 
         // A project zip starts with the dummy entry and then project.f3d; extracting it gives back
