@@ -120,5 +120,25 @@ namespace Zennorio.Tests
                 FLog.DirPath = null;
             }
         }
+
+        // Compressing the CSV logs replaces each with a ".zst"; a CSV that cannot be read (another
+        // instance still holds it) stays in place.
+        [Fact]
+        public void LogCompressionKeepsCsvItCouldNotCompress()
+        {
+            string dir = NewTempDir("zstlogs");
+            string done = Path.Combine(dir, "as3dlog_old.csv");
+            string held = Path.Combine(dir, "as3dlog_held.csv");
+            File.WriteAllText(done, "\"ERROR\",\"old\"\n");
+            File.WriteAllText(held, "\"ERROR\",\"held\"\n");
+
+            using (new FileStream(held, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Zstd.CompressFilesInDir(dir);
+            FLog.FlushMemoryLogToString(true);
+
+            Assert.False(File.Exists(done));
+            Assert.True(File.Exists(done + ".zst"));
+            Assert.Equal("\"ERROR\",\"held\"\n", File.ReadAllText(held));
+        }
     }
 }
