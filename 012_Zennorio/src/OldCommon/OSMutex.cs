@@ -20,13 +20,23 @@ namespace Zennorio.OldCommon {
 			mutex = new Mutex(false, sID);
 			// The wait result is stored because only an owned mutex may be released; a timeout
 			// leaves bRecievedSignal false.
-			bRecievedSignal = mutex.WaitOne(iMillisecondsTimeout, false);
+			try {
+				bRecievedSignal = mutex.WaitOne(iMillisecondsTimeout, false);
+			} catch (AbandonedMutexException) {
+				// Ownership passes to this thread even when the previous owner did not release it.
+				bRecievedSignal = true;
+			}
 		}
 
 		public OSMutex(string sID, TimeSpan timeout) {
 			Ensure.IsNotNullOrEmptyOrLengthy(sID, nameof(sID));
 			mutex = new Mutex(false, sID);
-			bRecievedSignal = mutex.WaitOne(timeout, false);
+			try {
+				bRecievedSignal = mutex.WaitOne(timeout, false);
+			} catch (AbandonedMutexException) {
+				// Ownership passes to this thread even when the previous owner did not release it.
+				bRecievedSignal = true;
+			}
 		}
 
 		protected override void Dispose(bool bIsDisposing) {
