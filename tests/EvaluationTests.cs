@@ -326,5 +326,20 @@ namespace Zennorio.Tests
                 form.DialogResult = DialogResult.OK;
             });
         }
+
+        [Fact]
+        public void CancelledManualTiltDirectionDialogKeepsTheChosenDirection()
+        {
+            OnUiThread(e =>
+            {
+                var combo = (ComboBox)Field(e.Panel, "TiltDirection_ComboBox");
+                combo.SelectedIndex = (int)Zennorio.Model.TreeTiltDirection.BasicOptions.East;
+                combo.SelectedIndex = (int)Zennorio.Model.TreeTiltDirection.BasicOptions.Manual;
+                typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(combo, new object[] { EventArgs.Empty });
+
+                Assert.Equal((int)Zennorio.Model.TreeTiltDirection.BasicOptions.East, combo.SelectedIndex);
+                Assert.Equal(Zennorio.Model.TreeTiltDirection.ConvertToRadians(Zennorio.Model.TreeTiltDirection.ToOldDegrees(90)), e.Crown.TiltDirectionInRadians.Value, 6);
+            });
+        }
     }
 }
