@@ -153,6 +153,28 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void DryAirTemperatureBoxStepsByATenthOfADegree()
+        {
+            OnUiThread(e =>
+            {
+                var numeric = (MeasurementUnitNumeric.NoPanel)Field(e.Panel, "DryAirTemperature_UnitNumeric");
+                Assert.Equal(0.1m, numeric.NumericUpDown.Increment);
+
+                // a unit system switch, as Options makes it, steps by the same 0.1 K in Fahrenheit
+                var units = TestApp.Registry.GetOne<IUnitsService>();
+                units.MeasurementSystem = MeasurementSystem.American;
+                try
+                {
+                    Assert.Equal(0.18m, numeric.NumericUpDown.Increment);
+                }
+                finally
+                {
+                    units.MeasurementSystem = MeasurementSystem.Metric;
+                }
+            });
+        }
+
+        [Fact]
         public void CalculatorOkSwitchesTheCrownModelToCalculator()
         {
             OnUiThread(e =>
