@@ -118,14 +118,15 @@ namespace Zennorio.Gui
                 noPanel.ShowUnit = value;
 
                 // The column style and the unit cell are added or removed together with the column
-                // count. RemoveAt(1) needs the second column style to still exist.
-                if (value)
+                // count: added only while the second column style is missing, removed only while
+                // it exists.
+                if (value && tableLayoutPanel.ColumnStyles.Count < 2)
                 {
                     tableLayoutPanel.ColumnCount = 2;
                     tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
                     tableLayoutPanel.Controls.Add(unitLabel, 1, 0);
                 }
-                else
+                else if (!value && tableLayoutPanel.ColumnStyles.Count > 1)
                 {
                     tableLayoutPanel.Controls.Remove(unitLabel);
                     tableLayoutPanel.ColumnStyles.RemoveAt(1);
