@@ -224,7 +224,7 @@ namespace Zennorio.Gui
           {
             try
             {
-              double dOutVal = this.ConvertToUnit(old);
+              double dOutVal = old;
 
               this.valueInSI = (dOutVal);
               this.UpdateNumberText();
