@@ -99,6 +99,28 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void ClosedProjectsBasicsPanelNoLongerFollowsTheLanguage()
+        {
+            TestApp.OnStaThread(() =>
+            {
+                GroupBox box;
+                using (var host = new Host())
+                    box = Field<GroupBox>(host.BasicsPanel, "SensorType_GroupBox");
+                var text = box.Text;
+
+                TestApp.SwitchLanguage("hu-HU");
+                try
+                {
+                    Assert.Equal(text, box.Text);
+                }
+                finally
+                {
+                    TestApp.SwitchLanguage("en-US");
+                }
+            });
+        }
+
+        [Fact]
         public void ConcreteSensorsDisableTheSpeciesSelectorAndNeedNoSpecies()
         {
             OnUiThread(host =>
