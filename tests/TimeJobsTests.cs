@@ -155,6 +155,25 @@ namespace Zennorio.Tests
             });
         }
         [Fact]
+        public void RowsAfterTheLastBlindRowIsRemovedLineUpWithTheSensorColumns()
+        {
+            OnUiThread(6, host =>
+            {
+                host.Panels.SelectPanel(host.Time.Panel);
+                host.Pump(200);
+                var rows = host.TimeContent.TimeRows.Value;
+                var list = Field<ListView>(host.TimeEditor, "RowList");
+                rows.Add(new TimeRows.Row(new[] { 0, 1300, 1600, 1900, 1600, 1300 }, 0), addToFront: true, expectedSensorCount: 6);
+                Assert.Equal(8, list.Columns.Count);
+
+                rows.RemoveAt(0);
+                rows.Add(new TimeRows.Row(new[] { 0, 1300, 1600, 1900, 1600, 1300 }, null), addToFront: true, expectedSensorCount: 6);
+                Assert.Equal(7, list.Columns.Count);
+                Assert.Equal(list.Columns.Count, list.Items[0].SubItems.Count);
+            });
+        }
+
+        [Fact]
         public void TimeMatrixShowsAverageDeviationAndSymmetryFilteredAndRaw()
         {
             OnUiThread(6, host =>
