@@ -205,6 +205,42 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void DeletingATreePropertyAsksToSaveOnClose()
+        {
+            OnUiThread(host =>
+            {
+                var control = host.BasicsPanel.treePropertiesControl;
+                host.Dialogs.Enqueue(editor =>
+                {
+                    foreach (var name in new[] { "Height class", "Crown class" })
+                    {
+                        host.Dialogs.Enqueue(newProperty =>
+                        {
+                            Field<TextBox>(newProperty, "tBoxName").Text = name;
+                            Click(newProperty, "btnOK");
+                        });
+                        Field<ToolStripButton>(editor, "toolStripBtnAdd").PerformClick();
+                    }
+                    host.Dialogs.Enqueue(saveAs =>
+                    {
+                        Field<ComboBox>(saveAs, "coBoxFileName").Text = "Pruned";
+                        Click(saveAs, "btnOK");
+                    });
+                    Field<ToolStripButton>(editor, "toolStripBtnSave").PerformClick();
+                    // the new "Crown class" is selected; deleting it is the only change, kept by Yes
+                    Field<ToolStripButton>(editor, "toolStripBtnDelete").PerformClick();
+                    host.Dialogs.Enqueue(prompt => prompt.DialogResult = DialogResult.Yes);
+                    editor.Close();
+                });
+                typeof(TreePropertiesControl).GetMethod("NewMenuItem_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { null, EventArgs.Empty });
+
+                string template = Path.Combine(TestApp.Paths.WritableDir, "TreeProperties", "Pruned.en-US.xml");
+                Assert.Contains("Height class", File.ReadAllText(template));
+                Assert.DoesNotContain("Crown class", File.ReadAllText(template));
+            });
+        }
+
+        [Fact]
         public void TypedGpsIsStoredInTheProjectAndAsTheLastPosition()
         {
             OnUiThread(host =>

@@ -333,6 +333,18 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void TiltDrawnFromHighOnTheTrunkStraightensTheCrown()
+        {
+            // high on the trunk, the trunk base, along the ground; the crown's centre lies between
+            var tilt = new TreeTiltAlgorithm();
+            foreach (var pt in new[] { new System.Drawing.Point(400, 100), new System.Drawing.Point(400, 700), new System.Drawing.Point(600, 65) })
+                tilt.HandleMouseDown(pt, out _);
+
+            Assert.NotNull(tilt.GetStraighteningTransformation(new System.Drawing.PointF(400, 300)));
+            Assert.NotNull(tilt.RawPoints);
+        }
+
+        [Fact]
         public void ManualTiltDirectionFromItsDialogReachesTheCrownContent()
         {
             OnUiThread(e =>

@@ -159,6 +159,30 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void CrownAreaCalculatorShowsTheAreaInTheChosenUnits()
+        {
+            var units = TestApp.Registry.GetOne<IUnitsService>();
+            var system = units.MeasurementSystem;
+            units.MeasurementSystem = MeasurementSystem.American;
+            try
+            {
+                using (var form = new CrownAreaCalculatorForm(units))
+                {
+                    form.CrownShape = CalculatorCrownShape.Triangle;
+                    form.WidthInMetres = 8;
+                    form.HeightInMetres = 10;
+                    // the area is kept in m² (about 40, as the boxes hold feet) and shown in ft²
+                    var label = (System.Windows.Forms.Label)typeof(CrownAreaCalculatorForm).GetField("AreaValue_Label", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+                    Assert.Equal(string.Format("{0:0.#} {1}", form.CalculatedAreaInSquareMetre / 0.09290304, units.GetSymbol(Model.Units.Area.SquareMetre_SquareFootGroup.Default)), label.Text);
+                }
+            }
+            finally
+            {
+                units.MeasurementSystem = system;
+            }
+        }
+
+        [Fact]
         public void LeastSquaresRefitRecoversTheSensorRing()
         {
             double[,] exact = new double[8, 2];
