@@ -379,5 +379,28 @@ namespace Zennorio.Tests
                 Assert.True(File.Exists(report));
             }
         }
+
+        [Fact]
+        public void ReportTablesDeclareAsManyGridColumnsAsTheirRowsHaveCells()
+        {
+            using (var p = new Project())
+            {
+                string report = Path.Combine(p.Dir, "report.docx");
+                p.GenerateReport(report);
+
+                Assert.Empty(p.MessageBoxes);
+                using (var doc = WordprocessingDocument.Open(report, false))
+                {
+                    var tables = doc.MainDocumentPart.Document.Body.Descendants<DocumentFormat.OpenXml.Wordprocessing.Table>().ToList();
+                    Assert.NotEmpty(tables);
+                    foreach (var table in tables)
+                    {
+                        int gridColumns = table.GetFirstChild<DocumentFormat.OpenXml.Wordprocessing.TableGrid>().Elements<DocumentFormat.OpenXml.Wordprocessing.GridColumn>().Count();
+                        foreach (var row in table.Elements<DocumentFormat.OpenXml.Wordprocessing.TableRow>())
+                            Assert.Equal(gridColumns, row.Elements<DocumentFormat.OpenXml.Wordprocessing.TableCell>().Sum(c => c.TableCellProperties?.GridSpan?.Val?.Value ?? 1));
+                    }
+                }
+            }
+        }
     }
 }
