@@ -186,6 +186,40 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void SecondExceptionWhileTheErrorFormIsOpenIsShownAfterTheFirst()
+        {
+            var app = StartedApp();
+            int shown = 0;
+            OnUiThread(async host =>
+            {
+                Task second = null;
+                AnswerDialog<ErrorReportForm>(first =>
+                {
+                    shown++;
+                    // a second error on the UI thread while the first form is open
+                    second = ArborSonic3DErrorReport.HandleAsync(new IOException("Second failure"), false, host);
+                    var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                    timer.Tick += (s, e) =>
+                    {
+                        var form = Application.OpenForms.OfType<ErrorReportForm>().FirstOrDefault(f => f != first && f.Visible);
+                        if (form == null)
+                            return;
+                        timer.Dispose();
+                        shown++;
+                        form.DialogResult = DialogResult.Cancel;
+                    };
+                    timer.Start();
+                    first.DialogResult = DialogResult.Cancel;
+                });
+                await ArborSonic3DErrorReport.HandleAsync(new IOException("First failure"), false, host);
+                await second;
+            });
+
+            Assert.Equal(2, shown);
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(app.WritableDir, "ErrorReport"), "*.zip").Length);
+        }
+
+        [Fact]
         public void CrashFlagOfARunThatDidNotEndNormallyIsFoundAtTheNextStart()
         {
             StartedApp();
