@@ -263,6 +263,28 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void StoredTreePropertiesTemplateThatFailsToLoadStaysInTheProject()
+        {
+            TestApp.OnStaThread(() =>
+            {
+                var project = (ProjectContent)typeof(ProjectController).GetMethod("CreateNewProjectContent", BindingFlags.Static | BindingFlags.NonPublic)
+                    .Invoke(null, new object[] { TestApp.Registry, ProjectContent.CreateNewExtractionDirPath(TestApp.Registry), true });
+                var tree = (TreeContent)project.Find("Tree");
+                // as an older version stored it: the template's file name and one state, the file not on this machine
+                var stored = GeneralContent.FindDynamicPropertiesContent(tree).SettingTree.Value.GetOrSetObject("TreeProperties");
+                stored.GetOrSetValue("File").Write("Park trees.en-US.xml");
+                stored.GetOrSetArrayOfObjects("States").Add(new Zennorio.ArborSonic3D.Utils.IO.Settings.SettingObject());
+
+                using (new BasicsController(TestApp.Registry, tree, false))
+                {
+                    Assert.Equal("Park trees.en-US.xml", stored.GetValue("File").ReadString());
+                    Assert.Equal(1, stored.GetArrayOfObjects("States").Count);
+                }
+                project.DisposeTree();
+            });
+        }
+
+        [Fact]
         public void LayersAreAddedCopiedRenamedAndRemoved()
         {
             OnUiThread(host =>
