@@ -62,7 +62,10 @@ namespace Zennorio.Model
             {
                 for (int j=0; j!=sensorNumber; j++)
                 {
-                    if (i != j)
+                    if (i != j && (
+                        (System.Math.Abs(i - j) == 1) || (System.Math.Abs(i - j) == (sensorNumber - 1)) ||
+                        (System.Math.Abs(i - j) == 2) || (System.Math.Abs(i - j) == (sensorNumber - 2))
+                        ))
                     {
                         if (vmin > symm_avg_times[i, j])
                         {
@@ -81,7 +84,8 @@ namespace Zennorio.Model
             }
 
             // Only pairs one or two positions apart around the ring, including wrap-around, feed
-            // the fit. The single smallest and largest pair found above are left out as outliers.
+            // the fit. The smallest and largest of these pairs found above are left out as outliers,
+            // both their cells (i, j) and the mirror (j, i).
             for (int i=0; i!=sensorNumber; i++)
             {
                 for (int j=0; j!=sensorNumber; j++)
@@ -91,9 +95,9 @@ namespace Zennorio.Model
                         (System.Math.Abs(i - j) == 2) || (System.Math.Abs(i - j) == (sensorNumber - 2))
                         )
                     {
-                        if (i != imin || j != jmin)
+                        if ((i != imin || j != jmin) && (i != jmin || j != imin))
                         {
-                            if (i != imax || j != jmax)
+                            if ((i != imax || j != jmax) && (i != jmax || j != imax))
                             {
                                 // Angle is the central angle between the two sensors as seen from
                                 // the origin, folded into [0, π] below.
