@@ -41,6 +41,27 @@ namespace Zennorio.Tests
             Assert.Equal(0, map[0, 0]);
         }
 
+        // Times on the 12-sensor circle are the chord at 10 µs/cm plus a 30 µs offset, but the
+        // neighbour pair 0-1 reads 200 µs too long both ways: the offset fit leaves out that outlier.
+        [Fact]
+        public void TimeOffsetFitLeavesOutBothCellsOfTheOutlierPair()
+        {
+            const int n = 12;
+            var coords = Enumerable.Range(0, n)
+                .Select(i => new Vector2D(20 * Math.Cos(2 * Math.PI * i / n), 20 * Math.Sin(2 * Math.PI * i / n)))
+                .ToList();
+            var times = new GeneralMatrix(n, n);
+            for (int i = 0; i < n; i++)
+                for (int j = 0; j < n; j++)
+                    times[i, j] = i == j ? 0 : (coords[i] - coords[j]).Length * 10 + 30;
+            times[0, 1] += 200;
+            times[1, 0] += 200;
+
+            RegularizeTime.Irregular(times, coords, 0, -1000, 1000, out float offset);
+
+            Assert.Equal(30, offset, 2);
+        }
+
         // A ray along the y axis (phi = 0, x = 3) crosses a C-shaped outline four times; its
         // travel time runs between the outermost crossings: 3 cm at 10 µs/cm.
         [Fact]
