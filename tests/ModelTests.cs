@@ -14,14 +14,20 @@ namespace Zennorio.Tests
 {
     public class ModelTests
     {
+        // n sensors evenly on a circle of radius 20 cm.
+        static List<Vector2D> SensorCircle(int n)
+        {
+            return Enumerable.Range(0, n)
+                .Select(i => new Vector2D(20 * Math.Cos(2 * Math.PI * i / n), 20 * Math.Sin(2 * Math.PI * i / n)))
+                .ToList();
+        }
+
         // A circle of 12 sensors (radius 20 cm) in a uniform 1000 m/s medium: times in µs.
         [Fact]
         public void VelocityMapOfUniformCircleIsNearTheMediumVelocity()
         {
             const int n = 12;
-            var coords = Enumerable.Range(0, n)
-                .Select(i => new Vector2D(20 * Math.Cos(2 * Math.PI * i / n), 20 * Math.Sin(2 * Math.PI * i / n)))
-                .ToList();
+            var coords = SensorCircle(n);
             var times = new GeneralMatrix(n, n);
             for (int i = 0; i < n; i++)
                 for (int j = 0; j < n; j++)
@@ -47,9 +53,7 @@ namespace Zennorio.Tests
         public void TimeOffsetFitLeavesOutBothCellsOfTheOutlierPair()
         {
             const int n = 12;
-            var coords = Enumerable.Range(0, n)
-                .Select(i => new Vector2D(20 * Math.Cos(2 * Math.PI * i / n), 20 * Math.Sin(2 * Math.PI * i / n)))
-                .ToList();
+            var coords = SensorCircle(n);
             var times = new GeneralMatrix(n, n);
             for (int i = 0; i < n; i++)
                 for (int j = 0; j < n; j++)
