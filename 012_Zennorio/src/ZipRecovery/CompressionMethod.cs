@@ -6,6 +6,6 @@ namespace Zennorio.ZipRecovery
     internal static class CompressionMethod
     {
         internal const ushort None = 0;
-        internal const ushort Defalte = 8;
+        internal const ushort Deflate = 8;
     }
 }

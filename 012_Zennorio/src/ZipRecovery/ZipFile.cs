@@ -165,7 +165,7 @@ namespace Zennorio.ZipRecovery
                     return true;
                 }
 
-                if (lfh.CompressionMethod != CompressionMethod.Defalte)
+                if (lfh.CompressionMethod != CompressionMethod.Deflate)
                 {
                     return false;
                 }
