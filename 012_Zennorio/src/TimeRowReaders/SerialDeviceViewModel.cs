@@ -88,22 +88,22 @@ namespace Zennorio.TimeRowReaders
 			}
 			set
 			{
-				int num = (int)value;
-				int num2 = Interlocked.Exchange(ref this._userIntent, num);
-				if (num == num2)
+				int newIntent = (int)value;
+				int oldIntent = Interlocked.Exchange(ref this._userIntent, newIntent);
+				if (newIntent == oldIntent)
 				{
 					return;
 				}
 				// The value 0 is OpenAndRead, which is the only case that logs the connection
 				// name.
-				if (num != 0)
+				if (newIntent != 0)
 				{
-					FLog.Debug(string.Format("[USER INTENT] {0} --> {1}", (SerialDeviceViewModel.UserIntentOption)num2, (SerialDeviceViewModel.UserIntentOption)num), null);
+					FLog.Debug(string.Format("[USER INTENT] {0} --> {1}", (SerialDeviceViewModel.UserIntentOption)oldIntent, (SerialDeviceViewModel.UserIntentOption)newIntent), null);
 				}
 				else
 				{
 					string connectionName = SerialDevice?.SelectedSerialReader?.ConnectionName;
-					FLog.Debug(string.Format("[USER INTENT] {0} --> {1} ({2})", (SerialDeviceViewModel.UserIntentOption)num2, (SerialDeviceViewModel.UserIntentOption)num, connectionName), null);
+					FLog.Debug(string.Format("[USER INTENT] {0} --> {1} ({2})", (SerialDeviceViewModel.UserIntentOption)oldIntent, (SerialDeviceViewModel.UserIntentOption)newIntent, connectionName), null);
 				}
 				// Setting the intent to OpenAndRead restarts the background loop if it stopped. A
 				// Close intent lets the loop stop on its own once Closed.
@@ -147,8 +147,8 @@ namespace Zennorio.TimeRowReaders
 			// Close intent and the wait let the loop close the link before the readers are
 			// disposed, and handlers are cleared last so the final Closed status still reaches
 			// them.
-			bool flag = Interlocked.Exchange(ref this._isDisposed, 1) != 0;
-			if (!flag)
+			bool wasDisposed = Interlocked.Exchange(ref this._isDisposed, 1) != 0;
+			if (!wasDisposed)
 			{
 				this.UserIntent = SerialDeviceViewModel.UserIntentOption.Close;
 				this.WaitForBackgroundThreadToStop();
@@ -204,37 +204,37 @@ namespace Zennorio.TimeRowReaders
 			{
 				// Using -1, which is never a real status, makes the first pass treat the current
 				// status as new, so the stuck timer starts from the loop's start.
-				SerialDeviceStatus serialDeviceStatus = (SerialDeviceStatus)(-1);
-				DateTime t = new DateTime(0L, DateTimeKind.Utc);
+				SerialDeviceStatus lastSeenStatus = (SerialDeviceStatus)(-1);
+				DateTime stuckTimerStart = new DateTime(0L, DateTimeKind.Utc);
 				while (!cancellationToken.IsCancellationRequested)
 				{
 					SerialDeviceViewModel.UserIntentOption userIntent = this.UserIntent;
 					SerialDeviceStatus deviceStatus = this.DeviceStatus;
-					if (serialDeviceStatus != deviceStatus)
+					if (lastSeenStatus != deviceStatus)
 					{
-						serialDeviceStatus = deviceStatus;
-						t = DateTime.UtcNow;
+						lastSeenStatus = deviceStatus;
+						stuckTimerStart = DateTime.UtcNow;
 					}
 					// The reset flag is consumed on every pass, even when the status is not
 					// Connecting, so a reset asked for in another state is dropped.
-					if (this.ShouldResetStuckConnectingTimeout() && serialDeviceStatus == SerialDeviceStatus.Connecting)
+					if (this.ShouldResetStuckConnectingTimeout() && lastSeenStatus == SerialDeviceStatus.Connecting)
 					{
-						t = DateTime.UtcNow;
+						stuckTimerStart = DateTime.UtcNow;
 					}
 					// This only fires for BLE while the user wants the link open. The timer
 					// restarts after each firing, so a connection stuck in Connecting raises the
 					// event again every 40 seconds.
 					if (userIntent == SerialDeviceViewModel.UserIntentOption.OpenAndRead
-						&& serialDeviceStatus == SerialDeviceStatus.Connecting
+						&& lastSeenStatus == SerialDeviceStatus.Connecting
 						&& this.SerialDevice.IsBleSelected
-						&& DateTime.UtcNow - t >= SerialDeviceViewModel.StateStuckConnectingTimeout)
+						&& DateTime.UtcNow - stuckTimerStart >= SerialDeviceViewModel.StateStuckConnectingTimeout)
 					{
 						Action stuckConnectingTimeout = this.StuckConnectingTimeout;
 						if (stuckConnectingTimeout != null)
 						{
 							stuckConnectingTimeout();
 						}
-						t = DateTime.UtcNow;
+						stuckTimerStart = DateTime.UtcNow;
 					}
 					if (userIntent == SerialDeviceViewModel.UserIntentOption.OpenAndRead)
 					{
@@ -261,30 +261,30 @@ namespace Zennorio.TimeRowReaders
 		private void HandleUserIntent_OpenAndRead(SerialDeviceStatus currentDeviceStatus)
 		{
 			bool isBleSelected = this.SerialDevice.IsBleSelected;
-			bool flag;
+			bool shouldStartConnection;
 			switch (currentDeviceStatus)
 			{
 				case SerialDeviceStatus.Closed:
-					flag = true;
+					shouldStartConnection = true;
 					break;
 				case SerialDeviceStatus.Connecting:
 					// A classic port keeps calling Open while Connecting. BLE waits and polls
 					// every 50 ms instead.
-					flag = (!isBleSelected || false);
+					shouldStartConnection = (!isBleSelected || false);
 					break;
 				case SerialDeviceStatus.Opened:
 					this.TryReadFromConnection();
 					return;
 				case SerialDeviceStatus.Closing:
-					flag = false;
+					shouldStartConnection = false;
 					break;
 				case SerialDeviceStatus.WaitingForBluetooth:
-					flag = false;
+					shouldStartConnection = false;
 					break;
 				default:
 					throw new NotImplementedException(string.Format("Unknown {0}: {1}!", "SerialDeviceStatus", currentDeviceStatus));
 			}
-			if (flag)
+			if (shouldStartConnection)
 			{
 				this.TryStartConnection();
 				return;
@@ -342,11 +342,11 @@ namespace Zennorio.TimeRowReaders
 		{
 			try
 			{
-				bool flag;
-				this.ReadLine(out flag);
+				bool lineRead;
+				this.ReadLine(out lineRead);
 				// Sleeping 20 ms only when no line came and the link is still Opened keeps the
 				// loop from spinning. When a line arrives, reading continues at once.
-				if (!flag && this.DeviceStatus == SerialDeviceStatus.Opened)
+				if (!lineRead && this.DeviceStatus == SerialDeviceStatus.Opened)
 				{
 					Thread.Sleep(20);
 				}
@@ -493,17 +493,17 @@ namespace Zennorio.TimeRowReaders
 					{
 						throw new InvalidOperationException(string.Format("Unable to change serial reader while device is not closed! (status: {0})", lastStatus));
 					}
-					int num = value ? 1 : 0;
-					int num2 = Interlocked.Exchange(ref this._isBleSelected, num);
-					if (num == num2)
+					int newValue = value ? 1 : 0;
+					int oldValue = Interlocked.Exchange(ref this._isBleSelected, newValue);
+					if (newValue == oldValue)
 					{
 						return;
 					}
 					// The reader being switched away from has its connection parameters reset.
 					// Selecting BLE resets the serial port reader, and selecting classic resets
 					// the BLE reader.
-					ISerialDataReader serialDataReader2 = value ? this.SerialPortReader : this.BleReader;
-					serialDataReader2.ResetConnectionParameters();
+					ISerialDataReader readerToReset = value ? this.SerialPortReader : this.BleReader;
+					readerToReset.ResetConnectionParameters();
 					Action isBleSelectedChanged = this.IsBleSelectedChanged;
 					if (isBleSelectedChanged == null)
 					{
@@ -554,11 +554,11 @@ namespace Zennorio.TimeRowReaders
 				// at once. Handlers are called outside the lock, and only on a real change.
 				lock (this.statusChangeLock)
 				{
-					SerialDeviceStatus serialDeviceStatus = (SerialDeviceStatus)Interlocked.Exchange(ref this._lastStatus, (int)newStatus);
-					result = (newStatus != serialDeviceStatus);
+					SerialDeviceStatus oldStatus = (SerialDeviceStatus)Interlocked.Exchange(ref this._lastStatus, (int)newStatus);
+					result = (newStatus != oldStatus);
 					if (result)
 					{
-						FLog.Debug(string.Format("[GUI] {0} --> {1} (source: {2})", serialDeviceStatus, newStatus, source), null);
+						FLog.Debug(string.Format("[GUI] {0} --> {1} (source: {2})", oldStatus, newStatus, source), null);
 					}
 				}
 				if (result)
@@ -608,8 +608,8 @@ namespace Zennorio.TimeRowReaders
 
 			public void Dispose()
 			{
-				bool flag = Interlocked.Exchange(ref this._isDisposed, 1) != 0;
-				if (!flag)
+				bool wasDisposed = Interlocked.Exchange(ref this._isDisposed, 1) != 0;
+				if (!wasDisposed)
 				{
 					this.SerialPortReader.Dispose();
 					this.BleReader.Dispose();
