@@ -527,7 +527,7 @@ namespace Zennorio.Evaluation {
 		private static GeneralMatrix GetHorizontalTransform(
 			GeneralMatrix ptOrigin,
 			GeneralMatrix ptHorizontal,
-			bool flag) {
+			bool addHalfTurn) {
 			// The input must be a normalized direction, so its components are the cosine and sine
 			// of its angle.
 			double cosinus = ptHorizontal[0, 0];
@@ -537,9 +537,9 @@ namespace Zennorio.Evaluation {
 			returnValue[0, 2] = 0;
 			returnValue[1, 2] = 0;
 			returnValue[2, 2] = 1;
-			// The flag adds a half turn: both variants rotate the direction onto the X axis, but
+			// addHalfTurn adds a half turn: both variants rotate the direction onto the X axis, but
 			// facing opposite ways.
-			if (flag) {
+			if (addHalfTurn) {
 				returnValue[0, 0] = -cosinus;
 				returnValue[0, 1] = -sinus;
 				returnValue[1, 0] = sinus;
