@@ -393,7 +393,7 @@ namespace Zennorio.Gui
 			if (string.IsNullOrEmpty(selectedFullName))
 				return 0;
 
-			for (int i = 0; i < (int)readers.Count; ++i)
+			for (int i = 0; i < readers.Count; ++i)
 			{
 				if (string.Equals(readers[i].FullName, selectedFullName))
 					return i;

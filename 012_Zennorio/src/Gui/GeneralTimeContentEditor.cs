@@ -888,7 +888,7 @@ namespace Zennorio.Gui
                 // Draw row string.
                 string rowHeaderValue = this.SymmTime_Table.Rows[e.RowIndex].HeaderCell.Value?.ToString() ?? string.Empty;
 
-                e.Graphics.DrawString((string)rowHeaderValue, e.CellStyle.Font, Brushes.Black, e.CellBounds, SymmTableCellFormat);
+                e.Graphics.DrawString(rowHeaderValue, e.CellStyle.Font, Brushes.Black, e.CellBounds, SymmTableCellFormat);
                 e.Handled = true;
             }
         }
