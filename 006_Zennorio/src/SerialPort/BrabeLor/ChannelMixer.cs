@@ -316,8 +316,8 @@ namespace Zennorio.SerialPort.BrabeLor
 
             foreach (var reading in readings)
             {
-                Set((int)reading.ID1 - 1, reading.RawMicroseconds1);
-                Set((int)reading.ID2 - 1, reading.RawMicroseconds2);
+                Set(reading.ID1 - 1, reading.RawMicroseconds1);
+                Set(reading.ID2 - 1, reading.RawMicroseconds2);
             }
 
             return this.ApplyMappings(timeRow, sensorCount);
