@@ -353,7 +353,7 @@ namespace Zennorio.SerialPort.BrabeLor
                     // already visible as that target, so it is not listed again.
                     if (this.IsDisabled(physicalChannelId) && !IsChannelRedirectedTo(physicalChannelId))
                     {
-                        Append(physicalChannelId, 0);
+                        Append(physicalChannelId, DisabledChannelId);
                     }
                 }
 
