@@ -22,7 +22,7 @@ namespace Zennorio.TimeRowReaders
 		/// The value 1 is Close, so no connection is attempted until the intent is set to
 		/// OpenAndRead.
 		/// </summary>
-		private int _userIntent = 1;
+		private int _userIntent = (int)SerialDeviceViewModel.UserIntentOption.Close;
 
 		private BinarySerialPortLineReader lineReader;
 
@@ -96,7 +96,7 @@ namespace Zennorio.TimeRowReaders
 				}
 				// The value 0 is OpenAndRead, which is the only case that logs the connection
 				// name.
-				if (newIntent != 0)
+				if (newIntent != (int)SerialDeviceViewModel.UserIntentOption.OpenAndRead)
 				{
 					FLog.Debug(string.Format("[USER INTENT] {0} --> {1}", (SerialDeviceViewModel.UserIntentOption)oldIntent, (SerialDeviceViewModel.UserIntentOption)newIntent), null);
 				}
