@@ -364,8 +364,8 @@ namespace Zennorio.TimeRowReaders
 		{
 			// A new line reader wraps whichever reader is now selected, so reads always follow the
 			// current selection.
-			BinarySerialPortLineReader value = new BinarySerialPortLineReader(this.SerialDevice.SelectedSerialReader, SerialPortReader.DefaultEncoding);
-			Interlocked.Exchange<BinarySerialPortLineReader>(ref this.lineReader, value);
+			BinarySerialPortLineReader newLineReader = new BinarySerialPortLineReader(this.SerialDevice.SelectedSerialReader, SerialPortReader.DefaultEncoding);
+			Interlocked.Exchange<BinarySerialPortLineReader>(ref this.lineReader, newLineReader);
 		}
 
 		private void ReadLine(out bool lineRead)
@@ -381,15 +381,15 @@ namespace Zennorio.TimeRowReaders
 				lineRead = false;
 				return;
 			}
-			string key = keyValuePair.Key;
-			byte[] value = keyValuePair.Value;
+			string line = keyValuePair.Key;
+			byte[] bytes = keyValuePair.Value;
 			// An empty byte array means no complete line yet. No LineRead event is raised for it.
-			lineRead = (value.Length != 0);
+			lineRead = (bytes.Length != 0);
 			if (!lineRead)
 			{
 				return;
 			}
-			this.RaiseLineRead(key, value);
+			this.RaiseLineRead(line, bytes);
 		}
 
 		internal event Action FirstConnectedAfterOpenIntent;
@@ -549,19 +549,19 @@ namespace Zennorio.TimeRowReaders
 
 			internal void RaiseStatusChanged(SerialDeviceStatus newStatus, string source)
 			{
-				bool result;
+				bool changed;
 				// The lock keeps the swap and its log entry together when several threads report
 				// at once. Handlers are called outside the lock, and only on a real change.
 				lock (this.statusChangeLock)
 				{
 					SerialDeviceStatus oldStatus = (SerialDeviceStatus)Interlocked.Exchange(ref this._lastStatus, (int)newStatus);
-					result = (newStatus != oldStatus);
-					if (result)
+					changed = (newStatus != oldStatus);
+					if (changed)
 					{
 						FLog.Debug(string.Format("[GUI] {0} --> {1} (source: {2})", oldStatus, newStatus, source), null);
 					}
 				}
-				if (result)
+				if (changed)
 				{
 					Action<SerialDeviceStatus> statusChanged = this.StatusChanged;
 					if (statusChanged == null)
