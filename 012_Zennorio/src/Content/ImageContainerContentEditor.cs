@@ -534,7 +534,7 @@ namespace Zennorio.Content {
 				this.content.RemoveAt(items[i]);
 		}
 
-		private void ChangeImageTitle(object sedner, Gui.ImageContainerContentEditor.ChangeImageTitleEventArgs e) {
+		private void ChangeImageTitle(object sender, Gui.ImageContainerContentEditor.ChangeImageTitleEventArgs e) {
 			if(this.content == null) {
 				FLog.Warn("this.content == null, but ChangeImageTitle requested.");
 				return;

@@ -1569,7 +1569,7 @@ namespace Zennorio.Controller
 
 		#region Localization
 
-		private void GuiLanguageChanged(object sende, EventArgs e)
+		private void GuiLanguageChanged(object sender, EventArgs e)
 		{
 			if (IsDisposed || gui == null || gui.IsDisposed)
 			{
