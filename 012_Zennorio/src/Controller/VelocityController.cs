@@ -346,7 +346,7 @@ namespace Zennorio.Controller
 		/// <summary>
 		/// Shows the scale labels only when one velocity range describes everything shown. For a
 		/// single layer, that is its own standardizer. For the multilayer view, every valid layer
-		/// must have the same bounds after rounding, as checked by clg. With no valid layer the
+		/// must have the same bounds after rounding, as checked by EqualWhenRounded. With no valid layer the
 		/// length is 0, so the labels are hidden and element [0] is never read.
 		/// </summary>
 		private void UpdateColorSchemeBarLabels(bool useSelectedLayer)
@@ -372,8 +372,8 @@ namespace Zennorio.Controller
 				// Skip(1) compares every standardizer with the first. On an empty array All
 				// returns true, which is why the length is also checked below.
 				bool hasSameBounds = guiVelocityStandardizers.Skip(1).All(vs =>
-					clg(guiVelocityStandardizers[0].LowBound, vs.LowBound) &&
-					clg(guiVelocityStandardizers[0].HighBound, vs.HighBound));
+					EqualWhenRounded(guiVelocityStandardizers[0].LowBound, vs.LowBound) &&
+					EqualWhenRounded(guiVelocityStandardizers[0].HighBound, vs.HighBound));
 				if ((guiVelocityStandardizers.Length == 1) || (hasSameBounds && guiVelocityStandardizers.Length >= 2))
 				{
 					color_scheme_rnd.VelocityStandardizer = guiVelocityStandardizers[0];
@@ -1533,6 +1533,6 @@ namespace Zennorio.Controller
 		/// Compares after rounding to whole numbers. Math.Round rounds halves to even, so 1200.4
 		/// and 1199.6 match (both give 1200), and 2.5 rounds to 2.
 		/// </summary>
-		internal static bool clg(double x, double y) => Math.Round(x) == Math.Round(y);
+		internal static bool EqualWhenRounded(double x, double y) => Math.Round(x) == Math.Round(y);
 	}
 }
