@@ -440,10 +440,10 @@ namespace Zennorio.Taxonomy2.WinForms
             // maps to original index 4, and its end at 6 maps to 7, so the bold length is 4 ("s
             // al").
             var formatChars = '-';
-            bool fuj(char ch) => !char.IsWhiteSpace(ch) && ch != formatChars;
-            var sourceSb = new string(sourceString.Where(fuj).ToArray());
-            var searchSb = new string(searchString.Where(fuj).ToArray());
-            var sourceMap = sourceString.Select((ch, idx) => ((char ch, int idx))(ch, idx)).Where(t => fuj(t.ch)).Select(t => t.idx).ToArray();
+            bool isMatchedChar(char ch) => !char.IsWhiteSpace(ch) && ch != formatChars;
+            var sourceSb = new string(sourceString.Where(isMatchedChar).ToArray());
+            var searchSb = new string(searchString.Where(isMatchedChar).ToArray());
+            var sourceMap = sourceString.Select((ch, idx) => ((char ch, int idx))(ch, idx)).Where(t => isMatchedChar(t.ch)).Select(t => t.idx).ToArray();
 
             var sFind = sourceSb.IndexOf(searchSb, StringComparison.InvariantCultureIgnoreCase);
 
