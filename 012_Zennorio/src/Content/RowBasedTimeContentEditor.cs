@@ -616,10 +616,10 @@ namespace Zennorio.Content
             // Walks content -> parent layer -> spatial content -> sensor positions; any missing
             // link gives null rather than an exception, but a parent of another type throws on the
             // cast.
-            LayerContent cntLayr = (LayerContent)content?.Parent;
-            OuterExtSpatialContent cntOextsp = (OuterExtSpatialContent)cntLayr?.SpatialContent?.Value;
-            Zennorio.Model.OuterExtSensorPositions sptscpOext = cntOextsp?.SensorPositions?.Value;
-            return sptscpOext?.RegularSensorCount;
+            LayerContent layerContent = (LayerContent)content?.Parent;
+            OuterExtSpatialContent spatialContent = (OuterExtSpatialContent)layerContent?.SpatialContent?.Value;
+            Zennorio.Model.OuterExtSensorPositions sensorPositions = spatialContent?.SensorPositions?.Value;
+            return sensorPositions?.RegularSensorCount;
         }
 
         void ProcessDeviceInfo(
