@@ -177,14 +177,14 @@ namespace Zennorio.Content
                 // The extremes are seeded inverted so the first point sets every bound. The
                 // maximum radius starts at 0 because lengths are never negative.
                 var (left, right, bottom, top, maxRadius) = (double.MaxValue, double.MinValue, double.MaxValue, double.MinValue, 0d);
-                foreach (var re in this.PlaneCoordinates.Value)
+                foreach (var lv in this.PlaneCoordinates.Value)
                 {
-                    if (re.Value.X < left) left = re.Value.X;
-                    if (re.Value.X > right) right = re.Value.X;
-                    if (re.Value.Y < bottom) bottom = re.Value.Y;
-                    if (re.Value.Y > top) top = re.Value.Y;
+                    if (lv.Value.X < left) left = lv.Value.X;
+                    if (lv.Value.X > right) right = lv.Value.X;
+                    if (lv.Value.Y < bottom) bottom = lv.Value.Y;
+                    if (lv.Value.Y > top) top = lv.Value.Y;
                     // Radius is measured from the origin. It is unaffected by the north rotation.
-                    if (re.Value.Length > maxRadius) maxRadius = re.Value.Length;
+                    if (lv.Value.Length > maxRadius) maxRadius = lv.Value.Length;
                 }
 
                 this.bounding_rect.Value = new Zennorio.Model.Math.Rectangle(left, bottom, right, top);
@@ -236,12 +236,12 @@ namespace Zennorio.Content
                 {
                     // The outline follows the order of the sensor coordinates. Matrix indices
                     // match that order.
-                    var yardsPolygons = new PolygonLib.Polygon(coords.Select(lv => new PolygonLib.Vector(lv.Value.X, lv.Value.Y)).ToArray());
+                    var polygon = new PolygonLib.Polygon(coords.Select(lv => new PolygonLib.Vector(lv.Value.X, lv.Value.Y)).ToArray());
                     // On a concave outline a straight chord can leave the section. The distance is
                     // then the shortest path around the outline through the visibility graph.
-                    if (yardsPolygons.IsConcave())
+                    if (polygon.IsConcave())
                     {
-                        var visibilityGraph = yardsPolygons.GetVisibilityGraph();
+                        var visibilityGraph = polygon.GetVisibilityGraph();
                         for (int r = 0; r < distanceMatrix.RowCount; r++)
                         {
                             for (int c = r + 1; c < distanceMatrix.ColumnCount; c++)
@@ -289,12 +289,12 @@ namespace Zennorio.Content
         {
             if (this.raw_plane_coords.IsValid)
             {
-                var newYardsCoords = new List<LayoutValue<Vector2D>>();
+                var rotatedCoords = new List<LayoutValue<Vector2D>>();
 
                 for (int i = 0; i < this.raw_plane_coords.Value.Count; i++)
-                    newYardsCoords.Add(this.raw_plane_coords.Value[i].WithValue(this.raw_plane_coords.Value[i].Value.Rotate(this.angle_to_north.Value)));
+                    rotatedCoords.Add(this.raw_plane_coords.Value[i].WithValue(this.raw_plane_coords.Value[i].Value.Rotate(this.angle_to_north.Value)));
 
-                this.plane_coords.Value = newYardsCoords.AsReadOnly();
+                this.plane_coords.Value = rotatedCoords.AsReadOnly();
             }
             else
             {
