@@ -168,31 +168,31 @@ namespace Zennorio.Content
             switch (e.Action)
             {
                 case Zennorio.ArborSonic3D.Utils.Notification.NotifyCollectionChangedAction.Add:
-                    foreach (LayerContent obj2 in e.NewItems)
+                    foreach (LayerContent item in e.NewItems)
                     {
-                        this.plane_changed_subscription.Subscribe(obj2.SpatialContent, "Changed");
-                        this.dweight_changed_subscription.Subscribe(obj2.GForceForLayerContent, "Changed");
+                        this.plane_changed_subscription.Subscribe(item.SpatialContent, "Changed");
+                        this.dweight_changed_subscription.Subscribe(item.GForceForLayerContent, "Changed");
                     }
                     return;
 
                 case Zennorio.ArborSonic3D.Utils.Notification.NotifyCollectionChangedAction.Remove:
-                    foreach (LayerContent obj2 in e.OldItems)
+                    foreach (LayerContent item in e.OldItems)
                     {
-                        this.plane_changed_subscription.Unsubscribe(obj2.SpatialContent);
-                        this.dweight_changed_subscription.Unsubscribe(obj2.GForceForLayerContent);
+                        this.plane_changed_subscription.Unsubscribe(item.SpatialContent);
+                        this.dweight_changed_subscription.Unsubscribe(item.GForceForLayerContent);
                     }
                     return;
 
                 case Zennorio.ArborSonic3D.Utils.Notification.NotifyCollectionChangedAction.Replace:
-                    foreach (LayerContent obj2 in e.OldItems)
+                    foreach (LayerContent item in e.OldItems)
                     {
-                        this.plane_changed_subscription.Unsubscribe(obj2.SpatialContent);
-                        this.dweight_changed_subscription.Unsubscribe(obj2.GForceForLayerContent);
+                        this.plane_changed_subscription.Unsubscribe(item.SpatialContent);
+                        this.dweight_changed_subscription.Unsubscribe(item.GForceForLayerContent);
                     }
-                    foreach (LayerContent obj2 in e.NewItems)
+                    foreach (LayerContent item in e.NewItems)
                     {
-                        plane_changed_subscription.Subscribe(obj2.SpatialContent, "Changed");
-                        dweight_changed_subscription.Subscribe(obj2.GForceForLayerContent, "Changed");
+                        plane_changed_subscription.Subscribe(item.SpatialContent, "Changed");
+                        dweight_changed_subscription.Subscribe(item.GForceForLayerContent, "Changed");
                     }
                     return;
 
@@ -201,10 +201,10 @@ namespace Zennorio.Content
                     this.dweight_changed_subscription.Clear();
                     // A reset carries no item lists, so the subscriptions are rebuilt from the
                     // tree's current layers.
-                    foreach (LayerContent obj2 in this.tree_cnt.Layers)
+                    foreach (LayerContent item in this.tree_cnt.Layers)
                     {
-                        this.plane_changed_subscription.Subscribe(obj2.SpatialContent, "Changed");
-                        this.dweight_changed_subscription.Subscribe(obj2.GForceForLayerContent, "Changed");
+                        this.plane_changed_subscription.Subscribe(item.SpatialContent, "Changed");
+                        this.dweight_changed_subscription.Subscribe(item.GForceForLayerContent, "Changed");
                     }
                     return;
 
