@@ -328,7 +328,7 @@ internal class RowBasedTimeContent : TimeContent {
                 if (blindTimeRowIndicator.HasValue && blindTimeRowIndicator.Value) {
                     var t = new TimeRows.Row(vals, 0);
                     int targetCount = vals.Length;
-                    int bhi = BlindSensors.GetExpectedBlindHitIndex(t, targetCount, 30);
+                    int bhi = BlindSensors.GetExpectedBlindHitIndex(t, targetCount, Zennorio.Model.TimeRowInfos.BlindNullLimit);
                     blindSensorTimeRowIndex = bhi != -1 ? bhi : 0;
                 }
                 // Saved rows are appended, so they load back in the order they were saved.
