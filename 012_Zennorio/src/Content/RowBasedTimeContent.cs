@@ -270,7 +270,7 @@ internal class RowBasedTimeContent : TimeContent {
 
             // The constant -12 is written only alongside the sensor corrections, and loading does
             // not read it.
-            retval.AddValue(SettingNames.CorrectionValue).Write(-12);
+            retval.AddValue(SettingNames.CorrectionValue).Write(Zennorio.Model.TimeRows.LongSensorLengthCorrection);
 
         }
         return retval;
