@@ -438,9 +438,9 @@ namespace Zennorio.Content
             var name = (this.content.Parent is LayerContent lc) ? lc.LayerName.Value + " - " + _3dMeasurementTitle : _3dMeasurementTitle;
 
             // read picture properties
-            var imgWidth = settings.ReadInt32("/LastUsedData/SnapshotPicture/Width", 2500);
-            var imgHeight = settings.ReadInt32("/LastUsedData/SnapshotPicture/Height", 2000);
-            var imgDPI = settings.ReadInt32("/LastUsedData/SnapshotPicture/DPI", 300);
+            var imgWidth = settings.ReadInt32("/LastUsedData/SnapshotPicture/Width", SnapshotPictureForm.DefaultCustomWidth);
+            var imgHeight = settings.ReadInt32("/LastUsedData/SnapshotPicture/Height", SnapshotPictureForm.DefaultCustomHeight);
+            var imgDPI = settings.ReadInt32("/LastUsedData/SnapshotPicture/DPI", SnapshotPictureForm.DefaultDPI_CustomSize);
             var showInPixels = settings.ReadBoolean("/LastUsedData/SnapshotPicture/ShowSizeInPixels", true);
             
             // ask user

@@ -1239,9 +1239,9 @@ namespace Zennorio.Controller
 			}
 			// let the user decide what to do
 			var defaultTitle = tree_cnt.Layers[gui.StaticalLayerList.SelectedIndices[0]].LayerName.Value + " - " + CsvTranslations.Get("EvaluationPanel", "LayerMap_TabPage");
-			int widthInPixels = settings.ReadInt32("/LastUsedData/SnapshotPicture/Width", 2500);
-			int heightInPixels = settings.ReadInt32("/LastUsedData/SnapshotPicture/Height", 2000);
-			int DPI = settings.ReadInt32("/LastUsedData/SnapshotPicture/DPI", 300);
+			int widthInPixels = settings.ReadInt32("/LastUsedData/SnapshotPicture/Width", SnapshotPictureForm.DefaultCustomWidth);
+			int heightInPixels = settings.ReadInt32("/LastUsedData/SnapshotPicture/Height", SnapshotPictureForm.DefaultCustomHeight);
+			int DPI = settings.ReadInt32("/LastUsedData/SnapshotPicture/DPI", SnapshotPictureForm.DefaultDPI_CustomSize);
 			var showSizeInPixels = settings.ReadBoolean("/LastUsedData/SnapshotPicture/ShowSizeInPixels", true);
 			bool useOriginalImageSize;
 			string saveFilePath; // set by dialog below

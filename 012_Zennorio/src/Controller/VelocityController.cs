@@ -1310,9 +1310,9 @@ namespace Zennorio.Controller
 					break;
 			}
 
-			int custom_size_x = settings.ReadInt32((SettingPath)"/LastUsedData/SnapshotPicture/Width", 2500);
-			int custom_size_y = settings.ReadInt32((SettingPath)"/LastUsedData/SnapshotPicture/Height", 2000);
-			int custom_dpi = settings.ReadInt32((SettingPath)"/LastUsedData/SnapshotPicture/DPI", 300);
+			int custom_size_x = settings.ReadInt32((SettingPath)"/LastUsedData/SnapshotPicture/Width", SnapshotPictureForm.DefaultCustomWidth);
+			int custom_size_y = settings.ReadInt32((SettingPath)"/LastUsedData/SnapshotPicture/Height", SnapshotPictureForm.DefaultCustomHeight);
+			int custom_dpi = settings.ReadInt32((SettingPath)"/LastUsedData/SnapshotPicture/DPI", SnapshotPictureForm.DefaultDPI_CustomSize);
 			bool show_size_in_pixels = settings.ReadBoolean((SettingPath)"/LastUsedData/SnapshotPicture/ShowSizeInPixels", true);
 
 			bool use_current_size_image;
