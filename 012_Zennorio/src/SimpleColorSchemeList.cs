@@ -31,11 +31,11 @@ namespace Zennorio
             this.names.Add(scheme.Name);
             this.schemes.Add(scheme);
 
-            this.OnListChaneged();
+            this.OnListChanged();
         }
 
         public event EventHandler ListChanged;
-        private void OnListChaneged()
+        private void OnListChanged()
         {
             if (this.ListChanged != null)
                 this.ListChanged(this, EventArgs.Empty);

@@ -98,7 +98,7 @@ namespace Zennorio.Controller
 			SetupEmptyStage();
 
 			SetupLayer2DMapStage();
-			SetupLayerGrpahStage();
+			SetupLayerGraphStage();
 			SetupLayer3DMapStage();
 			SetupMultilayerStage();
 			
@@ -413,14 +413,14 @@ namespace Zennorio.Controller
 
 			foreach (LayerContent layer in tree_content.Layers)
 			{
-				AddLayerElemenet(layer);
+				AddLayerElement(layer);
 			}
 
 			gui.ElementTree.EndUpdate();
 			gui.ElementTree.ExpandAll();
 		}
 
-		void AddLayerElemenet(LayerContent layer)
+		void AddLayerElement(LayerContent layer)
 		{
 			InsertLayerElement(elem_root.Nodes.Count, layer);
 		}
@@ -962,7 +962,7 @@ namespace Zennorio.Controller
 			empty_stage = new EmptyStage();
 		}
 
-		void SetupLayerGrpahStage()
+		void SetupLayerGraphStage()
 		{
 			IFontRegistry view_font_reg = registry.GetOne<IFontRegistry>();
 
@@ -1105,7 +1105,7 @@ namespace Zennorio.Controller
 			multilayer_stage.HorizontalRotationChanged += (s, e) => AutoRotateMultilayerIntersectionPlane();
 		}
 
-		void MultialyerIntersectionPlaneVisibleChanged(object sender, EventArgs e)
+		void MultilayerIntersectionPlaneVisibleChanged(object sender, EventArgs e)
 		{
 			if (gui.MultilayerIntersectionPlaneVisible)
 				multilayer_stage.ShowIntersectionPlane();
@@ -1201,7 +1201,7 @@ namespace Zennorio.Controller
 			gui.CurrentStage = empty_stage;
 
 			gui.SelectedLayerStageChanged += (s, e) => UpdateCurrentStage();
-			gui.MultilayerIntersectionPlaneVisibleChanged += MultialyerIntersectionPlaneVisibleChanged;
+			gui.MultilayerIntersectionPlaneVisibleChanged += MultilayerIntersectionPlaneVisibleChanged;
 			gui.MultilayerIntersectionPlaneChanged += MultilayerIntersectionPlaneChanged;
 			gui.MultilayerIntersectionPlane_AutoRotateEnabled_Changed += MultilayerIntersectionPlaneAutoRotateEnabledChanged;
 
