@@ -495,8 +495,7 @@ namespace Zennorio.Content
             // Area is width × height × shape factor. Example: width 6, height 4 and factor 0.5
             // give 12 square metres.
             var f = calc.Shape == Evaluation.CalculatorCrownShape.Custom ? calc.CustomFactor : Uniform.UniformCalculatorCrownModel.GetCustomFactor(calc.Shape);
-            var area = calc.Width * calc.Height * f;
-            return area;
+            return calc.Width * calc.Height * f;
         }
 
         public event EventHandler TotalCrownAreaInSquareMetersChanged;
@@ -891,8 +890,7 @@ namespace Zennorio.Content
                 IWindModel windModel;
                 if (GetWindModel(out windModel) && SetCrownModel(windModel) && SetOtherParameters(windModel))
                 {
-                    var result = windModel.CalculateMomentum(layer_height);
-                    return result;
+                    return windModel.CalculateMomentum(layer_height);
                 }
                 else
                 {

@@ -161,8 +161,7 @@ namespace Zennorio.Content {
 			if (!this.VelocityGraph.IsValid)
 				return null;
 
-			double? auto_ref_v = ReferenceVelocities.CalculateAutoReferenceVelocities(this.VelocityGraph.Value.Regular);
-			return auto_ref_v;
+			return ReferenceVelocities.CalculateAutoReferenceVelocities(this.VelocityGraph.Value.Regular);
 		}
 
 		/// <summary>

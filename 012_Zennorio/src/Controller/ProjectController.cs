@@ -1181,8 +1181,7 @@ namespace Zennorio.Controller {
 						selectedFileName);
 			}
 
-			bool isOk = this.gui.ProjectSaveDialog.ShowDialog(this.gui.FindForm()) == DialogResult.OK;
-			return isOk;
+			return this.gui.ProjectSaveDialog.ShowDialog(this.gui.FindForm()) == DialogResult.OK;
 		}
 
 		private async Task OnSaveAsButtonClickedAsync__UIThread(object sender, EventArgs e) {
