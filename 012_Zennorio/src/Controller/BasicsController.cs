@@ -250,7 +250,7 @@ namespace Zennorio.Controller
 				var p = tree_dynamic_properties.SettingTree.Value.GetObject(c_sTreeProperties);
 
 				// setting whether this control has the "show all" button checked
-				var mIsShowingAllLists = (SettingValue)(object)this.settings.File.GetNodeAt("/LastUsedData/TreeProperties/DisplaysAll");
+				var mIsShowingAllLists = (SettingValue)this.settings.File.GetNodeAt("/LastUsedData/TreeProperties/DisplaysAll");
 				if(mIsShowingAllLists != null)
 				{
 					gui.treePropertiesControl.IsDisplayingAllLists = mIsShowingAllLists.ReadBoolean();
@@ -284,7 +284,7 @@ namespace Zennorio.Controller
 				}
 				else
 				{
-					var mFilenameSetting = (SettingValue)(object)settings.File.GetNodeAt("/LastUsedData/TreeProperties/LastTemplate");
+					var mFilenameSetting = (SettingValue)settings.File.GetNodeAt("/LastUsedData/TreeProperties/LastTemplate");
 					if(mFilenameSetting != null)
 					{
 						gui.treePropertiesControl.LoadListFrom(mFilenameSetting.ReadString());
@@ -315,7 +315,7 @@ namespace Zennorio.Controller
 			}
 			else
 			{
-				var pTemplateFileSetting = (SettingValue)(object)settings.File.GetNodeAt("/LastUsedData/TreeProperties/LastTemplate");
+				var pTemplateFileSetting = (SettingValue)settings.File.GetNodeAt("/LastUsedData/TreeProperties/LastTemplate");
 
 				string pFilename = null;
 				if(pTemplateFileSetting != null)
@@ -479,9 +479,9 @@ namespace Zennorio.Controller
 
 		internal bool IsConcreteSensor()
 		{
-			// A cast through object: a parent that is not a ProjectContent throws here instead of
+			// A direct cast: a parent that is not a ProjectContent throws here instead of
 			// yielding null. A missing or invalid ProjectOptions counts as not concrete.
-			var project_content = (ProjectContent)(object)tree_content.Parent;
+			var project_content = (ProjectContent)tree_content.Parent;
 			ProjectOptions project_options = project_content?.ProjectOptions?.IsValid == true ? project_content.ProjectOptions.Value : null;
 			var any = project_options?.Sensors == SensorParameters.Concrete;
 
