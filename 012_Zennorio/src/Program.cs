@@ -216,13 +216,13 @@ namespace Zennorio
                         FLog.Debug("Prefetched translation catalogs.");
                         splashScreen.SetSectionName("Updates...");
 
-                        string writableDir_ = OldCommon.AppPaths.DefaultWritableDir;
-                        Dictionary<string, string> clientInfoDict = LatestAppInstaller.MetadataFileUrl.GetClientInfoDict(AppVersion, writableDir_);
+                        string defaultWritableDir = OldCommon.AppPaths.DefaultWritableDir;
+                        Dictionary<string, string> clientInfoDict = LatestAppInstaller.MetadataFileUrl.GetClientInfoDict(AppVersion, defaultWritableDir);
                         // The client info is sent with the update check, so the server also learns
                         // whether software rendering is in use.
                         clientInfoDict.Add("mesa", settings.SoftwareRenderOnly.ToString().ToLowerInvariant());
                         string metadataFileUrl = LatestAppInstaller.MetadataFileUrl.GetArborSonic3D(clientInfoDict);
-                        var latest = LatestAppInstaller.DownloadLatestInfo(metadataFileUrl, clientInfoDict, UpdaterIntegration.Default, writableDir_, updaterMetadataUrl ?? settings.ReadString("/Services/UpdaterMetadataUrl", string.Empty));
+                        var latest = LatestAppInstaller.DownloadLatestInfo(metadataFileUrl, clientInfoDict, UpdaterIntegration.Default, defaultWritableDir, updaterMetadataUrl ?? settings.ReadString("/Services/UpdaterMetadataUrl", string.Empty));
 
                         // A null result from the download, such as when offline, skips the whole
                         // update block, and no downgrade is offered.
@@ -252,7 +252,7 @@ namespace Zennorio
                                         UpdaterIntegration.Default,
                                         changelog,
                                         AppVersion,
-                                        writableDir_,
+                                        defaultWritableDir,
                                         restartApp: null,
                                         noPassiveMode: false);
                                     switch (result)
