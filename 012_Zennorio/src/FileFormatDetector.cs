@@ -119,21 +119,21 @@ namespace Zennorio
         {
             byte[] bytes = new byte[count];
 
-            int abscissa = 0;
+            int totalBytesRead = 0;
             stream.Position = offset;
             // Stream.Read may return fewer bytes than asked for, so the loop keeps reading until
             // count bytes are in or the stream ends.
-            while (abscissa < count)
+            while (totalBytesRead < count)
             {
-                int numBytesToRead = count - abscissa;
-                int bytesRead = stream.Read(bytes, abscissa, numBytesToRead);
+                int numBytesToRead = count - totalBytesRead;
+                int bytesRead = stream.Read(bytes, totalBytesRead, numBytesToRead);
 
                 if (bytesRead == 0)
                 {
-                    return bytes.Take(abscissa).ToArray();
+                    return bytes.Take(totalBytesRead).ToArray();
                 }
 
-                abscissa += bytesRead;
+                totalBytesRead += bytesRead;
             }
 
             return bytes;
