@@ -157,11 +157,11 @@ internal class RowBasedTimeContent : TimeContent {
             // This turns a vector of length n into an n×1 column matrix so it fits the
             // BlindMatrices shape.
             IMatrix ToSymmDiffMatrix(double[] sd) {
-                IMatrix def = new GeneralMatrix(sd.Length, 1);
+                IMatrix column = new GeneralMatrix(sd.Length, 1);
                 for (int i = 0; i != sd.Length; i++) {
-                    def[i, 0] = sd[i];
+                    column[i, 0] = sd[i];
                 }
-                return def;
+                return column;
             }
 
             var r_autoFilteredSymmDiffMatrix = ToSymmDiffMatrix(r_autoFilteredStdDevs);
