@@ -180,12 +180,12 @@ namespace Zennorio.Content
 		public override void OnRegister(IRegistry registry)
 		{
 			base.OnRegister(registry);
-			var apps = Registry.GetOne<IApplicationSettings>();
+			var settings = Registry.GetOne<IApplicationSettings>();
 			// Both values are proxied from application settings, so every content created
 			// afterwards shares the live setting values. The correction factor defaults to 0.7 and
 			// rejects NaN. The resolution defaults to 36 directions and rejects zero.
-			stress_correction_factor = new DoubleSettingValueProxy(apps["/Evaluation/GlobalSafetyFactorCorrection"], 0.7, write_if_missing: true) { Validator = v => !double.IsNaN(v) };
-			resolution = new IntSettingValueProxy(apps["/Evaluation/WindStressResolution"], 36, write_if_missing: true) { Validator = v => v != 0 };
+			stress_correction_factor = new DoubleSettingValueProxy(settings["/Evaluation/GlobalSafetyFactorCorrection"], 0.7, write_if_missing: true) { Validator = v => !double.IsNaN(v) };
+			resolution = new IntSettingValueProxy(settings["/Evaluation/WindStressResolution"], 36, write_if_missing: true) { Validator = v => v != 0 };
 		}
 
 		/// <summary>
