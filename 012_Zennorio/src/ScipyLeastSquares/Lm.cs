@@ -58,16 +58,16 @@ namespace ScipyLeastSquares
             do
             {
                 var cn = ColNorms(Jm);
-                double jandf = LinAlg.Norm2(fvec);
+                double fNorm = LinAlg.Norm2(fvec);
                 double[] gNorm = new double[n];
                 for (int i = 0; i < n; i++)
-                    gNorm[i] = cn[i] * jandf == 0.0 ? 0.0 : Math.Abs(b0[i]) / (cn[i] * jandf);
+                    gNorm[i] = cn[i] * fNorm == 0.0 ? 0.0 : Math.Abs(b0[i]) / (cn[i] * fNorm);
                 if (gNorm.Max() <= gtol) { status = 4; break; }
                 if (nfev >= maxev) { status = 5; break; }
 
                 // step 2..5 — loop until producing an improving trial point.
                 double[] dsol = null, xnew = null, fnew = null;
-                double predicted = 0, fmnt = 0;
+                double actualReduction = 0, costNew = 0;
                 bool success = false;
                 while (!success)
                 {
@@ -93,17 +93,17 @@ namespace ScipyLeastSquares
                         par *= pf; pf *= 2.0;
                         if (nfev < maxev) continue;
                         status = 5;
-                        predicted = 0; success = true;
+                        actualReduction = 0; success = true;
                         break;
                     }
-                    fmnt = 0.5 * LinAlg.Dot(fnew, fnew);
-                    predicted = f0 - fmnt;
+                    costNew = 0.5 * LinAlg.Dot(fnew, fnew);
+                    actualReduction = f0 - costNew;
                     // A trial point is accepted only if the actual cost decreases.
-                    if (predicted > 0) success = true;
+                    if (actualReduction > 0) success = true;
                     else
                     {
                         par *= pf; pf *= 2.0;
-                        if (nfev >= maxev) { status = 5; predicted = 0; success = true; }
+                        if (nfev >= maxev) { status = 5; actualReduction = 0; success = true; }
                     }
                 }
                 if (status == 5) break;
@@ -112,20 +112,20 @@ namespace ScipyLeastSquares
                 // reduction predicted by the linear model
                 var Jd = LinAlg.JMatVec(Jm, dsol);
                 var fp = LinAlg.Add(fvec, Jd); // fp = J·d + f
-                double fmnt2 = 0.5 * LinAlg.Dot(fp, fp);
-                double predicted2 = f0 - fmnt2;
+                double predictedCost = 0.5 * LinAlg.Dot(fp, fp);
+                double predictedReduction = f0 - predictedCost;
                 // The floor of 1e-12 keeps the ratio r finite and positive when the linear model
                 // predicts no gain.
-                if (predicted2 <= 0) predicted2 = 1e-12;
+                if (predictedReduction <= 0) predictedReduction = 1e-12;
 
-                double r = predicted / predicted2;
+                double r = actualReduction / predictedReduction;
                 // Nielsen-style update. r = 1 gives a factor of 1/3, r = 0.5 gives 1, and r = 0
                 // gives 2. The factor never falls below 1/3.
                 par *= Math.Max(1.0 / 3, 1 - Math.Pow(2 * r - 1, 3));
                 pf = 2.0;
                 double dxNorm = LinAlg.Norm2(Pmul(d, dsol));
                 double xNorm0 = LinAlg.Norm2(Pmul(d, x));
-                bool ftolOk = predicted <= ftol * f0 && predicted2 <= ftol * f0;
+                bool ftolOk = actualReduction <= ftol * f0 && predictedReduction <= ftol * f0;
                 // When x is zero, the xtol test uses an absolute scale of 1 instead of a relative
                 // one.
                 bool xtolOk = dxNorm <= xtol * (xNorm0 > 0 ? xNorm0 : 1.0);
@@ -139,7 +139,7 @@ namespace ScipyLeastSquares
                 b0 = Jm.TransposeThisAndMultiply(Vector<double>.Build.DenseOfArray(fvec)).ToArray();
                 // f0 must be the cost at the accepted point, so the next iteration's decrease test
                 // compares against it.
-                f0 = fmnt;
+                f0 = costNew;
 
                 if (!scaleProvided)
                 {
