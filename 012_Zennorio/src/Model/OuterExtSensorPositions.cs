@@ -93,8 +93,7 @@ namespace Zennorio.Model
 						// Pairs are returned as (other, opposite), while main spokes are returned
 						// as (other, 0); callers that read Key and Value depend on this
 						// orientation.
-						var maxed = new KeyValuePair<int, int>(other, fullSensorCount / 2);
-						return maxed;
+						return new KeyValuePair<int, int>(other, fullSensorCount / 2);
 					}
 					else
 					{
@@ -1534,8 +1533,7 @@ namespace Zennorio.Model
 				RegularSensorCount, HasBlindSensors);
 			// Clone() only gives ReplaceWith the old state. The backup logic applies only if the
 			// scheme is already Irregular and blindness changes, and here it does not change.
-			var ree = ReplaceWith(Clone(), OuterExtPositionScheme.Irregular, RegularSensorCount, rawData, HasBlindSensors);
-			return ree;
+			return ReplaceWith(Clone(), OuterExtPositionScheme.Irregular, RegularSensorCount, rawData, HasBlindSensors);
 		}
 	}
 

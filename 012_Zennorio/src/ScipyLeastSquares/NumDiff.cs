@@ -494,8 +494,7 @@ namespace ScipyLeastSquares
                             var diff = LinAlg.Add(x0, LinAlg.Mul(p, e));
                             var val = fun.Call(diff);
                             var res = LinAlg.Sub(val, f0);
-                            var mul = LinAlg.Mul(res, 1.0 / e);
-                            return mul;
+                            return LinAlg.Mul(res, 1.0 / e);
                         };
                         return new FuncLinearOperator(m, n, matvec, null);
                     }
@@ -513,8 +512,7 @@ namespace ScipyLeastSquares
                             var f1 = fun.Call(xnew1);
                             var f2 = fun.Call(xnew2);
                             var diff = LinAlg.Sub(f2, f1);
-                            var mul = LinAlg.Mul(diff, 1.0 / e);
-                            return mul;
+                            return LinAlg.Mul(diff, 1.0 / e);
                         };
                         return new FuncLinearOperator(m, n, matvec, null);
                     }
