@@ -491,8 +491,8 @@ namespace ScipyLeastSquares
                             if (IsZero(p)) return new double[m];
                             double norm_p = LinAlg.Norm2(p);
                             double e = multiplier / norm_p;
-                            var diff = LinAlg.Add(x0, LinAlg.Mul(p, e));
-                            var val = fun.Call(diff);
+                            var xnew = LinAlg.Add(x0, LinAlg.Mul(p, e));
+                            var val = fun.Call(xnew);
                             var res = LinAlg.Sub(val, f0);
                             return LinAlg.Mul(res, 1.0 / e);
                         };
