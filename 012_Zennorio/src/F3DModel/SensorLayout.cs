@@ -776,7 +776,7 @@ namespace Zennorio.F3DModel
 
 				if (rawKvp != null)
 				{
-					return rawKvp.Value.Key.ToString((IFormatProvider)System.Globalization.CultureInfo.InvariantCulture) + " - " + rawKvp.Value.Value.ToString((IFormatProvider)System.Globalization.CultureInfo.InvariantCulture);
+					return rawKvp.Value.Key.ToString(System.Globalization.CultureInfo.InvariantCulture) + " - " + rawKvp.Value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				}
 
 				switch (i)

@@ -565,7 +565,7 @@ namespace Zennorio.Model
 				// midpoint-free Riemann type, then rounds it to 0.1. Sensor 0 always gets 0.
 				for (var j = 0; j != 1000; j++)
 				{
-					var phi = j * i * 2 * Pi / fullSensorCount / (double)1000;
+					var phi = j * i * 2 * Pi / fullSensorCount / 1000;
 					distance += i * Pi * Sqrt((d2 * d2) * (Cos(phi) * Cos(phi)) +
 											  (d1 * d1) * (Sin(phi) * Sin(phi))) / fullSensorCount / 1000 * q;
 				}

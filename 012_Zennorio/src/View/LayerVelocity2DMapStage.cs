@@ -513,7 +513,7 @@ namespace Zennorio.View
                 // Rounding first and then formatting with F1 gives a value like 12.34 shown as
                 // "12.3".
                 FormattableString text = $"{RoundToOneDecimal( convertedDistance ):F1} {unitSymbol}";
-                label.Text = text.ToString( (IFormatProvider)CsvTranslations.CurrentLanguage );
+                label.Text = text.ToString( CsvTranslations.CurrentLanguage );
             }
 
             private static double RoundToOneDecimal(double value)

@@ -96,7 +96,7 @@ namespace Zennorio.ArborSonic3D.Utils
                 {
                     // The name is only extra detail for the message. A null result is shown as an
                     // empty string, not as the text "null".
-                    string sName = EnumHelperI16<TEnum>.GetNameFromValid((short)System.Convert.ToInt16(value));
+                    string sName = EnumHelperI16<TEnum>.GetNameFromValid(System.Convert.ToInt16(value));
 
                     throw new ArgumentException(
                         string.Format(
@@ -143,7 +143,7 @@ namespace Zennorio.ArborSonic3D.Utils
                 {
                     // The same name lookup as in IsDefinedCondition, so every failure message has
                     // the same shape.
-                    string sName = EnumHelperI16<TEnum>.GetNameFromValid((short)System.Convert.ToInt16(value));
+                    string sName = EnumHelperI16<TEnum>.GetNameFromValid(System.Convert.ToInt16(value));
 
                     throw new ArgumentException(
                         string.Format(
@@ -167,7 +167,7 @@ namespace Zennorio.ArborSonic3D.Utils
             {
                 if (!EnumHelperI16<TEnum>.IsMultiFlagDefined(value))
                 {
-                    string sName = EnumHelperI16<TEnum>.GetNameFromValid((short)System.Convert.ToInt16(value));
+                    string sName = EnumHelperI16<TEnum>.GetNameFromValid(System.Convert.ToInt16(value));
 
                     throw new ArgumentException(
                         string.Format(
@@ -191,7 +191,7 @@ namespace Zennorio.ArborSonic3D.Utils
             {
                 if (!EnumHelperI16<TEnum>.IsSingleFlagOrDefault(value))
                 {
-                    string sName = EnumHelperI16<TEnum>.GetNameFromValid((short)System.Convert.ToInt16(value));
+                    string sName = EnumHelperI16<TEnum>.GetNameFromValid(System.Convert.ToInt16(value));
 
                     throw new ArgumentException(
                         string.Format(

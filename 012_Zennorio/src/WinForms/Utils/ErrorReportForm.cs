@@ -44,7 +44,7 @@ namespace Zennorio.WinForms.Utils
     {
       try
       {
-        var t = (TranslationDictionary)WinFormsUtils.Translations.CurrentAssemblyTranslations;
+        var t = WinFormsUtils.Translations.CurrentAssemblyTranslations;
 
         this.Text = t["ErrorReportForm", "FormTitle", true]; // Application Error
 
