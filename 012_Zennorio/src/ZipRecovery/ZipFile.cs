@@ -197,7 +197,7 @@ namespace Zennorio.ZipRecovery
             log?.WriteLine("Local file headers:");
 
             // find all PK\x03\x04 signatures
-            var allSignatures = StreamUtils.FindSignatures(file, 0x04034b50u);
+            var allSignatures = StreamUtils.FindSignatures(file, LocalFileHeader.Signature);
             log?.WriteLine($"  Count: {allSignatures.Length}");
 
             if (allSignatures.Length == 0)
@@ -266,7 +266,7 @@ namespace Zennorio.ZipRecovery
             log?.WriteLine("Central directory file headers:");
 
             // find all PK\x01\x02 signatures
-            var allSignatures = StreamUtils.FindSignatures(file, 0x02014b50u);
+            var allSignatures = StreamUtils.FindSignatures(file, CentralDirectoryFileHeader.Signature);
             log?.WriteLine($"  Count: {allSignatures.Length}");
 
             if (allSignatures.Length == 0)
@@ -340,7 +340,7 @@ namespace Zennorio.ZipRecovery
             log?.WriteLine("End of central directory records:");
 
             // find all PK\x05\x06 signatures
-            var allSignatures = StreamUtils.FindSignatures(file, 0x06054b50u);
+            var allSignatures = StreamUtils.FindSignatures(file, EndOfCentralDirectoryRecord.Signature);
             log?.WriteLine($"  Count: {allSignatures.Length}");
 
             if (allSignatures.Length == 0)
