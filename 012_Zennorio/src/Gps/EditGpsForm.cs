@@ -405,9 +405,9 @@ namespace Zennorio.Gps
 		{
 			if(!IsHandleCreated || IsDisposed) return;
 
-			bool success = TryParse(Gps_TextBox.Text, out GpsCoordinate cgoords);
+			bool success = TryParse(Gps_TextBox.Text, out GpsCoordinate gps);
 
-			SetGps(success ? (GpsCoordinate?)cgoords : null, GpsSource.TextBox);
+			SetGps(success ? (GpsCoordinate?)gps : null, GpsSource.TextBox);
 		}
 
 		/// <summary>
