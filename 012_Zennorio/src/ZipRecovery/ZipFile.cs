@@ -176,7 +176,7 @@ namespace Zennorio.ZipRecovery
                 // A stored block header needs 5 bytes (1 type byte plus LEN and NLEN), so shorter
                 // entries are skipped. The uint cast makes a negative distance wrap to a large
                 // value, so only gaps of 0–4 bytes are skipped.
-                if ((uint)(endOffset - startOffset) < 5)
+                if ((uint)(endOffset - startOffset) < DeflateStoredBlockHeader.TotalSize)
                 {
                     continue;
                 }
