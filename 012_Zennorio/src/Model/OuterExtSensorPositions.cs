@@ -1223,9 +1223,7 @@ namespace Zennorio.Model
 				raw_data_planed = raw_data.ToArray();
 			}
 
-			var ree = new OuterExtSensorPositions(scheme, regularSensorCount, raw_data_planed, blindSensorDistancesBackup, hasBlindSensors);
-
-			return ree;
+			return new OuterExtSensorPositions(scheme, regularSensorCount, raw_data_planed, blindSensorDistancesBackup, hasBlindSensors);
 		}
 
 		private static OuterExtSensorPositions LoadSerializedStateFrom(SettingObject setting)
