@@ -38,9 +38,9 @@ namespace Zennorio.Common.Bootstrap
 		{
 			// Copied to a local so an unsubscribe between the null check and the call cannot cause
 			// a NullReferenceException.
-			var cakeRecipe = ExceptionCaught;
-			if (cakeRecipe.NotNullReference())
-				cakeRecipe(e.Exception);
+			var handler = ExceptionCaught;
+			if (handler.NotNullReference())
+				handler(e.Exception);
 		}
 
 		public event Action<Exception> ExceptionCaught;
