@@ -12,7 +12,7 @@ namespace Zennorio.Common.Bootstrap
 		private const int TRUE = 1;
 		private const int FALSE = 0;
 
-		private static int alreadyInitialized = 0;
+		private static int alreadyInitialized = FALSE;
 
 		/// <summary>
 		/// Only the first call sets the mode. It must run before any instance is created and before
