@@ -47,7 +47,7 @@ namespace Zennorio.F3DModel.Velocity
 
             int n = asymm_avg_times.ColumnCount;
 
-            double tetti;
+            double theta;
             double sum_x2y2 = 0;
             var sum_x2 = 0.0;
             var sum_xy = 0.0;
@@ -115,16 +115,16 @@ namespace Zennorio.F3DModel.Velocity
                         Math.Abs(i - j) == n - 2) && (i != minx || j != miny) && (i != maxx || j != maxy) &&
                         (i != miny || j != minx) && (i != maxy || j != maxx))
                     {
-                        // tetti is the angle between the two sensors as seen from the origin,
+                        // theta is the angle between the two sensors as seen from the origin,
                         // folded to 0..pi.
-                        tetti = Math.Abs(Math.Atan2(plane_coordinates[i].Y, plane_coordinates[i].X) - Math.Atan2(plane_coordinates[j].Y, plane_coordinates[j].X));
-                        if (tetti > Math.PI)
-                            tetti = 2 * Math.PI - tetti;
+                        theta = Math.Abs(Math.Atan2(plane_coordinates[i].Y, plane_coordinates[i].X) - Math.Atan2(plane_coordinates[j].Y, plane_coordinates[j].X));
+                        if (theta > Math.PI)
+                            theta = 2 * Math.PI - theta;
 
                         sum_x += 1;
-                        // x = 2*sin(tetti/2) is the chord length on a unit circle, so times are
+                        // x = 2*sin(theta/2) is the chord length on a unit circle, so times are
                         // fit as intercept + slope*chord.
-                        var x = Math.Sin(tetti / 2.0) * 2.0;
+                        var x = Math.Sin(theta / 2.0) * 2.0;
                         var y = symm_avg_times[i, j];
                         sum_2y += x;
                         sum_x2 += (x * x);
@@ -170,14 +170,14 @@ namespace Zennorio.F3DModel.Velocity
                 {
                     if (i != j)
                     {
-                        tetti = (float)Math.Abs(Math.Atan2(plane_coordinates[i].Y, plane_coordinates[i].X) - Math.Atan2(plane_coordinates[j].Y, plane_coordinates[j].X));
+                        theta = (float)Math.Abs(Math.Atan2(plane_coordinates[i].Y, plane_coordinates[i].X) - Math.Atan2(plane_coordinates[j].Y, plane_coordinates[j].X));
 
-                        if (tetti > Math.PI)
-                            tetti = (float)(2 * Math.PI - tetti);
+                        if (theta > Math.PI)
+                            theta = (float)(2 * Math.PI - theta);
 
                         // The factor runs from a for sensors close together to 1 for opposite
                         // sensors; e.g. a = 0.8 at 90 degrees gives 0.8 + 0.2*0.5 = 0.9.
-                        float regularized_time = a + (1 - a) * (float)Math.Pow(Math.Sin(tetti / 2.0), 2);
+                        float regularized_time = a + (1 - a) * (float)Math.Pow(Math.Sin(theta / 2.0), 2);
                         symm_avg_times[i, j] *= regularized_time;
                     }
                 }
