@@ -288,7 +288,7 @@ namespace Zennorio.Tests
 
         private static string SaveNewProject(App app, string projectId)
         {
-            var project = (ProjectContent)app.Registry.GetOne<ProjectContentType>().CreateNew(ProjectContent.CreateNewExtractionDirPath(app.Registry));
+            var project = app.Registry.GetOne<ProjectContentType>().CreateNew(ProjectContent.CreateNewExtractionDirPath(app.Registry));
             project.TrySetProjectId(projectId);
             string path = Path.Combine(app.WritableDir, projectId + ".f3d");
             using (project)

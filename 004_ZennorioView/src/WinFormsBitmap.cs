@@ -120,12 +120,12 @@ namespace Zennorio.View {
 			}
 		}
 
-		public bool IsDisposed => ((DisposableObject)this.bitmap).IsDisposed;
+		public bool IsDisposed => this.bitmap.IsDisposed;
 		private void ThrowIfDisposed() {
 			if (this.IsDisposed)
 				throw new ObjectDisposedException(null);
 		}
-		public void Dispose() => ((DisposableObject)this.bitmap).Dispose();
+		public void Dispose() => this.bitmap.Dispose();
 
 		public int Width {
 			get {
