@@ -20,9 +20,7 @@ namespace Zennorio.F3DModel.Velocity
 
             // The mean for sender i at receiver j is kept apart from j to i, so the matrix may be
             // asymmetric.
-            var ret = CalcAsymmAvgTimes(rows);
-            
-            return ret;
+            return CalcAsymmAvgTimes(rows);
         }
 
         public static void Process(
