@@ -20,12 +20,12 @@ namespace Zennorio.Starter
                 // Try to get filename from process.
                 // This can sometimes fail with Win32Exception or
                 // because process has died.
-                string executableFilepath = null;
+                string executableFileName = null;
                 try {
                     // Reading MainModule of another process can throw for 64-bit or elevated
                     // processes, or if the process exits in between. Any such process is skipped
                     // rather than failing the whole scan.
-                    executableFilepath = process.MainModule.ModuleName;
+                    executableFileName = process.MainModule.ModuleName;
                 } catch (System.ComponentModel.Win32Exception) {
                     // Don't handle.
                     continue;
@@ -34,8 +34,8 @@ namespace Zennorio.Starter
                     continue;
                 }
                 // Return process name and filename.
-                if (!string.IsNullOrEmpty(executableFilepath)) {
-                    yield return new KeyValuePair<string, Process>(executableFilepath, process);
+                if (!string.IsNullOrEmpty(executableFileName)) {
+                    yield return new KeyValuePair<string, Process>(executableFileName, process);
                 }
             }
         }
@@ -49,11 +49,11 @@ namespace Zennorio.Starter
         {
             // ToArray runs the full scan before matching, so every process is inspected even after
             // an early match.
-            foreach (var filePath in GetFileNamesRunning().Select(pair => pair.Key).ToArray()) {
+            foreach (var fileName in GetFileNamesRunning().Select(pair => pair.Key).ToArray()) {
                 // Filename must not be empty.
                 // Check whether file path ends with the executable filename in question.
                 // Ignore case.
-                if (!string.IsNullOrEmpty(filePath) && filePath.EndsWith(executableNameAndExtension, System.StringComparison.OrdinalIgnoreCase)) {
+                if (!string.IsNullOrEmpty(fileName) && fileName.EndsWith(executableNameAndExtension, System.StringComparison.OrdinalIgnoreCase)) {
                     return true;
                 }
             }
@@ -68,14 +68,14 @@ namespace Zennorio.Starter
         /// </summary>
         public static void KillFileNameRunning(string executableNameAndExtension)
         {
-            foreach (var filePathTuple in GetFileNamesRunning().ToArray()) {
+            foreach (var fileNameAndProcess in GetFileNamesRunning().ToArray()) {
                 // The match is by suffix, so a process whose name only ends with the given name
                 // also matches.
-                if (!string.IsNullOrEmpty(filePathTuple.Key) && filePathTuple.Key.EndsWith(executableNameAndExtension, System.StringComparison.OrdinalIgnoreCase)) {
+                if (!string.IsNullOrEmpty(fileNameAndProcess.Key) && fileNameAndProcess.Key.EndsWith(executableNameAndExtension, System.StringComparison.OrdinalIgnoreCase)) {
                     try {
                         // Kill can throw if the process already exited or access is denied. One
                         // failure must not stop the other matches from being killed.
-                        filePathTuple.Value.Kill();
+                        fileNameAndProcess.Value.Kill();
                     } catch {
                         // Do nothing.
                     }
