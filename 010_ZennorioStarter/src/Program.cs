@@ -47,7 +47,7 @@ namespace Zennorio.Starter
                 WaitIfRestarting();
 
                 try {
-                    Process process = Process.Start(processStartInfo);
+                    Process.Start(processStartInfo);
                 } catch (Win32Exception) {
                     // Ignore possible invalid executable path.
                 }
