@@ -524,13 +524,13 @@ namespace Zennorio.Content
             {
                 return null;
             }
-            double[] kiugrasHeights = new double[filteredLayers.Count];
+            double[] relativeHeights = new double[filteredLayers.Count];
             double[] diameters = new double[filteredLayers.Count];
             for (int i = 0; i < filteredLayers.Count; ++i)
             {
                 // The division by 100 means plane heights are taken to be in centimetres. For
                 // example, 250 becomes 2.5 m.
-                kiugrasHeights[i] = (double)(filteredLayers[i].SpatialContent.Value.Plane.Value.Center.Z / 100.0);
+                relativeHeights[i] = (double)(filteredLayers[i].SpatialContent.Value.Plane.Value.Center.Z / 100.0);
                 double maxDistance = 0;
                 IMatrix positions = filteredLayers[i].SpatialContent.Value.Distances.Value.Full;
                 // Only the upper triangle is scanned. The largest pairwise distance is taken as
@@ -552,7 +552,7 @@ namespace Zennorio.Content
             }
             try
             {
-                return new TrunkAreaCalculator(kiugrasHeights, diameters, crownBottomHeightInMeters);
+                return new TrunkAreaCalculator(relativeHeights, diameters, crownBottomHeightInMeters);
             }
             catch
             {
