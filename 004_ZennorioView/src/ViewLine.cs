@@ -56,10 +56,10 @@ namespace Zennorio.View
             }
 
             // Enable line smoothing while drawing the line
-            bool line_smoothible = this.GL_LineSmooth;
+            bool line_smooth_was_enabled = this.GL_LineSmooth;
             // The smoothing state is recorded before the change so it can be put back exactly as
             // it was.
-            if (!line_smoothible)
+            if (!line_smooth_was_enabled)
             {
                 this.GL_LineSmooth = true;
             }
@@ -67,7 +67,7 @@ namespace Zennorio.View
             this.Color.Use();
             VelocityGraphRenderer.DrawQuad(this.Point1, this.Point2, this.Width);
 
-            if(!line_smoothible)
+            if(!line_smooth_was_enabled)
             {
                 GL_LineSmooth = false;
             }
