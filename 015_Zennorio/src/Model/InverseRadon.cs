@@ -273,7 +273,7 @@ namespace Zennorio.Model
                     //ez ellenőrzi hogy a kapott koordináta rajta van a mérő négyszögön vagy sem.
                     if (Intersection.IsPointInPolygon(coords, new Vector2D(scale * x, scale * y)))
                     {
-                        double bud = 0.0; 
+                        double sum = 0.0; 
                         
                         var QQarray = Q.Array;
                         for (int k = 0; k < m; k++)
@@ -288,13 +288,13 @@ namespace Zennorio.Model
                             var backp_p = Nearest1DSmooth(p, pu, qq, u,
                                 (x * cosphi[k] + y * sinphi[k]));
                             
-                            bud +=  backp_p;
+                            sum +=  backp_p;
                           
                         }
                         // pi/m is the angular step of the backprojection integral; the factor 10
                         // is offset by the 1000*10 in InvertMap.
-                        bud *= System.Math.PI / m;
-                        map[i, j] = bud*10;
+                        sum *= System.Math.PI / m;
+                        map[i, j] = sum*10;
                     }
                 }
 
