@@ -87,35 +87,35 @@ namespace Zennorio.Content
 
 		private void UpdateTimeData()
 		{
-			bool getPngOk = true;
+			bool proceed = true;
 			// Any missing or invalid input leaves the three output matrices null rather than
 			// stale.
 			if (!ProjectOptions.IsValid || !SensorLayout.IsValid || !SensorLayout.Value.IsValid || !TimeRowInfos.IsValid || !TimeRowInfos.Value.HasValidRegularSensorCount)
 			{
-				getPngOk = false;
+				proceed = false;
 			}
-			bool hasBlindSensors = getPngOk && SensorLayout.Value.HasBlindSensors;
+			bool hasBlindSensors = proceed && SensorLayout.Value.HasBlindSensors;
 			// The value A is only needed when blind sensors exist.
 			if (hasBlindSensors && !A.IsValid)
 			{
-				getPngOk = false;
+				proceed = false;
 			}
-			if (getPngOk)
+			if (proceed)
 			{
 				int minGoodRowCount = ProjectOptions.Value.MinGoodRowCount;
 				// Every regular sensor needs at least MinGoodRowCount good regular rows, and also
 				// that many good blind rows when blind sensors exist; one short sensor clears all
 				// outputs.
-				for (int i = 0; getPngOk && i != TimeRowInfos.Value.RegularSensorCount; i++)
+				for (int i = 0; proceed && i != TimeRowInfos.Value.RegularSensorCount; i++)
 				{
 					if (TimeRowInfos.Value.GetGoodRegularRowCount(i) < minGoodRowCount || (hasBlindSensors && TimeRowInfos.Value.GetGoodBlindRowCount(i) < minGoodRowCount))
 					{
-						getPngOk = false;
+						proceed = false;
 						break;
 					}
 				}
 			}
-			if (getPngOk)
+			if (proceed)
 			{
 				TimeRows.NullableRow[][] rows_all_and_good;
 				TimeRows.NullableRow[][] rows_all;
