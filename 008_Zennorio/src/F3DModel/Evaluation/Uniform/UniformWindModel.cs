@@ -101,14 +101,13 @@ namespace Zennorio.F3DModel.Evaluation.Uniform {
 			CrownCenterHeightInMeters = CrownCenterHeightInMeters;
 			TrunkAreaCalculator = TrunkAreaCalculator;
 
-			double windArea, windTotalHeight, windCenterHeightNotUsed;
+			double windArea, windTotalArea, windCenterHeightNotUsed;
 			windArea = TrunkAreaCalculator.GetAreaBetween(TrunkAreaCalculator.MinHeightInMeters,
 			                                              TrunkAreaCalculator.MaxHeightInMeters,
 			                                              out windCenterHeightNotUsed);
-			// Despite its name this holds an area: crown area plus the trunk area calculator's
-			// area.
-			windTotalHeight = CrownAreaInSquareMeters + windArea;
-			forceInNewtons = DragFactor * windTotalHeight * (0.5 * RhoAir) * (WindVelocityInMeterPerSeconds * WindVelocityInMeterPerSeconds);
+			// Crown area plus the trunk area calculator's area.
+			windTotalArea = CrownAreaInSquareMeters + windArea;
+			forceInNewtons = DragFactor * windTotalArea * (0.5 * RhoAir) * (WindVelocityInMeterPerSeconds * WindVelocityInMeterPerSeconds);
 			// The force acts at the crown center height; the trunk area's own center height is
 			// ignored.
 			heightInMeters = CrownCenterHeightInMeters;
