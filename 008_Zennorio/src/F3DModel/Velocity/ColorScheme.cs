@@ -111,15 +111,15 @@ namespace Zennorio.F3DModel.Velocity
 				(points[higher].RelativePosition - points[higher - 1].RelativePosition));
 
 			FloatColor lower = points[higher - 1].Color;
-			var higher_ = points[higher].Color;
+			var upper = points[higher].Color;
 
 			// Blends each channel linearly. Example: with red at 0.0 and yellow at 0.5, the value
 			// 0.25 gives weight 0.5 and so R=1, G=0.5, B=0.
 			return FloatColor.FromRGBA(
-				(1.0f - weight_higher) * lower.R + weight_higher * higher_.R,
-				(1.0f - weight_higher) * lower.G + weight_higher * higher_.G,
-				(1.0f - weight_higher) * lower.B + weight_higher * higher_.B,
-				(1.0f - weight_higher) * lower.A + weight_higher * higher_.A);
+				(1.0f - weight_higher) * lower.R + weight_higher * upper.R,
+				(1.0f - weight_higher) * lower.G + weight_higher * upper.G,
+				(1.0f - weight_higher) * lower.B + weight_higher * upper.B,
+				(1.0f - weight_higher) * lower.A + weight_higher * upper.A);
 		}
 
 		internal class Label
