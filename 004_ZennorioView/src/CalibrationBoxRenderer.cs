@@ -318,7 +318,7 @@ namespace Zennorio.View
 				// advances past the length.
 				for (double current = offset; current <= m_Length; current += step)
 				{
-					yield return (double)(current);
+					yield return current;
 				}
 			}
 

@@ -530,7 +530,7 @@ namespace Zennorio.Content
             {
                 // The division by 100 means plane heights are taken to be in centimetres. For
                 // example, 250 becomes 2.5 m.
-                relativeHeights[i] = (double)(filteredLayers[i].SpatialContent.Value.Plane.Value.Center.Z / 100.0);
+                relativeHeights[i] = filteredLayers[i].SpatialContent.Value.Plane.Value.Center.Z / 100.0;
                 double maxDistance = 0;
                 IMatrix positions = filteredLayers[i].SpatialContent.Value.Distances.Value.Full;
                 // Only the upper triangle is scanned. The largest pairwise distance is taken as
@@ -547,7 +547,7 @@ namespace Zennorio.Content
                 }
                 // Penetration depth is added on both sides. For example, a chord of 30 plus 2 ×
                 // 1.5 gives 33, which becomes 0.33 after division by 100.
-                maxDistance += (double)(filteredLayers[i].SpatialContent.Value.PenetrationDepth.Value * 2);
+                maxDistance += filteredLayers[i].SpatialContent.Value.PenetrationDepth.Value * 2;
                 diameters[i] = maxDistance / 100.0;
             }
             try

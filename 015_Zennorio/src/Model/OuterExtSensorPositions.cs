@@ -596,7 +596,7 @@ namespace Zennorio.Model
 					// Triangulation with sensor 0 at the origin and sensor n/2 on the y axis: the
 					// law of cosines gives the projection x onto the baseline, and the clamp below
 					// absorbs small negative values of y² from rounding.
-					double x = (double)(System.Math.Pow(raw_data[i - 1], 2) - System.Math.Pow(raw_data[i + fullSensorCount - 2], 2) + System.Math.Pow(raw_data[fullSensorCount / 2 - 1], 2)) / raw_data[fullSensorCount / 2 - 1] / 2;
+					double x = (System.Math.Pow(raw_data[i - 1], 2) - System.Math.Pow(raw_data[i + fullSensorCount - 2], 2) + System.Math.Pow(raw_data[fullSensorCount / 2 - 1], 2)) / raw_data[fullSensorCount / 2 - 1] / 2;
 					double y = System.Math.Pow(raw_data[i - 1], 2) - x * x;
 					if (y < 0) {
 						y = 0;
@@ -607,7 +607,7 @@ namespace Zennorio.Model
 				}
 				coords.Add(GetLayoutValue(OuterExtPositionScheme.Irregular, sensorCount, hasBlindSensors, coords.Count, new Vector2D(0, raw_data[fullSensorCount / 2 - 1]), GetSensorText(hasBlindSensors, coords.Count), true));
 				for (int i = (fullSensorCount / 2) + 1; i != fullSensorCount; i++) {
-					double x = (double)(System.Math.Pow(raw_data[i - 1], 2) - System.Math.Pow(raw_data[i + fullSensorCount - 3], 2) + System.Math.Pow(raw_data[fullSensorCount / 2 - 1], 2)) / raw_data[fullSensorCount / 2 - 1] / 2;
+					double x = (System.Math.Pow(raw_data[i - 1], 2) - System.Math.Pow(raw_data[i + fullSensorCount - 3], 2) + System.Math.Pow(raw_data[fullSensorCount / 2 - 1], 2)) / raw_data[fullSensorCount / 2 - 1] / 2;
 					double y = System.Math.Pow(raw_data[i - 1], 2) - x * x;
 					if (y < 0) {
 						y = 0;
