@@ -388,7 +388,7 @@ namespace Zennorio.Model
             // This is the least-squares gain: the one scale that minimises the sum of (scale*d -
             // t)^2 over the chords used.
             if (t == 0) return;
-            scale = (double)sum / (t);
+            scale = sum / (t);
             for (int i = 0; i < this.map.RowCount; i++)
                 for (int j = 0; j < this.map.ColumnCount; j++) this.map[i, j] *= scale;
         }

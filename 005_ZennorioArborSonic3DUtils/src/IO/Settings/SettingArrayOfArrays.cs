@@ -547,7 +547,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
             Ensure.IsTrue(serializedNode.IsArray, "state.IsArray");
             ISettingArray state = (ISettingArray)serializedNode;
             if (index != this.Count) {
-                ISettingArray original = this[(int)index];
+                ISettingArray original = this[index];
                 // The same instance is already in place. Removing it and inserting it again would
                 // only detach and reattach it, so the method returns early.
                 if ((object)state == original) {
@@ -555,10 +555,10 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
                 }
                 // The old child is removed first, so it is detached and the new state takes over
                 // its index.
-                RemoveAt((int)index);
-                Insert((int)index, (ISettingArray)state);
+                RemoveAt(index);
+                Insert(index, state);
             } else {
-                Insert((int)index, (ISettingArray)state);
+                Insert(index, state);
             }
         }
 
@@ -584,7 +584,7 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
             Ensure.IsNotNull(obj, nameof(obj));
 
             if (index < this.Count) {
-                obj.SerializedState = this[(int)index];
+                obj.SerializedState = this[index];
             } else {
                 obj.SerializedState = null;
             }
