@@ -93,7 +93,7 @@ namespace Zennorio.SerialPort
             readonly string addressProperty;
 
             readonly List<SerialPortAddress> results;
-            readonly TaskCompletionSource<SerialPortAddress[]> tsc;
+            readonly TaskCompletionSource<SerialPortAddress[]> tcs;
 
             ManagementOperationObserver watcher;
             ManagementClass mclass;
@@ -113,7 +113,7 @@ namespace Zennorio.SerialPort
                 this.addressProperty = addressProperty;
 
                 this.results = new List<SerialPortAddress>();
-                this.tsc = new TaskCompletionSource<SerialPortAddress[]>();
+                this.tcs = new TaskCompletionSource<SerialPortAddress[]>();
 
                 try
                 {
@@ -237,7 +237,7 @@ namespace Zennorio.SerialPort
                 {
                     lock (this.results)
                     {
-                        this.tsc.TrySetResult(this.results.ToArray());
+                        this.tcs.TrySetResult(this.results.ToArray());
                     }
                 }
                 catch (Exception ex)
@@ -246,7 +246,7 @@ namespace Zennorio.SerialPort
                     FLog.Error("Failed to set WMI query results!", ex);
                     try
                     {
-                        this.tsc.TrySetResult(new SerialPortAddress[0]);
+                        this.tcs.TrySetResult(new SerialPortAddress[0]);
                     }
                     catch
                     {
@@ -258,7 +258,7 @@ namespace Zennorio.SerialPort
                 }
             }
 
-            internal Task<SerialPortAddress[]> Task => this.tsc.Task;
+            internal Task<SerialPortAddress[]> Task => this.tcs.Task;
 
             /// <summary>
             /// Cancelling the watcher raises Completed, so the task completes with partial results

@@ -556,10 +556,10 @@ namespace Zennorio.Content {
 
 		public ListViewAlignment ListAlignment {
 			get {
-				return gui.ListAlignmnet;
+				return gui.ListAlignment;
 			}
 			set {
-				gui.ListAlignmnet = value;
+				gui.ListAlignment = value;
 			}
 		}
 

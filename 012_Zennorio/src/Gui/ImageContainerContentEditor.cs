@@ -223,7 +223,7 @@ namespace Zennorio.Gui
                 Image_ListView.View = value ? System.Windows.Forms.View.List : System.Windows.Forms.View.LargeIcon;
             }
         }
-        public ListViewAlignment ListAlignmnet
+        public ListViewAlignment ListAlignment
         {
             get
             {
