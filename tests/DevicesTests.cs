@@ -44,6 +44,22 @@ namespace Zennorio.Tests
             var recordings = Zennorio.Gui.DeviceDiagnosticsForm.RecordingCollection.Parse(dir);
             Assert.Equal(6, recordings.SensorCount);
             Assert.Equal(new[] { 3, 3, 2, 2, 1, 1 }, Enumerable.Range(1, 6).Select(recordings.GetSensorMeasurementCount));
+
+            // sensor 5 checked, then the recording picked in the list: its table starts unchecked, and so does its text
+            TestApp.OnStaThread(() =>
+            {
+                using (var form = new Zennorio.Gui.DeviceDiagnosticsForm())
+                {
+                    form.SetupTranslation(TestApp.Translator);
+                    form.LoadRecordings(recordings);
+                    var table = Ui.Field<TableLayoutPanel>(form, "Table_TableLayoutPanel");
+                    ((CheckBox)table.GetControlFromPosition(1, 5)).Checked = true;
+                    Assert.DoesNotContain("IN 03 01620 01270", Ui.Field<TextBox>(form, "Data_TextBox").Text);
+                    Ui.Field<ComboBox>(form, "recordingsComboBox").SelectedIndex = 1;
+                    Assert.False(((CheckBox)table.GetControlFromPosition(1, 5)).Checked);
+                    Assert.Contains("IN 03 01620 01270", Ui.Field<TextBox>(form, "Data_TextBox").Text);
+                }
+            });
         }
 
         [Fact]

@@ -923,8 +923,9 @@ namespace Zennorio.Gui
 
         private void recordingsComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            UpdateView();
+            // The table is rebuilt first, so the view reads the new, unchecked sensor boxes.
             FillTable();
+            UpdateView();
         }
 
         private string AllComboBoxItemString
