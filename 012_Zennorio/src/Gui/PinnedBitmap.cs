@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using Zennorio.ArborSonic3D.Utils;
 namespace Zennorio.Gui
 {
@@ -28,6 +29,18 @@ namespace Zennorio.Gui
 		
 		public PinnedBitmap(Bitmap srcBmp) : this(srcBmp.Width, srcBmp.Height, srcBmp.PixelFormat)
 		{
+			// No Graphics can be made on an indexed bitmap, so its palette and rows are copied as
+			// they are.
+			if ((srcBmp.PixelFormat & PixelFormat.Indexed) != 0)
+			{
+				bmp.Palette = srcBmp.Palette;
+				BitmapData data = srcBmp.LockBits(new Rectangle(0, 0, srcBmp.Width, srcBmp.Height), ImageLockMode.ReadOnly, srcBmp.PixelFormat);
+				for (int y = 0; y < srcBmp.Height; y++)
+					Marshal.Copy(data.Scan0 + y * data.Stride, pinnedBytes.Bytes, y * iStride, iStride);
+				srcBmp.UnlockBits(data);
+				return;
+			}
+
 			Graphics gr = Graphics.FromImage(bmp);
 			gr.DrawImageUnscaledAndClipped(srcBmp, new Rectangle(0, 0, srcBmp.Width, srcBmp.Height));
 			gr.Dispose();
