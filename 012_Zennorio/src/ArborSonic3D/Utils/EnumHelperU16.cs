@@ -370,7 +370,12 @@ namespace Zennorio.ArborSonic3D.Utils
 
             s_ValuesByNames.Add(sValue, tValue);
 
-            s_NamesByValues.Add(tValue, sValue);
+            // A value that already has a name, such as a declared one parsed from its number,
+            // keeps it.
+            if (!s_NamesByValues.ContainsKey(tValue))
+            {
+                s_NamesByValues.Add(tValue, sValue);
+            }
 
             //--------------------
 
@@ -431,7 +436,10 @@ namespace Zennorio.ArborSonic3D.Utils
 
                 s_ValuesByNames.Add(sValue, tValue);
 
-                s_NamesByValues.Add(tValue, sValue);
+                if (!s_NamesByValues.ContainsKey(tValue))
+                {
+                    s_NamesByValues.Add(tValue, sValue);
+                }
 
                 //--------------------
 
