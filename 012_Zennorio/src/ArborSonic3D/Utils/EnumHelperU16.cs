@@ -813,7 +813,11 @@ namespace Zennorio.ArborSonic3D.Utils
 
             //--------------------
 
-            s_ValuesByNames.Add(sValue, value);
+            // An undeclared value, such as a combination of flags, has no name to add.
+            if (sValue != null)
+            {
+                s_ValuesByNames.Add(sValue, value);
+            }
 
             //--------------------
 
