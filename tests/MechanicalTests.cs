@@ -49,6 +49,20 @@ namespace Zennorio.Tests
             Assert.NotEqual(Zennorio.Translation.TranslationResult.Translated, loaded.Find("Common", "Warning", out _, german, false));
         }
 
+        private enum Channel16 : ushort { Left = 1, Right = 2 }
+        [Flags] private enum Mark8 : byte { A = 1, C = 3 }
+
+        // The enum helpers take numeric text of a declared value, give no name for an undeclared
+        // value, and count a declared value valid though no single flag covers its bit 2.
+        [Fact]
+        public void EnumHelpersTakeNumericTextAndUndeclaredValues()
+        {
+            Assert.Equal(Channel16.Right, Zennorio.ArborSonic3D.Utils.EnumHelperU16<Channel16>.Parse("2"));
+            Assert.Equal(Channel16.Left, Zennorio.ArborSonic3D.Utils.EnumHelperU16<Channel16>.Parse("1", false));
+            Assert.Null(Zennorio.ArborSonic3D.Utils.EnumHelperU16<Channel16>.GetName((Channel16)3));
+            Assert.True(Zennorio.ArborSonic3D.Utils.EnumHelperU8<Mark8>.IsValid(3));
+        }
+
         // Closing the main form is cancelled and turned into an event queue shutdown; the queue
         // delivers the shutdown event to the form's handler, which then closes the form.
         [Fact]

@@ -355,15 +355,20 @@ namespace Zennorio.ArborSonic3D.Utils
 		}
 
 		/// <summary>
-		/// Zero is valid only if a member for zero is defined. Otherwise every defined single flag
-		/// contained in the value is removed in turn; example: flags 1, 2, 4 and a value of 6 give
-		/// 6 to 4 to 0, so true, while 8 is left over and gives false.
+		/// Zero is valid only if a member for zero is defined, and any defined value is valid.
+		/// Otherwise every defined single flag contained in the value is removed in turn; example:
+		/// flags 1, 2, 4 and a value of 6 give 6 to 4 to 0, so true, while 8 is left over and gives
+		/// false.
 		/// </summary>
 		private static bool IsValid_Raw(short underlyingValue)
 		{
 			if (underlyingValue == 0)
 			{
 				return EnumHelperI16<TEnum>.IsDefined((short)0);
+			}
+			if (EnumHelperI16<TEnum>.IsDefined(underlyingValue))
+			{
+				return true;
 			}
 			for (int i = 0; i < EnumHelperI16<TEnum>.s_SingleFlagUnderlyingValues.Length; i++)
 			{

@@ -386,15 +386,20 @@ namespace Zennorio.ArborSonic3D.Utils
         }
 
         /// <summary>
-        /// Zero is valid only if the enum defines a zero member. Any other value is valid when the
-        /// single flags, removed one after another, use up all its bits. With single flags 1 and 2:
-        /// 3 becomes 2 and then 0, so it is valid; 5 leaves 4, so it is not.
+        /// Zero is valid only if the enum defines a zero member. Any other value is valid when it is
+        /// defined or when the single flags, removed one after another, use up all its bits. With
+        /// single flags 1 and 2: 3 becomes 2 and then 0, so it is valid; 5 leaves 4, so it is not.
         /// </summary>
         private static bool IsValid_Raw(sbyte underlyingValue)
         {
             if (underlyingValue == default(sbyte))
             {
                 return IsDefined(default(sbyte));
+            }
+
+            if (IsDefined(underlyingValue))
+            {
+                return true;
             }
 
             for (int i = 0; i < s_SingleFlagUnderlyingValues.Length; i++)

@@ -437,13 +437,16 @@ namespace Zennorio.ArborSonic3D.Utils
         /// <summary>
         /// Removes declared single flags one at a time. The value is valid when every set bit is
         /// used up. For example, with A = 1 and B = 2, the value 3 is valid and 5 is not. Zero is
-        /// valid only if a member equals 0.
+        /// valid only if a member equals 0. A declared value is always valid, as 3 beside 1 with no
+        /// member 2.
         /// </summary>
         [PortedWithModifications]
         private static bool IsValid_Raw(int underlyingValue)
         {
             if (underlyingValue == 0)
                 return IsDefined(0);
+            if (IsDefined(underlyingValue))
+                return true;
 
             {
                 int underlyingFlag;

@@ -283,14 +283,16 @@ internal static class EnumHelperI16<TEnum>
     
 
     /// <summary>
-    /// 0 is valid only if the enum declares 0. Otherwise each contained single flag is stripped,
-    /// and the value is valid once nothing remains. With singles 1, 2, 4: 6 strips 2, then 4,
-    /// giving 0, so it is valid. 8 never matches, so it is invalid.
+    /// 0 is valid only if the enum declares 0, and any declared value is valid. Otherwise each
+    /// contained single flag is stripped, and the value is valid once nothing remains. With singles
+    /// 1, 2, 4: 6 strips 2, then 4, giving 0, so it is valid. 8 never matches, so it is invalid.
     /// </summary>
     private static bool     IsValid_Raw(short underlyingValue)
     {
         if (0 == underlyingValue)
             return IsDefined((short)0);
+        if (IsDefined(underlyingValue))
+            return true;
 
         short andwith;
 

@@ -322,13 +322,16 @@ namespace Zennorio.ArborSonic3D.Utils
 
         /// <summary>
         /// Strips matching single flags one at a time and succeeds once nothing is left. Example:
-        /// single flags 1, 2, 4 make 6 valid; 8 is left over and makes 9 invalid.
+        /// single flags 1, 2, 4 make 6 valid; 8 is left over and makes 9 invalid. A declared value
+        /// is always valid, as 3 beside 1 with no member 2.
         /// </summary>
         private static bool IsValid_Raw(long underlyingValue)
         {
             // This is an anomaly, if the value to test is 0 then it will only be valid if 0 is valid ... So we check for this here right away.
             if (underlyingValue == 0L)
                 return IsDefined(0L);
+            if (IsDefined(underlyingValue))
+                return true;
 
             foreach (var flag in s_SingleFlagUnderlyingValues)
             {

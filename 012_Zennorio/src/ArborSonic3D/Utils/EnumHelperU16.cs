@@ -537,6 +537,13 @@ namespace Zennorio.ArborSonic3D.Utils
                 return EnumHelperU16<TEnum>.IsDefined((ushort)0);
             }
 
+            // A declared value is valid even where no single flag covers some of its bits, as 3
+            // beside 1 with no member 2.
+            if (EnumHelperU16<TEnum>.IsDefined(underlyingValue))
+            {
+                return true;
+            }
+
             ushort singleFlagUnderlying;
             for (int i = 0; i < s_SingleFlagUnderlyingValues.Length; i++)
             {

@@ -468,7 +468,7 @@ namespace Zennorio.ArborSonic3D.Utils
         /// <summary>
         /// Strips matching single flags from the value until nothing is left. Example with A=1,
         /// B=2, C=4 declared: 3 clears 1, then 2, reaching 0, so it is valid; 8 never matches a
-        /// flag and is invalid.
+        /// flag and is invalid. A declared value is always valid, as 3 beside 1 with no member 2.
         /// </summary>
         private static bool IsValid_Raw( uint underlyingValue )
         {
@@ -477,6 +477,11 @@ namespace Zennorio.ArborSonic3D.Utils
                 // Zero contains every flag trivially, so it counts as valid only when a member
                 // with value 0 is declared.
                 return EnumHelperU32<TEnum>.IsDefined( 0 );
+            }
+
+            if (EnumHelperU32<TEnum>.IsDefined( underlyingValue ))
+            {
+                return true;
             }
 
             uint flag;

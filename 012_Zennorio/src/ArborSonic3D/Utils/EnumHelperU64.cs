@@ -348,6 +348,10 @@ namespace Zennorio.ArborSonic3D.Utils
             // Zero is valid only when a constant with value 0 is declared.
             if (0 == underlyingValue)
                 return IsDefined(0UL);
+            // A declared value is valid even where no single flag covers some of its bits, as 3
+            // beside 1 with no member 2.
+            if (IsDefined(underlyingValue))
+                return true;
 
             ulong tmpVal;
 

@@ -342,13 +342,18 @@ namespace Zennorio.ArborSonic3D.Utils
         /// Removes each single flag that is fully contained in the value. The value is valid only
         /// if nothing is left over. Example with singles 1, 2, 4: 6 clears 2 and then 4 and reaches
         /// 0, so it is valid. 8 never reaches 0, so it is invalid. Zero is valid only if a member
-        /// equals 0.
+        /// equals 0. A declared value is always valid, as 3 beside 1 with no member 2.
         /// </summary>
         private static bool IsValid_Raw(Byte underlyingValue)
         {
             if (underlyingValue == 0)
             {
                 return IsDefined((Byte)0);
+            }
+
+            if (IsDefined(underlyingValue))
+            {
+                return true;
             }
 
             Byte uSingleFlag;
