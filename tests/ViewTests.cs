@@ -145,6 +145,15 @@ namespace Zennorio.Tests
         }
 
         [Fact]
+        public void FlatLayerStageFitsTheSensorLabelPaddingIntoTheWindow()
+        {
+            // The padding the velocity views set; the window's right edge then lies at the ring of
+            // radius 1 plus its label padding, times half of 2.15.
+            var stage = new LayerVelocityGraphStage { SensorLabelPadding = 0.08 };
+            Assert.Equal(1.08 * 2.15 / 2, stage.Screen2Plane(1000, 500, new Vector2D(1000, 1000)).X, 9);
+        }
+
+        [Fact]
         public void RasterFontIsBuiltWithFreeTypeFromRegisteredFontFile()
         {
             // libgdiplus, which .ci/run installs, brings fontconfig and with it a TrueType font

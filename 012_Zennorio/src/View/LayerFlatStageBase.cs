@@ -62,6 +62,10 @@ namespace Zennorio.View
                     // The label offset is relative to the radius. With the defaults, 1.0 × 0.1 =
                     // 0.1 plane units outside the sensor.
                     ext_rnd.SensorNames.ZOffset = this.max_radius * this.sens_label_padding;
+                    if (this.max_radius != 0)
+                    {
+                        this.scale = 1 / (this.max_radius * (1 + this.sens_label_padding) * 2.15);
+                    }
                 }
             }
         }
@@ -139,8 +143,7 @@ namespace Zennorio.View
                     if (value != 0)
                     {
                         this.cb_rnd.CalibrationBox.BoxSize = new Vector3D(2.1 * this.max_radius, 2.1 * this.max_radius, 0);
-                        // The scale also depends on SensorLabelPadding, but that setter does not
-                        // recompute it; set the padding before MaxRadius.
+                        // The scale also depends on SensorLabelPadding, whose setter recomputes it.
                         this.scale = 1 / (this.max_radius * (1 + this.sens_label_padding) * 2.15);
                         this.ext_rnd.SensorNames.ZOffset = this.max_radius * this.sens_label_padding;
                     }
