@@ -130,6 +130,7 @@ namespace Zennorio.Tests
                 Assert.Equal("Mégse", cancel.Text);
                 Assert.Equal("10 in", ShownText(height));
                 Assert.Equal("ft²", app.Units.GetSymbol(Model.Units.Area.SquareMetre_SquareFootGroup.Default));
+                Assert.Equal("m/s", app.Units.GetSymbol(Model.Units.Velocity.MpsOnlyGroup.Default)); // shown unconverted
                 entries.Clear();
                 return Task.CompletedTask;
             });

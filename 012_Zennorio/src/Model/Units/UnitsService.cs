@@ -274,11 +274,10 @@ namespace Zennorio.Model.Units
     namespace Velocity
     {
         /// <summary>
-        /// This group shares its translation key with MpsMphGroup, so it shows the same names and
-        /// symbols per system, yet it never converts: values stay in metres per second in every
-        /// system.
+        /// This group never converts: values stay in metres per second in every system, and its
+        /// translation key names metres per second in every system too.
         /// </summary>
-        [UnitTranslation( "Mps_or_Mph" )]
+        [UnitTranslation( "Mps" )]
         internal struct MpsOnlyGroup : IUnitMagnitudeGroup
         {
             #region IUnitMagnitudeGroup Members

@@ -32,8 +32,7 @@ namespace Zennorio.Model.Units
         {
             get
             {
-                // Groups that share a key, such as MpsOnlyGroup and MpsMphGroup, also share their
-                // names and symbols.
+                // Groups that share a key also share their names and symbols.
                 return this.sTranslationKey;
             }
         }

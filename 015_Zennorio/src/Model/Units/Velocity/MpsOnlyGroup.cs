@@ -10,7 +10,7 @@ namespace Zennorio.Model.Units.Velocity
     /// This group simply converts from 1 unit into another 1 unit, it doesn't change the 
     /// magnitude.
     /// </summary>
-    [UnitTranslation("Mps_or_Mph")]
+    [UnitTranslation("Mps")]
     [SuppressMessage("Microsoft.Maintainability", "CA1501:AvoidExcessiveInheritance", Justification = "By its nature this is an inheritance hierarchy.")]
     public struct MpsOnlyGroup : IUnitMagnitudeGroup
     {
