@@ -237,6 +237,11 @@ namespace Zennorio.Tests
                     Assert.StartsWith(DateTime.UtcNow.ToString("yyyy:MM:dd"), Encoding.ASCII.GetString(tags[0x0132].Value));
                     Assert.Contains(0x0002, tags.Keys); // GPS latitude
                 }
+
+                // the cracks view is a table: no picture of the map left behind it to export
+                panel.SelectedLayerView = LayerView.Cracks;
+                host.Pump(100);
+                Assert.False(panel.ImageExportEnabled);
             });
         }
 

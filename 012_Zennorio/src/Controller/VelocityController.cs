@@ -908,6 +908,7 @@ namespace Zennorio.Controller
 									gui.CurrentStage = empty_stage;
 									gui.StartRenderer();
 								}
+								gui.ImageExportEnabled = false;
 								break;
 
 							default:
