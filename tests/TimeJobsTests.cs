@@ -242,6 +242,10 @@ namespace Zennorio.Tests
                 panel.SelectedLayerView = LayerView.Cracks;
                 host.Pump(100);
                 Assert.False(panel.ImageExportEnabled);
+
+                // the tree outlives a disposed velocity controller
+                host.Velocity.Dispose();
+                host.Tree.Set_MinRawLineVelocityInMps_FromProject(300);
             });
         }
 

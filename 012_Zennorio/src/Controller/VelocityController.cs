@@ -149,8 +149,8 @@ namespace Zennorio.Controller
 		}
 
 		/// <summary>
-		/// Unsubscribes from the layer collection, so the long-lived tree content no longer calls
-		/// into a disposed controller.
+		/// Unsubscribes from the layer collection and the min raw line velocity, so the long-lived
+		/// tree content no longer calls into a disposed controller.
 		/// </summary>
 		protected virtual void Dispose(bool bIsDisposing)
 		{
@@ -164,6 +164,7 @@ namespace Zennorio.Controller
 					if (tree_content != null)
 					{
 						tree_content.Layers.CollectionChanged -= LayersChanged;
+						tree_content.MinRawLineVelocityInMps.Changed -= MinRawLineVelocityChanged;
 					}
 
 					// Dispose ManagedOnly or Unmanaged resource
@@ -1485,7 +1486,7 @@ namespace Zennorio.Controller
 		{
 			UpdateMinRawLineVelocityGUI();
 
-			tree_content.MinRawLineVelocityInMps.Changed += (s, e) => UpdateMinRawLineVelocityGUI();
+			tree_content.MinRawLineVelocityInMps.Changed += MinRawLineVelocityChanged;
 
 			// The dialog is skipped when the value is overridden. After OK, GuiIsActiveChanged is
 			// run so the maps are rebuilt with the new minimum.
@@ -1513,6 +1514,11 @@ namespace Zennorio.Controller
 					GuiIsActiveChanged(this, EventArgs.Empty);
 				}
 			};
+		}
+
+		private void MinRawLineVelocityChanged(object sender, EventArgs e)
+		{
+			UpdateMinRawLineVelocityGUI();
 		}
 
 		private void UpdateMinRawLineVelocityGUI()
