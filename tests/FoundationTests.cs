@@ -34,6 +34,9 @@ namespace Zennorio.Tests
                 value.Write((short)(10 * i));
                 list.Add(value);
             }
+            var cell = new SettingValue();
+            cell.Write(7);
+            root.AddArrayOfArrays("Grid").AddArrayOfArrays().AddArrayOfValues().Add(cell);
             using (var file = new XmlSettingFile(root, path, Encoding.UTF8))
                 file.WriteFile();
 
@@ -46,6 +49,7 @@ namespace Zennorio.Tests
                 var sensors = read.GetArrayOfValues("Sensors");
                 Assert.Equal(new short[] { 0, 10, 20 }, Enumerable.Range(0, sensors.Count).Select(i => sensors[i].ReadInt16()).ToArray());
                 Assert.Equal(SettingValueType.Int16, sensors[1].ValueType);
+                Assert.Equal(7, read.GetArrayOfArrays("Grid").GetArrayOfArrays(0).GetArrayOfValues(0)[0].ReadInt32());
             }
 
             // A write that cannot land (its folder is gone) is reported, not taken as saved.

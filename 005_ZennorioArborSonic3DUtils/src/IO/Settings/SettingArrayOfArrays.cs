@@ -529,8 +529,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings {
 
         /// <exception cref="Exception">When <paramref name="iIndex"/> is outside the bounds (see Count property).</exception>
         /// <exception cref="InvalidCastException">When SettingNodeType of the node is different to this command's needs: <see cref="ISettingArray.ItemType"/>.</exception>
-        public SettingArrayOfValues GetArrayOfArrays(int iIndex) {
-            return (SettingArrayOfValues)this[iIndex];
+        public SettingArrayOfArrays GetArrayOfArrays(int iIndex) {
+            return (SettingArrayOfArrays)this[iIndex];
         }
 
 

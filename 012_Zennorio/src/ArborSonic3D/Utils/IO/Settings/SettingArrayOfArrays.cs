@@ -409,8 +409,8 @@ namespace Zennorio.ArborSonic3D.Utils.IO.Settings
     public SettingArrayOfObjects GetArrayOfObjects(Int32 iIndex)
       => (SettingArrayOfObjects)this[iIndex];
 
-    public SettingArrayOfValues GetArrayOfArrays(Int32 iIndex)
-      => (SettingArrayOfValues)this[iIndex];
+    public SettingArrayOfArrays GetArrayOfArrays(Int32 iIndex)
+      => (SettingArrayOfArrays)this[iIndex];
 
 
     /// <summary>
