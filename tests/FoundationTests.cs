@@ -57,6 +57,14 @@ namespace Zennorio.Tests
                 Assert.ThrowsAny<IOException>(() => file.WriteFile());
         }
 
+        // Two equal sequences compare equal also when one comes from an iterator.
+        [Fact]
+        public void SequenceEqualsTakesIteratorSequences()
+        {
+            Assert.True(Zennorio.ArborSonic3D.Utils.Collections.EnumerableExtensions.SequenceEquals(
+                Zennorio.ArborSonic3D.Utils.Collections.EnumerableExtensions.Cast<int>(new[] { 1, 2 }), new[] { 1, 2 }));
+        }
+
         // A project zip starts with the dummy entry and then project.f3d; extracting it gives back
         // every file but the dummy.
         [Fact]

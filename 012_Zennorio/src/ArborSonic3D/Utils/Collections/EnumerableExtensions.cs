@@ -65,10 +65,6 @@ namespace Zennorio.ArborSonic3D.Utils.Collections {
             IEnumerator<T> enumLeft = left.GetEnumerator();
             IEnumerator<T> enumRight = right.GetEnumerator();
 
-            //- Reset needed in some instances(e.g.bool array []{true,false})
-            enumLeft.Reset();
-            enumRight.Reset();
-
             bool bHasLeftNext = enumLeft.MoveNext();
             bool bHasRightNext = enumRight.MoveNext();
 
