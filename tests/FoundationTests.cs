@@ -57,6 +57,20 @@ namespace Zennorio.Tests
                 Assert.ThrowsAny<IOException>(() => file.WriteFile());
         }
 
+        // A locker opened for appending keeps the content and writes after it.
+        [Fact]
+        public void FileLockerKeepsTheFileContent()
+        {
+            string path = Path.Combine(NewTempDir("locker"), "a.txt");
+            File.WriteAllText(path, "abc");
+            using (var locked = FileLocker.Lock(path, FileMode.Append))
+            {
+                using (var stream = locked.SimulateOpen(false, SeekOrigin.Current))
+                    stream.WriteByte((byte)'d');
+            }
+            Assert.Equal("abcd", File.ReadAllText(path));
+        }
+
         // Two equal sequences compare equal also when one comes from an iterator.
         [Fact]
         public void SequenceEqualsTakesIteratorSequences()

@@ -177,7 +177,8 @@ public class FileLocker : IDisposable
 		try
 		{
 			// WriteThrough sends writes straight to disk instead of leaving them in the OS cache.
-			fs = new FileStream(filePath, mode, DefaultFileAccess, fileShare, 4096, FileOptions.WriteThrough);
+			// Append takes only write access, so it opens as OpenOrCreate and seeks to the end below.
+			fs = new FileStream(filePath, mode == FileMode.Append ? FileMode.OpenOrCreate : mode, DefaultFileAccess, fileShare, 4096, FileOptions.WriteThrough);
 		}
 		catch (Exception createStreamException)
 		{
@@ -198,6 +199,10 @@ public class FileLocker : IDisposable
 				}
 				// Puts the position back at the start so callers see the stream unread.
 				fs.Position = 0;
+			}
+			if (mode == FileMode.Append)
+			{
+				fs.Seek(0, SeekOrigin.End);
 			}
 		}
 		catch (Exception readTestException)
