@@ -57,7 +57,8 @@ namespace Zennorio.Tests
                 Assert.ThrowsAny<IOException>(() => file.WriteFile());
         }
 
-        // A locker opened for appending keeps the content and writes after it.
+        // A locker opened for appending keeps the content and writes after it; copying a locker
+        // onto itself leaves its content as it was.
         [Fact]
         public void FileLockerKeepsTheFileContent()
         {
@@ -67,6 +68,7 @@ namespace Zennorio.Tests
             {
                 using (var stream = locked.SimulateOpen(false, SeekOrigin.Current))
                     stream.WriteByte((byte)'d');
+                locked.CopyTo(locked);
             }
             Assert.Equal("abcd", File.ReadAllText(path));
         }

@@ -478,6 +478,12 @@ public class FileLocker : IDisposable
 		{
 			throw new ArgumentNullException(nameof(dstFile));
 		}
+		// Both wrappers would share the one stream, so emptying the destination would lose the
+		// source; a locker already holds its own content.
+		if (dstFile == this)
+		{
+			return;
+		}
 
 		using Stream src = SimulateOpen(true);
 		using Stream dst = dstFile.SimulateCreate();
